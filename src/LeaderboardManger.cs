@@ -1,0 +1,138 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Shows silver and gold chip rankings; the rows are rebuilt only when
+/// GameManager.needLeaderboardUpdate is set, otherwise the popup reopens with the rows it already
+/// holds.
+/// </summary>
+public class LeaderboardManger : MonoBehaviour
+{
+    public Popup popup;
+    public LeaderboardItem prefab;
+    public Toggle silverToggle, goldToggle;
+    public Transform silverContent, goldContent;
+    public GameObject loadingView;
+    public static LeaderboardManger intance;
+    public void Awake()
+    {
+        intance = this;
+    }
+
+    public void ShowLeaderBoard()
+    {
+        if (GameManager.needLeaderboardUpdate)
+        {
+            StartCoroutine(setupLeaderBoard());
+        }
+        else
+        {
+            popup.Open();
+        }
+        // Resets to the silver tab on every open, whether or not the rows were refetched.
+        silverToggle.isOn = true;
+    }
+
+    public System.Collections.IEnumerator setupLeaderBoard()
+    {
+        popup.Open();
+        // Old rows are cleared before the request so a refetch never leaves duplicates. Destroy is
+        // deferred to the end of the frame, so the children still count until then.
+        RemoveAllObject();
+        loadingView.SetActive(true);
+        yield return StartCoroutine(WebSeviceData.intance.leaderBoardWebService());
+        // A null response is treated the same as a network error, and the flag stays set so the
+        // next open tries again.
+        if (WebSeviceData.networkError || WebSeviceData.leaderBoardData == null)
+        {
+            GeneralFunction.intance.showToast("Opps! No Network.", 2.5f);
+        }
+        else if (WebSeviceData.leaderBoardData.StatusCode == 200)
+        {
+            // Cleared only on a 200 response, so failed fetches are retried.
+            GameManager.needLeaderboardUpdate = false;
+            // Dense ranking: equal chip counts share a rank and the next distinct count takes the
+            // next number. Example: 900, 900, 500 gives ranks 1, 1, 2. The list is assumed to
+            // arrive sorted by chips.
+            int rank = 0;
+            // Starting at 0 means a first player with exactly 0 chips never increments the rank
+            // and is shown as rank 0.
+            long recordValue = 0;
+            foreach (JSONObject jsonObject in WebSeviceData.leaderBoardData.Content.GetField("Silver").list)
+            {
+                var _prefab = Instantiate(prefab, silverContent);
+                _prefab.name = jsonObject.GetField("UserId").i + string.Empty;
+                _prefab.PlayerName.text = jsonObject.GetField("Name").MyStr;
+                _prefab.PlayerChip.text = " 🔵 " + jsonObject.GetField("Silver").i.ToString("N0");
+
+                if (jsonObject.GetField("Silver").i != recordValue)
+                {
+                    rank++;
+                    recordValue = jsonObject.GetField("Silver").i;
+                }
+                _prefab.PlayerRank.text = string.Empty + (rank);
+                _prefab.setStatus((int)jsonObject.GetField("Status").i);
+                WebSeviceData.intance.setProfileImage(_prefab.PlayerImage,
+                    jsonObject.GetField("ProfileType").i,
+                    jsonObject.GetField("Gender").i,
+                    jsonObject.GetField("AvatarIndex").i,
+                    jsonObject.GetField("FacebookId").MyStr,
+                    jsonObject.GetField("ProfileImage").MyStr);
+            }
+
+            // Ranking restarts for the gold list.
+            rank = 0;
+            recordValue = 0;
+            foreach (JSONObject jsonObject in WebSeviceData.leaderBoardData.Content.GetField("Gold").list)
+            {
+                var _prefab = Instantiate(prefab, goldContent);
+                _prefab.name = jsonObject.GetField("UserId").i + string.Empty;
+                _prefab.PlayerName.text = jsonObject.GetField("Name").MyStr;
+                _prefab.PlayerChip.text = " 🔴 " + jsonObject.GetField("Gold").i.ToString("N0");
+
+                if (jsonObject.GetField("Gold").i != recordValue)
+                {
+                    rank++;
+                    recordValue = jsonObject.GetField("Gold").i;
+                }
+                _prefab.PlayerRank.text = string.Empty + (rank);
+                _prefab.setStatus((int)jsonObject.GetField("Status").i);
+                WebSeviceData.intance.setProfileImage(_prefab.PlayerImage,
+                    jsonObject.GetField("ProfileType").i,
+                    jsonObject.GetField("Gender").i,
+                    jsonObject.GetField("AvatarIndex").i,
+                    jsonObject.GetField("FacebookId").MyStr,
+                    jsonObject.GetField("ProfileImage").MyStr);
+            }
+
+        }
+        else
+        {
+            // On a non-200 status the silver list shows only the local player at rank 1, built
+            // from cached GameManager values. The gold list stays empty.
+            RemoveAllObject();
+            var _prefab = Instantiate(prefab, silverContent);
+            _prefab.name = GameManager.UserId;
+            _prefab.PlayerRank.text = "1";
+            _prefab.PlayerName.text = GameManager.PlayerName;
+            _prefab.PlayerChip.text = GameManager.CurrentCoinSprite + " " + GameManager.CurrentCurrency.ToString("N0");
+            _prefab.PlayerImage.texture = GameManager.PlayerProfileTexture;
+            _prefab.setStatus(1);
+        }
+        loadingView.SetActive(false);
+    }
+
+    void RemoveAllObject()
+    {
+        // Children are walked from the end so the indices stay valid while the loop runs.
+        for (int i = silverContent.childCount - 1; i >= 0; i--)
+        {
+            Destroy(silverContent.GetChild(i).gameObject);
+        }
+        for (int i = goldContent.childCount - 1; i >= 0; i--)
+        {
+            Destroy(goldContent.GetChild(i).gameObject);
+        }
+    }
+}
