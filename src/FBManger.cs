@@ -72,6 +72,7 @@ public class FBManger : MonoBehaviour
 
     public void getFriendList()
     {
+        FB.API("me/friends", HttpMethod.GET, getFriendListCallback);
     }
     #endregion FaceBook
 

@@ -281,6 +281,7 @@ public class GeneralFunction : MonoBehaviour
         socketIo.On("UPDATECHIPS", OnUpdateChips);
         socketIo.On("UNAUTHORIZED", OnUnautorized);
         socketIo.On("ONINVITEFRIEND", OnIniviteFriend);
+        socketIo.url = GameSetting.CurrentServer.SocketServerURL;
         socketIo.Connect();
         checkNetworkCo=StartCoroutine(CheckNetwork());
     }

@@ -34,7 +34,7 @@ public class InviteFriendPopup : MonoBehaviour
         tempData.AddField("FacebookId", GameManager.SocialId);
 
         // Packs the inviter's room and profile as Base64 JSON into the link's query.
-        var fbl = new System.Uri("http://www.cardgame-invite.example/?inviteData=" + tempData.JsonObjectToBase64());
+        var fbl = new System.Uri("http://www.cardgame.example/?inviteData=" + tempData.JsonObjectToBase64());
         var dynamicLink = new Firebase.DynamicLinks.DynamicLinkComponents(
                     // The base Link.
                     fbl,

@@ -99,7 +99,7 @@ public class MyPlayerController : PlayerController
     /// follow the server; the side-show branches only touch the seen and packed flags and the
     /// popup.
     /// </summary>
-    public override void SetPlayerStatus(long s, long lastAmount , bool calculate)
+    public override void SetPlayerStatus(long s = 0, long lastAmount = 0, bool calculate = false)
     {
         playerLastAmount = lastAmount;
         if (s == (long)DataEnums.PLAYER_STATUS.ROUNDLOOSER)

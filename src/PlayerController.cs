@@ -243,7 +243,7 @@ public class PlayerController : MonoBehaviour {
     /// after the branch. Branches that only show a state set it to false so nothing is charged
     /// twice.
     /// </summary>
-    public virtual void SetPlayerStatus(long s, long lastAmount, bool calculate){
+    public virtual void SetPlayerStatus(long s = 0, long lastAmount = 0, bool calculate = false){
 
         if(s==0){
             playerStatus = s;

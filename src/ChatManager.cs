@@ -1,0 +1,49 @@
+using TMPro;
+using UnityEngine;
+
+/// <summary>
+/// Table chat (game and how-to-play scenes): sends a private message to one player through the
+/// server and keeps the log of received messages.
+/// </summary>
+public class ChatManager : MonoBehaviour
+{
+    public static ChatManager intance;
+
+    public TextMeshProUGUI chatLogText;
+    public int maxLogLines = 30;
+
+    void Awake()
+    {
+        intance = this;
+    }
+
+    /// <summary>
+    /// Emits SENDCHATMESSAGE {UserId: sender, ReceiverId, SocketId: receiver's socket, Message}.
+    /// The server hands it to that socket as ONCHATMESSAGERECEIVE {UserId: sender, Message}.
+    /// </summary>
+    public void SendMessagePrivate(string userId, string socketId, string message)
+    {
+        if (message == null || message.Trim().Length == 0)
+            return;
+        JSONObject data = new JSONObject();
+        data.AddField("UserId", GameManager.UserId);
+        data.AddField("ReceiverId", userId);
+        data.AddField("SocketId", socketId);
+        data.AddField("Message", message.Trim());
+        ("SENDCHATMESSAGE : " + data).Log();
+        GeneralFunction.intance.socketIo.Emit("SENDCHATMESSAGE", data.EncryptJsonObject());
+    }
+
+    /// <summary>
+    /// Adds a line to the chat log, keeping the last maxLogLines lines.
+    /// </summary>
+    public void OnRecivedMessaga(string text)
+    {
+        string log = chatLogText.text;
+        log = string.IsNullOrEmpty(log) ? text : log + "\n" + text;
+        string[] lines = log.Split('\n');
+        if (lines.Length > maxLogLines)
+            log = string.Join("\n", lines, lines.Length - maxLogLines, maxLogLines);
+        chatLogText.text = log;
+    }
+}

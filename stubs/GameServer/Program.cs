@@ -1,0 +1,106 @@
+// Stand-in for the game's server: the host (Kestrel on 127.0.0.1) and its console.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+
+public class GameServerHost : IDisposable
+{
+    public int Port { get; private set; }
+    public string BaseUrl { get; private set; } // http://127.0.0.1:<port>/
+    public Store Store { get; private set; }
+    public Sockets Sockets { get; private set; }
+    WebApplication app;
+
+    // Starts the server on 127.0.0.1:port (0 picks a free port) and returns once it listens.
+    public static GameServerHost Start(int port)
+    {
+        GameServerHost host = new GameServerHost();
+        host.Store = new Store();
+        host.Sockets = new Sockets(host);
+        WebApplicationBuilder builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
+        builder.Logging.ClearProviders();
+        host.app = builder.Build();
+        host.app.Urls.Add("http://127.0.0.1:" + port);
+        host.app.UseWebSockets();
+        new Api(host).Map(host.app);
+        host.Sockets.Map(host.app);
+        host.app.StartAsync().GetAwaiter().GetResult();
+        string address = host.app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
+        host.Port = new Uri(address).Port;
+        host.BaseUrl = "http://127.0.0.1:" + host.Port + "/";
+        Console.WriteLine("Game server listening on " + host.BaseUrl + " (API " + host.BaseUrl + "api/, socket ws://127.0.0.1:" + host.Port + "/socket.io/)");
+        return host;
+    }
+
+    // Sends the event with the JSON payload, encrypted, to the user's socket ("*": every socket). Returns how many sockets got it.
+    public int Push(string userId, string evt, string json)
+    {
+        return Sockets.Push(userId, evt, JsonNode.Parse(json).AsObject());
+    }
+
+    public void Stop()
+    {
+        if (app == null)
+            return;
+        app.StopAsync().GetAwaiter().GetResult();
+        ((IDisposable)app).Dispose();
+        app = null;
+    }
+
+    public void Dispose()
+    {
+        Stop();
+    }
+
+    public static void Main(string[] args)
+    {
+        JsonNode settings = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameSettingFile.json")));
+        JsonNode server = settings["ServerList"][(int)settings["currentServerIndex"]];
+        GameServerHost host = Start(new Uri((string)server["ApiServerURL"]).Port);
+        Console.WriteLine("Commands: push <UserId|*> <EVENT> <json> | maintenance on|off | quit");
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            string[] parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0)
+                continue;
+            try
+            {
+                if (parts[0] == "push" && parts.Length == 3)
+                {
+                    string[] rest = parts[2].Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+                    string json = rest.Length > 1 ? rest[1] : "{}";
+                    Console.WriteLine("pushed " + rest[0] + " to " + host.Push(parts[1], rest[0], json) + " socket(s)");
+                }
+                else if (parts[0] == "maintenance" && parts.Length == 2)
+                {
+                    lock (host.Store.Lock)
+                        host.Store.Maintenance = parts[1] == "on";
+                    Console.WriteLine("maintenance " + (host.Store.Maintenance ? "on" : "off"));
+                }
+                else if (parts[0] == "quit")
+                {
+                    break;
+                }
+                else
+                {
+                    Console.WriteLine("Commands: push <UserId|*> <EVENT> <json> | maintenance on|off | quit");
+                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("error: " + e.Message);
+            }
+        }
+        // With no console input (stdin closed) the server keeps running until stopped.
+        if (line == null)
+            host.app.WaitForShutdown();
+        host.Stop();
+    }
+}
