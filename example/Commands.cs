@@ -312,7 +312,7 @@ public static partial class Host
     {
         if (r == null) return "null";
         if (r is string) return "\"" + r + "\"";
-        if (r is IEnumerable) return "[" + string.Join(", ", ((IEnumerable)r).Cast<object>().Select(Describe)) + "]";
+        if (r is IList) return "[" + string.Join(", ", ((IList)r).Cast<object>().Select(Describe)) + "]";
         if (r is Component && (Component)r != null) return ((Component)r).GetType().Name + " " + ((Component)r).name;
         return System.Convert.ToString(r, CultureInfo.InvariantCulture);
     }

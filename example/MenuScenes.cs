@@ -59,7 +59,7 @@ public static partial class Host
             h.bonusItems.Add(item);
         }
         Under(h, "dailyBonus", "dailyBonusMessage");
-        shownWith[row] = h.dailyBonus.gameObject;
+        ShownWith(h, "dailyBonus", "bonusItems");
 
         // One toggle per language, in the order of the localisation data.
         Transform langs = Obj("languages", h.transform).transform;

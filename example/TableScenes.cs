@@ -116,6 +116,11 @@ public static partial class Host
         me.sideshowAccept.transform.SetParent(((Popup)Field(s, "sideShowPopup")).transform, false);
         me.sideshowDeclin.transform.SetParent(((Popup)Field(s, "sideShowPopup")).transform, false);
 
+        // The back menu's buttons, as the scene wires them.
+        Transform back = ((Popup)Field(s, "backMenuPopup")).transform;
+        foreach (string m in new[] { "OnBackToLobby", "OnSwitchTable", "OnSoundSetting" })
+            Wire(Obj(m, back), (UnityAction)System.Delegate.CreateDelegate(typeof(UnityAction), s, m));
+
         if (howToPlay)
         {
             HowToPlay h = (HowToPlay)s;

@@ -210,7 +210,9 @@ public class Sockets
                             }
                     if (room == null)
                         room = store.NewRoom(type, boot, currency);
-                    return Crypto.Reply(200, "Room found", new JsonObject { ["RoomId"] = room.RoomId });
+                    JsonObject found = Crypto.Reply(200, "Room found");
+                    found["RoomId"] = room.RoomId; // the game reads it beside the status
+                    return found;
                 }
             case "JOINROOM":
                 {
@@ -265,8 +267,14 @@ public class Sockets
                     SendTo(sid, "ONINVITEFRIEND", d);
                 return null;
             case "SENDCHATMESSAGE":
-                SendTo(Crypto.Str(d["SocketId"]), "ONCHATMESSAGERECEIVE", new JsonObject { ["UserId"] = d["UserId"]?.DeepClone(), ["Message"] = Crypto.Str(d["Message"]) });
-                return null;
+                {
+                    JsonObject message = new JsonObject { ["UserId"] = d["UserId"]?.DeepClone(), ["Message"] = Crypto.Str(d["Message"]) };
+                    // A stale socket id (the receiver reconnected) falls back to the receiver's current socket.
+                    User receiver = store.FindUser(Crypto.Str(d["ReceiverId"]));
+                    if (!SendTo(Crypto.Str(d["SocketId"]), "ONCHATMESSAGERECEIVE", message) && receiver != null)
+                        Send(receiver, "ONCHATMESSAGERECEIVE", message);
+                    return null;
+                }
         }
         // PLAYERSTATUSUPDATE, SIDESHOWREPLAY, SELECTVARIATION, UPDATESTATUS: printed only.
         return null;

@@ -113,7 +113,7 @@ namespace UnityEngine
             }
             if (type.IsDefined(typeof(SerializableAttribute), false) && type.Namespace == null && !type.IsAbstract && !(value is Delegate))
             {
-                object copy = fresh != null && fresh.GetType() == type ? fresh : Activator.CreateInstance(type, true);
+                object copy = fresh != null && fresh.GetType() == type ? fresh : RuntimeHelpers.GetUninitializedObject(type);
                 for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
                     foreach (FieldInfo f in t.GetFields(All))
                         if (!f.IsNotSerialized && !f.IsLiteral && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField))))

@@ -1,0 +1,73 @@
+using System;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Test helper: starts the server stand-in once in this process on a free loopback port, points the game's settings at it,
+// and boots the host (persistent object and scene builders) afresh for each test, with its own data folder.
+static class World
+{
+    static GameServerHost server;
+
+    public static GameServerHost Server { get { Start(); return server; } }
+
+    static void Start()
+    {
+        if (server != null)
+            return;
+        server = GameServerHost.Start(0);
+        string res = Path.Combine(Path.GetTempPath(), "cardgame-tests-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(res);
+        foreach (string f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources")))
+            File.Copy(f, Path.Combine(res, Path.GetFileName(f)));
+        string settings = Path.Combine(res, "GameSettingFile.json");
+        File.WriteAllText(settings, File.ReadAllText(settings).Replace("127.0.0.1:7350", "127.0.0.1:" + server.Port));
+        Engine.ResourcesPath = res;
+    }
+
+    /// <summary>A fresh game in that scene, signed in (by the sign-in stand-ins) as a new social user.</summary>
+    public static void Boot(string scene, string socialId = null)
+    {
+        Start();
+        Environment.SetEnvironmentVariable("SIGNIN_USER_ID", socialId ?? NewSocialId());
+        Engine.Reset();
+        string data = Path.Combine(Path.GetTempPath(), "cardgame-tests-" + Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("HOST_DATA_DIR", data);
+        Host.Boot();
+        Engine.LoadScene(scene);
+        Engine.Step(1f / 30);
+    }
+
+    static long nextId = DateTime.UtcNow.Ticks % 1000000000;
+
+    public static string NewSocialId() { return "20000" + Interlocked.Increment(ref nextId).ToString("D10"); }
+
+    /// <summary>Runs frames (simulated time, with real time for the network) until done, or fails after the timeout.</summary>
+    public static void Until(Func<bool> done, float seconds = 20)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+        while (!done())
+        {
+            Assert.True(DateTime.UtcNow < end, "timed out");
+            Engine.Step(1f / 30);
+            Thread.Sleep(2);
+        }
+    }
+
+    /// <summary>Runs frames for that much simulated time, with real time for the network.</summary>
+    public static void Run(float seconds)
+    {
+        for (float t = 0; t < seconds; t += 1f / 30)
+        {
+            Engine.Step(1f / 30);
+            Thread.Sleep(1);
+        }
+    }
+
+    public static string Scene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
+
+    public static string Do(string command) { return Host.Execute(command); }
+}
