@@ -252,7 +252,7 @@ public class GameManager : MonoBehaviour {
                 }
             }
 
-            return bootAmountList[0];
+            return bootAmountList[bootAmountList.Count - 1];
         }
     }
 

@@ -153,8 +153,7 @@ public class GeneralFunction : MonoBehaviour
                 EscTime = Time.time;
             }
         }
-
-        if (LoadedSceneName.Equals("GameScene"))
+        else if (LoadedSceneName.Equals("GameScene"))
         {
             if (Input.GetKeyUp(KeyCode.Escape))
             {

@@ -94,8 +94,7 @@ public class LoginScene : MonoBehaviour
             GameManager.bootAmountList = new List<long>();
             foreach (string s in content.GetField("BootAmountList").MyStr.Split(','))
             {
-                if (s.Trim().Length > 0)
-                    GameManager.bootAmountList.Add(long.Parse(s.Trim()));
+                GameManager.bootAmountList.Add(long.Parse(s));
             }
 
             GeneralFunction.intance.LoadSceneWithLoadingScreen("HomeScene");

@@ -347,7 +347,7 @@ public class MyPlayerController : PlayerController
         {
             raiseBtn.gameObject.SetActive(chaalAmount < GameManager.RoomBootAmount * 64L);
         }
-        raiseBtn.GetComponentInChildren<TextMeshProUGUI>().text = "Raise " + (chaalAmount * 2L);
+        raiseBtn.GetComponentInChildren<TextMeshProUGUI>(true).text = "Raise " + (chaalAmount * 2L);
     }
 
     public void OnPackbtn()

@@ -452,6 +452,7 @@ public class PlayerController : MonoBehaviour {
             messageLbl.text = GameManager.CurrentCoinSprite+playerChips.ToString("D0");
             PutcardDelay(2);
             GameScene.intance.StopTimer();
+            calculate = false;
 
         }else if(s==15){
             //Tip Given

@@ -126,7 +126,11 @@ public class Sockets
         JsonNode payload = arr.Count > 1 ? arr[1] : null;
         JsonObject data = new JsonObject();
         if (payload != null && payload.GetValueKind() == JsonValueKind.String)
-            data = JsonNode.Parse(Crypto.Decrypt(payload.GetValue<string>())).AsObject();
+        {
+            // A key the game sends twice (SELECTVARIATION's VariationType) keeps its last value, as JSON.parse does.
+            foreach (JsonProperty p in JsonDocument.Parse(Crypto.Decrypt(payload.GetValue<string>())).RootElement.EnumerateObject())
+                data[p.Name] = JsonNode.Parse(p.Value.GetRawText());
+        }
         else if (payload is JsonObject)
             data = (JsonObject)payload.DeepClone();
         Console.WriteLine("[socket " + c.Sid + "] " + evt + " " + Crypto.Print(data));

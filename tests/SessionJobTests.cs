@@ -1,0 +1,240 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Jobs 4 and 19: socket login and routing, keeping the session.
+public class SessionJobTests
+{
+    // A known Facebook user signs in; the socket's LOGIN reply routes from there.
+    static User SignIn(bool howToPlaySeen, Action<Store, User> serverSide = null)
+    {
+        string sid = World.NewSocialId();
+        User me;
+        lock (World.Server.Store.Lock)
+        {
+            me = World.Server.Store.NewUser("Kiran", sid, 1, 0);
+            if (serverSide != null) serverSide(World.Server.Store, me);
+        }
+        World.Boot("Login", sid);
+        GameManager.isShowHowToPlay = howToPlaySeen;
+        GameManager.ProfileType = 1;
+        World.Do("call FBManger LoginFB");
+        return me;
+    }
+
+    static void UntilHomeIdle(User me)
+    {
+        World.Until(() => World.Scene == "HomeScene" && me.SocketId != null && HomeScene.intance != null && !GeneralFunction.intance.loadingView1.activeSelf);
+    }
+
+    static string Toast { get { return GeneralFunction.intance.toastView.GetComponentInChildren<TMPro.TextMeshProUGUI>().text; } }
+
+    static string ServerLog(Action<Func<string>> act)
+    {
+        TextWriter old = Console.Out;
+        StringWriter sw = new StringWriter();
+        TextWriter sync = TextWriter.Synchronized(sw);
+        Console.SetOut(sync);
+        try { act(() => { lock (sync) return sw.ToString(); }); } finally { Console.SetOut(old); }
+        return sw.ToString();
+    }
+
+    // Job 4: a known user goes Home, the socket connects and logs in, and the first time HowToPlay opens.
+    [Fact]
+    public void SocketLoginOpensHowToPlayTheFirstTime()
+    {
+        User me = SignIn(false);
+        World.Until(() => World.Scene == "HowToPlay");
+        Assert.Equal(me.UserId.ToString(), GameManager.UserId);
+        Assert.NotNull(me.SocketId);
+        Assert.Equal(me.Silver, GameManager.Silver);
+    }
+
+    // LOGIN routing: a seat in a room rejoins it; at Home the reply refreshes in place, with the daily bonus only when one is given.
+    [Fact]
+    public void LoginRejoinsARoomOrRefreshesHomeWithTheDailyBonus()
+    {
+        Room room = null;
+        User me = SignIn(true, (s, u) =>
+        {
+            room = s.NewRoom(0, 100, 0);
+            room.Seats[2] = new Seat { User = u, SitIndex = 2, JoiningAmount = u.Silver };
+        });
+        World.Until(() => World.Scene == "GameScene");
+        Assert.Equal(room.RoomId, GameManager.RoomId);
+
+        lock (World.Server.Store.Lock)
+        {
+            room.Seats[2] = null;
+            me.LastBonusDay = DateTime.Today.AddDays(-1);
+        }
+        World.Do("call GeneralFunction EmitLogin");
+        UntilHomeIdle(me);
+
+        lock (World.Server.Store.Lock)
+            me.LastBonusDay = DateTime.Today.AddDays(-1);
+        GeneralFunction.intance.maintenanceView.SetActive(true);
+        World.Do("call GeneralFunction EmitLogin");
+        World.Until(() => HomeScene.intance.dailyBonus.isOpen);
+        Assert.Equal("HomeScene", World.Scene);
+        Assert.False(GeneralFunction.intance.maintenanceView.activeSelf);
+        Assert.Contains("3000 chips and 1 Diamonds", HomeScene.intance.dailyBonusMessage.text);
+        Assert.Equal(me.Silver.ToString("N0"), HomeScene.intance.profilePopupSilver.text);
+
+        HomeScene.intance.dailyBonus.CloseForcefully();
+        GeneralFunction.intance.maintenanceView.SetActive(true);
+        World.Do("call GeneralFunction EmitLogin");
+        World.Until(() => !GeneralFunction.intance.maintenanceView.activeSelf);
+        Assert.False(HomeScene.intance.dailyBonus.isOpen);
+    }
+
+    // LOGIN and GETUSERDETAIL: 405 shows maintenance with the server's message; another status logs out to Login with a toast.
+    [Fact]
+    public void MaintenanceShowsItsMessageAndAnotherStatusLogsOut()
+    {
+        User me = SignIn(true);
+        UntilHomeIdle(me);
+        try
+        {
+            lock (World.Server.Store.Lock) World.Server.Store.Maintenance = true;
+            World.Do("call GeneralFunction EmitLogin");
+            World.Until(() => GeneralFunction.intance.maintenanceView.activeSelf);
+            Assert.Contains("maintenance", GeneralFunction.intance.maintenanceView.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+            Assert.Equal("HomeScene", World.Scene);
+            lock (World.Server.Store.Lock) { World.Server.Store.Maintenance = false; me.Silver = 777; }
+            World.Do("call GeneralFunction UpdateUserDetail");
+            World.Until(() => !GeneralFunction.intance.maintenanceView.activeSelf);
+            Assert.Equal(777, GameManager.Silver);
+        }
+        finally
+        {
+            lock (World.Server.Store.Lock) World.Server.Store.Maintenance = false;
+        }
+        GameManager.UserId = "999999999";
+        World.Do("call GeneralFunction EmitLogin");
+        World.Until(() => World.Scene == "Login");
+        Assert.False(GameManager.isLogin);
+        Assert.Equal("User not found. Please login again.", Toast);
+    }
+
+    // UPDATECHIPS refreshes the chips and Home; UNAUTHORIZED resets the user and goes to Login with the server's message.
+    [Fact]
+    public void UpdateChipsAndUnauthorizedPushes()
+    {
+        User me = SignIn(true);
+        UntilHomeIdle(me);
+        Assert.Equal(1, World.Server.Push(me.UserId.ToString(), "UPDATECHIPS", "{\"Gold\":12,\"Silver\":34567,\"Diamonds\":8}"));
+        World.Until(() => GameManager.Silver == 34567);
+        Assert.Equal(12, GameManager.Gold);
+        Assert.Equal(8, GameManager.Diamonds);
+        Assert.Equal(" 🔵 34,567", HomeScene.intance.profileSilver.text);
+
+        World.Server.Push(me.UserId.ToString(), "UNAUTHORIZED", "{\"Message\":\"Logged in on another device\"}");
+        World.Until(() => World.Scene == "Login");
+        Assert.False(GameManager.isLogin);
+        Assert.Equal("-1", GameManager.SocialId);
+        Assert.Equal(string.Empty, GameManager.PlayerName);
+        Assert.Equal("Logged in on another device", Toast);
+    }
+
+    // Job 19: the error overlay follows the socket's error; pause and resume send UPDATESTATUS 2 and 1, a pause over 30 s logs in again.
+    [Fact]
+    public void NetworkOverlayAndPauseResume()
+    {
+        User me = SignIn(true);
+        UntilHomeIdle(me);
+        GameManager.socketError = true;
+        World.Run(0.6f);
+        Assert.True(GeneralFunction.intance.networkError.activeSelf);
+        Assert.True(AudioListener.pause);
+        GameManager.socketError = false;
+        World.Run(0.6f);
+        Assert.False(GeneralFunction.intance.networkError.activeSelf);
+        Assert.False(AudioListener.pause);
+
+        string status = "UPDATESTATUS {\"UserId\":\"" + me.UserId + "\",\"Status\":";
+        string log = ServerLog(text =>
+        {
+            World.Do("pause");
+            World.Run(5);
+            World.Do("resume");
+            World.Until(() => text().Contains(status + "1}"));
+        });
+        Assert.Contains(status + "2}", log);
+        Assert.DoesNotContain("LOGIN", log);
+
+        log = ServerLog(text =>
+        {
+            World.Do("pause");
+            World.Run(31);
+            World.Do("resume");
+            Assert.True(GeneralFunction.intance.loadingView1.activeSelf);
+            World.Until(() => !GeneralFunction.intance.loadingView1.activeSelf);
+            World.Run(0.5f);
+        });
+        Assert.Contains("] LOGIN {", log);
+        Assert.DoesNotContain("\"Status\":1}", log);
+        Assert.Equal("HomeScene", World.Scene);
+    }
+
+    // Escape: twice within a second quits (not once, not a second apart); on Avatar the first shows a hint and the second goes back.
+    [Fact]
+    public void EscapeQuitsOrLeavesAvatarOnlyWhenPressedTwice()
+    {
+        World.Boot("Login");
+        World.Run(1.1f);
+        World.Do("key escape");
+        Assert.Equal("Press again to exit game", Toast);
+        World.Run(1.1f);
+        World.Do("key escape");
+        Assert.False(Engine.QuitRequested);
+        World.Do("key escape");
+        Assert.True(Engine.QuitRequested);
+
+        Engine.QuitRequested = false;
+        World.Do("call FBManger LoginFB");
+        World.Until(() => World.Scene == "Avatar" && AvatarScene.intance != null);
+        World.Run(1.1f);
+        World.Do("key escape");
+        Assert.Equal("Press again to go back", Toast);
+        Assert.False(Engine.QuitRequested);
+        Assert.Equal("Avatar", World.Scene);
+        World.Do("key escape");
+        World.Until(() => World.Scene == "Login");
+        Assert.False(Engine.QuitRequested);
+    }
+
+    // Confirm dialog: labels, each button closes and runs only its own action, old listeners are dropped; toasts restart their fade.
+    [Fact]
+    public void ConfirmDialogAndToasts()
+    {
+        World.Boot("Login");
+        GeneralFunction g = GeneralFunction.intance;
+        int yes = 0, no = 0;
+        g.ShowConfirmDialoag("Leave?", () => yes++, () => no++, "Leave", "Stay");
+        Assert.True(g.confirmDialog.isOpen);
+        Assert.Equal(new[] { "Leave?", "Leave", "Stay" }, new[] { g.CDMessageLbl.text, g.CDYesLbl.text, g.CDNoLbl.text });
+        World.Do("tap GeneralFunction CDYesBtn");
+        Assert.Equal((1, 0), (yes, no));
+        Assert.False(g.confirmDialog.isOpen);
+        World.Run(0.5f);
+        g.ShowConfirmDialoag("Again?", () => yes += 10);
+        Assert.Equal("Yes", g.CDYesLbl.text);
+        World.Do("tap GeneralFunction CDNoBtn");
+        Assert.Equal((1, 0), (yes, no));
+        World.Run(0.5f);
+        Assert.False(g.confirmDialog.gameObject.activeSelf);
+
+        g.showToast("first", 1f);
+        World.Run(0.5f);
+        Assert.Equal(1f, g.toastView.alpha);
+        g.showToast("second", 2f);
+        World.Run(1.5f);
+        Assert.Equal("second", Toast);
+        Assert.Equal(1f, g.toastView.alpha);
+        World.Run(1.5f);
+        Assert.Equal(0f, g.toastView.alpha);
+    }
+}
