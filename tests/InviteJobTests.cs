@@ -7,7 +7,7 @@ using Xunit;
 // Jobs 9 and 10: inviting friends at the table, and receiving, accepting and declining invitations.
 public class InviteJobTests
 {
-    // A known Facebook user (with those friends) signed in at Home, socket logged in.
+    // A known Facebook user with those friends at Home; earlier boots' link handlers (a static event) are dropped first.
     static User SignInAtHome(string friendIds)
     {
         string sid = World.NewSocialId();
@@ -15,7 +15,6 @@ public class InviteJobTests
         lock (World.Server.Store.Lock)
             me = World.Server.Store.NewUser("Host", sid, 1, 0);
         Environment.SetEnvironmentVariable("SIGNIN_FRIEND_IDS", friendIds);
-        // Earlier boots' GeneralFunctions stay subscribed to the static link event: drop them.
         typeof(Firebase.DynamicLinks.DynamicLinks).GetField("DynamicLinkReceived", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         try
         {
@@ -40,6 +39,7 @@ public class InviteJobTests
         return lines;
     }
 
+    // Job 9: friends from the Facebook list that are online are listed (seated ones not selectable), invited, and the code shared.
     [Fact]
     public void AtTheTableOnlineFriendsAreListedInvitedAndTheCodeShared()
     {
@@ -56,7 +56,7 @@ public class InviteJobTests
         User me = SignInAtHome(palFb + "," + seatedFb);
         lock (World.Server.Store.Lock)
         {
-            pal.SocketId = me.SocketId; // the pal's invitation comes back on our own socket
+            pal.SocketId = me.SocketId;
             seated.SocketId = "gone";
         }
         World.Do("set HomeScene ETC_codeInput " + room.RoomId);
@@ -102,6 +102,7 @@ public class InviteJobTests
         return "link http://www.cardgame.example/?inviteData=" + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(json));
     }
 
+    // Job 10: a link (not our own) and a pushed invitation are listed; declining keeps the popup for the other, accepting joins its room.
     [Fact]
     public void InvitationsFromALinkAndThePushAreListedDeclinedOrAcceptedIntoTheRoom()
     {
@@ -137,6 +138,7 @@ public class InviteJobTests
         World.Until(() => World.Scene == "GameScene" && pushed.SeatOf(me) != null && GameManager.RoomId == pushed.RoomId);
     }
 
+    // Rule: accepting needs boot x 128 chips; a refused invitation is removed with a toast and no join.
     [Fact]
     public void AcceptingNeedsAtLeast128BootsOfChipsAndARefusedInvitationIsGone()
     {
