@@ -7,7 +7,7 @@ using Xunit;
 // Jobs 9 and 10: inviting friends at the table, and receiving, accepting and declining invitations.
 public class InviteJobTests
 {
-    // A known Facebook user with those friends at Home; earlier boots' link handlers (a static event) are dropped first.
+    // A known Facebook user with those friends at Home.
     static User SignInAtHome(string friendIds)
     {
         string sid = World.NewSocialId();
@@ -15,7 +15,6 @@ public class InviteJobTests
         lock (World.Server.Store.Lock)
             me = World.Server.Store.NewUser("Host", sid, 1, 0);
         Environment.SetEnvironmentVariable("SIGNIN_FRIEND_IDS", friendIds);
-        typeof(Firebase.DynamicLinks.DynamicLinks).GetField("DynamicLinkReceived", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         try
         {
             World.Boot("Login", sid);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using ChartboostSDK;
 using TMPro;
 using UnityEngine;
@@ -10,10 +9,9 @@ using Xunit;
 // Jobs 12, 13 and 14: the in-app store and diamond conversion, the invite code and sharing, the rewarded video.
 public class StoreJobTests
 {
-    // A known Facebook user (made in the server's store) logs in and lands on Home; the billing starts uninitialised.
+    // A known Facebook user (made in the server's store) logs in and lands on Home.
     private static User ToHome()
     {
-        typeof(InAppPurchaseManager).GetField("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         string fb = World.NewSocialId();
         User u;
         lock (World.Server.Store.Lock)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -34,11 +35,22 @@ static class World
         Start();
         Environment.SetEnvironmentVariable("SIGNIN_USER_ID", socialId ?? NewSocialId());
         Engine.Reset();
+        ForgetEarlierBoots();
         string data = Path.Combine(Path.GetTempPath(), "cardgame-tests-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("HOST_DATA_DIR", data);
         Host.Boot();
         Engine.LoadScene(scene);
         Engine.Step(1f / 30);
+    }
+
+    // What a new process starts without: the handlers that earlier boots left on the SDKs' static events, and the store controller.
+    static void ForgetEarlierBoots()
+    {
+        foreach (Type t in new[] { typeof(Firebase.DynamicLinks.DynamicLinks), typeof(ChartboostSDK.Chartboost) })
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+                if (typeof(Delegate).IsAssignableFrom(f.FieldType))
+                    f.SetValue(null, null);
+        typeof(InAppPurchaseManager).GetField("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     static long nextId = DateTime.UtcNow.Ticks % 1000000000;
