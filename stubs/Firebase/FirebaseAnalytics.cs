@@ -1,18 +1,7 @@
-// Stand-in for Firebase Analytics: events are printed.
-using UnityEngine;
-
+// Stand-in for Firebase Analytics: the namespace that GeneralFunction imports (no member of it is called).
 namespace Firebase.Analytics
 {
-    public static class FirebaseAnalytics
+    internal static class NamespaceMarker
     {
-        public static void LogEvent(string name)
-        {
-            Debug.Log("Firebase event: " + name);
-        }
-
-        public static void SetUserId(string id)
-        {
-            Debug.Log("Firebase user id: " + id);
-        }
     }
 }

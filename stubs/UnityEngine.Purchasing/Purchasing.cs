@@ -100,7 +100,6 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; private set; }
         public bool availableToPurchase { get { return true; } }
         public string receipt { get; internal set; }
-        public bool hasReceipt { get { return receipt != null; } }
         public string transactionID { get; internal set; }
 
         internal Product(ProductDefinition definition)

@@ -25,7 +25,7 @@ namespace UnityEngine.SceneManagement
             Engine.Post(() =>
             {
                 Engine.LoadScene(sceneName);
-                op.Complete();
+                op.isDone = true;
             });
             return op;
         }

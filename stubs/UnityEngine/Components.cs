@@ -11,14 +11,11 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
         public bool mute { get; set; }
 
         public void Play() { }
 
         public void Stop() { }
-
-        public void PlayOneShot(AudioClip clip) { }
     }
 
     public class Animator : Behaviour

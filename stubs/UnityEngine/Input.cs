@@ -16,11 +16,7 @@ namespace UnityEngine
 
         public static bool multiTouchEnabled { get; set; } = true;
 
-        public static bool GetKeyDown(KeyCode key) { return current.Contains(key); }
-
         public static bool GetKeyUp(KeyCode key) { return current.Contains(key); }
-
-        public static bool GetKey(KeyCode key) { return current.Contains(key); }
 
         internal static void Press(KeyCode key)
         {

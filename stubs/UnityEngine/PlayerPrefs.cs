@@ -58,7 +58,6 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) { Write(key, "i", value.ToString(CultureInfo.InvariantCulture)); }
 
-        public static void SetFloat(string key, float value) { Write(key, "f", value.ToString("R", CultureInfo.InvariantCulture)); }
 
         public static void SetString(string key, string value) { Write(key, "s", value ?? ""); }
 
@@ -70,14 +69,6 @@ namespace UnityEngine
             return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture);
         }
 
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            string v = Read(key, "f");
-            return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture);
-        }
-
         public static string GetString(string key) { return GetString(key, ""); }
 
         public static string GetString(string key, string defaultValue)
@@ -85,18 +76,6 @@ namespace UnityEngine
             return Read(key, "s") ?? defaultValue;
         }
 
-        public static bool HasKey(string key)
-        {
-            lock (gate) return Values().ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            lock (gate)
-            {
-                if (Values().Remove(key)) Persist();
-            }
-        }
 
         public static void DeleteAll()
         {

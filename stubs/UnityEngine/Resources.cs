@@ -54,7 +54,7 @@ namespace UnityEngine
         public static AsyncOperation UnloadUnusedAssets()
         {
             AsyncOperation op = new AsyncOperation();
-            op.Complete();
+            op.isDone = true;
             return op;
         }
     }
