@@ -12,27 +12,7 @@ public class HomeJobTests
 {
     const string NoChips = "You don't have sufficient chips. Please buy chips.";
 
-    // A known Facebook user (made in the server's store) logs in and lands on Home.
-    private static User ToHome(long silver = 100000, long gender = 1)
-    {
-        string fb = World.NewSocialId();
-        User u;
-        lock (World.Server.Store.Lock)
-        {
-            u = World.Server.Store.NewUser("Home Tester", fb, gender, 1);
-            u.Silver = silver;
-        }
-        World.Boot("Login", fb);
-        GameManager.isShowHowToPlay = true;
-        GameManager.goToInvitation = GameManager.switchTable = false;
-        GameManager.CurrencyType = 0;
-        World.Do("call FBManger LoginFB");
-        World.Until(() => HomeScene.intance != null && HomeScene.intance.dailyBonus.isOpen);
-        World.Run(0.5f);
-        return u;
-    }
-
-    private static string Toast() { return GeneralFunction.intance.toastView.GetComponentInChildren<TextMeshProUGUI>().text; }
+    private static User ToHome(long silver = 100000, long gender = 1) { return World.SignInAtHome("Home Tester", silver, gender); }
 
     private static string Console(Action a)
     {
@@ -90,13 +70,13 @@ public class HomeJobTests
         {
             GeneralFunction.intance.showToast("-");
             World.Do("call HomeScene " + play);
-            Assert.Equal(NoChips, Toast());
+            Assert.Equal(NoChips, World.Toast());
             Assert.False(GeneralFunction.intance.loadingView1.activeSelf);
         }
         World.Do("call HomeScene OnPrivateGameClick");
         GeneralFunction.intance.showToast("-");
         World.Do("tap CreateTableDialoag createTableBtn");
-        Assert.Equal(NoChips, Toast());
+        Assert.Equal(NoChips, World.Toast());
         Assert.True(CreateTableDialoag.intance.createTablePopup.isOpen);
         GameManager.PlayerGender = 1;
         h.UpdateGUI();
@@ -141,7 +121,7 @@ public class HomeJobTests
             room = World.Server.Store.NewRoom(0, 10, 0);
         World.Do("set HomeScene ETC_codeInput  ");
         World.Do("call HomeScene OnEnterTableCode");
-        Assert.Equal("Enter valid Table Code ", Toast());
+        Assert.Equal("Enter valid Table Code ", World.Toast());
         Assert.Equal("HomeScene", World.Scene);
         World.Do("set HomeScene ETC_codeInput " + room.RoomId);
         World.Do("call HomeScene OnEnterTableCode");
@@ -157,10 +137,10 @@ public class HomeJobTests
         File.WriteAllText(GameManager.logFilePath, "test log");
         for (int i = 1; i <= 9; i++)
             World.Do("call HomeScene SendLogFile");
-        Assert.Equal("1", Toast());
+        Assert.Equal("1", World.Toast());
         Assert.DoesNotContain("New File Create", File.ReadAllText(GameManager.logFilePath));
         World.Do("call HomeScene SendLogFile");
-        Assert.Equal("Log File sending ...", Toast());
+        Assert.Equal("Log File sending ...", World.Toast());
         World.Until(() => File.ReadAllText(GameManager.logFilePath).StartsWith("New File Create After Log Send"));
         Assert.NotEmpty(Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "SentLogs"), u.UserId + "_Home_Tester_*"));
 
@@ -233,7 +213,7 @@ public class HomeJobTests
         {
             WebSeviceData.baseURL = "http://127.0.0.1:1/api/";
             World.Do("call LeaderboardManger ShowLeaderBoard");
-            World.Until(() => Toast() == "Opps! No Network.");
+            World.Until(() => World.Toast() == "Opps! No Network.");
             Assert.True(GameManager.needLeaderboardUpdate);
             Assert.Equal(0, lb.silverContent.childCount);
             WebSeviceData.baseURL = api + "Missing";

@@ -154,7 +154,7 @@ public class InviteJobTests
         World.Run(1);
         Assert.False(m._popup.isOpen);
         Assert.False(GameManager.goToInvitation);
-        Assert.Contains("sufficient chips", GeneralFunction.intance.toastView.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+        Assert.Contains("sufficient chips", World.Toast());
         Assert.Equal("HomeScene", World.Scene);
 
         World.Do(Link(Invitation("700002", 500, 0, "Fair", "1")));

@@ -30,8 +30,6 @@ public class LoginJobTests
         World.Until(() => World.Scene == "Avatar" && AvatarScene.intance != null && AvatarScene.intance.maleList.Concat(AvatarScene.intance.femaleList).Any(m => m.activeSelf));
     }
 
-    static string Toast { get { return GeneralFunction.intance.toastView.GetComponentInChildren<TMPro.TextMeshProUGUI>().text; } }
-
     // Job 2/3: Google sign-in of a new user, empty name refused, sign-up; then a returning logged-in user is logged in at Login's start.
     [Fact]
     public void GoogleNewUserSignsUpAndIsLoggedInAgainAtLoginStart()
@@ -50,7 +48,7 @@ public class LoginJobTests
         World.Do("call AvatarScene OnOkBtn");
         World.Run(1);
         Assert.Equal("Avatar", World.Scene);
-        Assert.Equal("Please enter your name", Toast);
+        Assert.Equal("Please enter your name", World.Toast());
         Assert.Null(ServerUser("GOOGLE_" + id));
 
         World.Do("set AvatarScene nameInput Gia");

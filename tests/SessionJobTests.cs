@@ -29,7 +29,6 @@ public class SessionJobTests
         World.Until(() => World.Scene == "HomeScene" && me.SocketId != null && HomeScene.intance != null && !GeneralFunction.intance.loadingView1.activeSelf);
     }
 
-    static string Toast { get { return GeneralFunction.intance.toastView.GetComponentInChildren<TMPro.TextMeshProUGUI>().text; } }
 
     static string ServerLog(Action<Func<string>> act)
     {
@@ -116,7 +115,7 @@ public class SessionJobTests
         World.Do("call GeneralFunction EmitLogin");
         World.Until(() => World.Scene == "Login");
         Assert.False(GameManager.isLogin);
-        Assert.Equal("User not found. Please login again.", Toast);
+        Assert.Equal("User not found. Please login again.", World.Toast());
     }
 
     // UPDATECHIPS refreshes the chips and Home; UNAUTHORIZED resets the user and goes to Login with the server's message.
@@ -136,7 +135,7 @@ public class SessionJobTests
         Assert.False(GameManager.isLogin);
         Assert.Equal("-1", GameManager.SocialId);
         Assert.Equal(string.Empty, GameManager.PlayerName);
-        Assert.Equal("Logged in on another device", Toast);
+        Assert.Equal("Logged in on another device", World.Toast());
     }
 
     // Job 19: the error overlay follows the socket's error; pause and resume send UPDATESTATUS 2 and 1, a pause over 30 s logs in again.
@@ -186,7 +185,7 @@ public class SessionJobTests
         World.Boot("Login");
         World.Run(1.1f);
         World.Do("key escape");
-        Assert.Equal("Press again to exit game", Toast);
+        Assert.Equal("Press again to exit game", World.Toast());
         World.Run(1.1f);
         World.Do("key escape");
         Assert.False(Engine.QuitRequested);
@@ -198,7 +197,7 @@ public class SessionJobTests
         World.Until(() => World.Scene == "Avatar" && AvatarScene.intance != null);
         World.Run(1.1f);
         World.Do("key escape");
-        Assert.Equal("Press again to go back", Toast);
+        Assert.Equal("Press again to go back", World.Toast());
         Assert.False(Engine.QuitRequested);
         Assert.Equal("Avatar", World.Scene);
         World.Do("key escape");
@@ -232,7 +231,7 @@ public class SessionJobTests
         Assert.Equal(1f, g.toastView.alpha);
         g.showToast("second", 2f);
         World.Run(1.5f);
-        Assert.Equal("second", Toast);
+        Assert.Equal("second", World.Toast());
         Assert.Equal(1f, g.toastView.alpha);
         World.Run(1.5f);
         Assert.Equal(0f, g.toastView.alpha);

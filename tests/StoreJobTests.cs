@@ -9,24 +9,7 @@ using Xunit;
 // Jobs 12, 13 and 14: the in-app store and diamond conversion, the invite code and sharing, the rewarded video.
 public class StoreJobTests
 {
-    // A known Facebook user (made in the server's store) logs in and lands on Home.
-    private static User ToHome()
-    {
-        string fb = World.NewSocialId();
-        User u;
-        lock (World.Server.Store.Lock)
-            u = World.Server.Store.NewUser("Store Tester", fb, 1, 1);
-        World.Boot("Login", fb);
-        GameManager.isShowHowToPlay = true;
-        GameManager.goToInvitation = GameManager.switchTable = false;
-        GameManager.CurrencyType = 0;
-        World.Do("call FBManger LoginFB");
-        World.Until(() => HomeScene.intance != null && HomeScene.intance.dailyBonus.isOpen);
-        World.Run(0.5f);
-        return u;
-    }
-
-    private static string Toast() { return GeneralFunction.intance.toastView.GetComponentInChildren<TextMeshProUGUI>().text; }
+    private static User ToHome() { return World.SignInAtHome("Store Tester"); }
 
     private static long Chips(User u, bool diamonds = false) { lock (World.Server.Store.Lock) return diamonds ? u.Diamonds : u.Silver; }
 
@@ -59,7 +42,7 @@ public class StoreJobTests
         try
         {
             Click(iap.buySilverContent, 0);
-            World.Until(() => Toast() == "You are trying to cheat, better luck next time.");
+            World.Until(() => World.Toast() == "You are trying to cheat, better luck next time.");
         }
         finally { UnityPurchasing.DeliverPurchases = false; }
         Assert.False(GeneralFunction.intance.loadingView2.activeSelf);
@@ -67,7 +50,7 @@ public class StoreJobTests
 
         World.Do("call WebSeviceData InAppPurchaseWebservice chips_100k T1");
         World.Until(() => GameManager.Silver == silver + 100000);
-        Assert.Equal("Purchase successful: 1,00,000 Chips", Toast());
+        Assert.Equal("Purchase successful: 1,00,000 Chips", World.Toast());
         Assert.Equal(" 🔵 " + (silver + 100000).ToString("N0"), HomeScene.intance.profileSilver.text);
     }
 
@@ -84,7 +67,7 @@ public class StoreJobTests
         Assert.Equal("100", iap.CD_diamonds.text);
         Assert.Equal("130,000", iap.CD_chips.text);
         World.Do("tap InAppPurchaseManager CD_convert");
-        Assert.Equal("You have low Diamonds", Toast());
+        Assert.Equal("You have low Diamonds", World.Toast());
         Assert.True(iap.convertDiamondPopup.isOpen);
         Assert.Equal(50, Chips(u, true));
 
@@ -93,7 +76,7 @@ public class StoreJobTests
         World.Until(() => GameManager.Diamonds == 0);
         Assert.Equal(silver + 60000, GameManager.Silver);
         Assert.Equal(0, Chips(u, true));
-        Assert.Equal("Converted 50 diamonds to 60000 chips.", Toast());
+        Assert.Equal("Converted 50 diamonds to 60000 chips.", World.Toast());
         Assert.Equal("0 Diamonds", HomeScene.intance.profilePopupDiamonds.text);
     }
 
@@ -114,14 +97,14 @@ public class StoreJobTests
         Assert.Equal(3, logs.FindAll(l => l.Contains("Share") && l.Contains(u.InviteCode)).Count);
 
         World.Do("call ShareDialoagManager OnInviteCodeSubmit");
-        Assert.Equal("Please enter code to submit", Toast());
+        Assert.Equal("Please enter code to submit", World.Toast());
         long silver = Chips(u), inviterSilver = Chips(inviter);
         World.Do("set ShareDialoagManager ECD_InviteCode " + inviter.InviteCode);
         World.Do("call ShareDialoagManager OnInviteCodeSubmit");
         World.Until(() => GameManager.isInvited);
         Assert.Equal(silver + 80000, GameManager.Silver);
         Assert.Equal(inviterSilver + 400000, Chips(inviter));
-        Assert.Equal("You got 80000 chips", Toast());
+        Assert.Equal("You got 80000 chips", World.Toast());
         Assert.False(sd.SD_EnterCodeBtn.activeSelf);
         Assert.Equal(" 🔵 " + (silver + 80000).ToString("N0"), HomeScene.intance.profileSilver.text);
     }
@@ -134,19 +117,19 @@ public class StoreJobTests
         long silver = Chips(u), diamonds = Chips(u, true);
         GameManager.RewardAdCount = GameManager.RewardAdLimit;
         World.Do("call HomeScene ShowRewardAds");
-        Assert.Equal("You reached maximum watch limit, Try next day!", Toast());
+        Assert.Equal("You reached maximum watch limit, Try next day!", World.Toast());
         Assert.True(Chartboost.hasRewardedVideo(CBLocation.Default));
 
         GameManager.RewardAdCount = GameManager.RewardAdLimit - 1;
         World.Do("call HomeScene ShowRewardAds");
         World.Do("call HomeScene ShowRewardAds");
-        Assert.Equal("Reward Ad not Available!", Toast());
+        Assert.Equal("Reward Ad not Available!", World.Toast());
         World.Until(() => GameManager.Silver == silver + 5000);
-        Assert.Equal("You got 5000 chips and 1 diamonds", Toast());
+        Assert.Equal("You got 5000 chips and 1 diamonds", World.Toast());
         Assert.Equal(diamonds + 1, GameManager.Diamonds);
         World.Run(1);
         Assert.Equal(silver + 5000, Chips(u));
         World.Do("call HomeScene ShowRewardAds");
-        Assert.Equal("You reached maximum watch limit, Try next day!", Toast());
+        Assert.Equal("You reached maximum watch limit, Try next day!", World.Toast());
     }
 }

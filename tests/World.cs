@@ -53,6 +53,28 @@ static class World
         typeof(InAppPurchaseManager).GetField("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
+    /// <summary>A known Facebook user (made in the server's store) logs in and lands on Home, its daily bonus shown.</summary>
+    public static User SignInAtHome(string name, long silver = 100000, long gender = 1)
+    {
+        string fb = NewSocialId();
+        User u;
+        lock (Server.Store.Lock)
+        {
+            u = Server.Store.NewUser(name, fb, gender, 1);
+            u.Silver = silver;
+        }
+        Boot("Login", fb);
+        GameManager.isShowHowToPlay = true;
+        GameManager.goToInvitation = GameManager.switchTable = false;
+        GameManager.CurrencyType = 0;
+        Do("call FBManger LoginFB");
+        Until(() => HomeScene.intance != null && HomeScene.intance.dailyBonus.isOpen);
+        Run(0.5f);
+        return u;
+    }
+
+    public static string Toast() { return GeneralFunction.intance.toastView.GetComponentInChildren<TMPro.TextMeshProUGUI>().text; }
+
     static long nextId = DateTime.UtcNow.Ticks % 1000000000;
 
     public static string NewSocialId() { return "20000" + Interlocked.Increment(ref nextId).ToString("D10"); }
