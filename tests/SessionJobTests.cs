@@ -61,7 +61,7 @@ public class SessionJobTests
             room = s.NewRoom(0, 100, 0);
             room.Seats[2] = new Seat { User = u, SitIndex = 2, JoiningAmount = u.Silver };
         });
-        World.Until(() => World.Scene == "GameScene");
+        World.Until(() => World.Scene == "GameScene" && GameScene.intance.myPlayer.isActive);
         Assert.Equal(room.RoomId, GameManager.RoomId);
 
         lock (World.Server.Store.Lock)
