@@ -43,7 +43,6 @@ public static partial class Host
         root.AddComponent<WebSeviceData>();
         Fill(root.AddComponent<LocalizationManager>());
         SocketIOComponent socket = root.AddComponent<SocketIOComponent>();
-        socket.url = GameSetting.CurrentServer.SocketServerURL;
 
         GeneralFunction gf = root.AddComponent<GeneralFunction>();
         gf.socketIo = socket;

@@ -52,8 +52,8 @@ namespace Google
                 FamilyName = SignInUser.LastName,
                 DisplayName = SignInUser.FirstName + " " + SignInUser.LastName,
                 Email = SignInUser.Email,
-                // No picture service: the address points nowhere.
-                ImageUrl = new Uri("http://127.0.0.1:9/picture.png")
+                // No picture service: a file that is not there, so the download fails without the network.
+                ImageUrl = new Uri("file:///nonexistent/picture.png")
             };
             Debug.Log("Google sign-in as " + user.UserId);
             return Task.FromResult(user);

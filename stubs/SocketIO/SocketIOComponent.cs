@@ -17,7 +17,7 @@ namespace SocketIO
         const int ReconnectDelayMs = 5000;
         const int PingIntervalMs = 25000;
 
-        public string url = "ws://127.0.0.1:7350/socket.io/?EIO=3&transport=websocket";
+        public string url;
 
         /// The underlying connection: Close() drops it, and the component connects again after a delay while it is meant to be connected.
         public SocketHandle socket { get { return handle ?? (handle = new SocketHandle(this)); } }
