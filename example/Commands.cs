@@ -25,7 +25,7 @@ public static partial class Host
         if (line.Length == 0 || line.StartsWith("#")) return string.Empty;
         string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
         string cmd = w[0].ToLowerInvariant();
-        Dictionary<Component, string> before = Texts(null);
+        Dictionary<Component, string> before = Snapshot();
         try
         {
             switch (cmd)
@@ -52,7 +52,7 @@ public static partial class Host
                     outp.AppendLine("dynamic link received: " + w[1]);
                     break;
                 case "photo":
-                    string path = w.Length > 1 ? line.Substring(line.IndexOf(' ') + 1).Trim() : null;
+                    string path = w.Length > 1 ? Rest(line, 1) : null;
                     NativeCamera.PhotoPath = path;
                     outp.AppendLine("picked photo: " + (path ?? "none (cancel)"));
                     break;
@@ -103,7 +103,7 @@ public static partial class Host
     {
         if (w.Length < 3) return "usage: tap <Type> <field path>";
         object o = Path(Find(w[1]), w[2]);
-        GameObject go = o is GameObject ? (GameObject)o : o is Component ? ((Component)o).gameObject : null;
+        GameObject go = ObjectOf(o);
         if (go == null) return w[2] + " is empty";
         Button b = o as Button ?? go.GetComponent<Button>();
         Toggle t = o as Toggle ?? go.GetComponent<Toggle>();
@@ -127,10 +127,10 @@ public static partial class Host
     {
         if (w.Length < 3) return "usage: set <Type> <field path> <value>";
         // The value is the rest of the line, so it may hold spaces.
-        string value = w.Length > 3 ? line.Substring(line.IndexOf(w[2], line.IndexOf(w[1]) + w[1].Length) + w[2].Length).Trim() : string.Empty;
+        string value = w.Length > 3 ? Rest(line, 3) : string.Empty;
         Component owner = Find(w[1]);
         object o = Path(owner, w[2]);
-        GameObject go = o is GameObject ? (GameObject)o : o is Component ? ((Component)o).gameObject : null;
+        GameObject go = ObjectOf(o);
         if (go != null)
         {
             TMP_InputField tin = o as TMP_InputField ?? go.GetComponent<TMP_InputField>();
@@ -152,25 +152,36 @@ public static partial class Host
         return "set " + w[1] + "." + w[2] + " = " + value;
     }
 
+    /// <summary>The line after its first n words, trimmed.</summary>
+    static string Rest(string line, int n)
+    {
+        int i = 0;
+        for (int k = 0; k < n; k++)
+        {
+            while (i < line.Length && char.IsWhiteSpace(line[i])) i++;
+            while (i < line.Length && !char.IsWhiteSpace(line[i])) i++;
+        }
+        return line.Substring(i).Trim();
+    }
+
+    static GameObject ObjectOf(object o)
+    {
+        return o is GameObject ? (GameObject)o : o is Component ? ((Component)o).gameObject : null;
+    }
+
     /// <summary>Texts of the active UI (under the live component of that type, if given).</summary>
     public static string Show(string typeName)
     {
         Transform root = null;
         if (typeName != null) root = Find(typeName).transform;
-        StringBuilder sb = new StringBuilder();
-        sb.AppendLine("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + ":");
-        foreach (KeyValuePair<Component, string> kv in Texts(root).OrderBy(kv => PathOf(kv.Key.transform), StringComparer.Ordinal))
-        {
-            if (kv.Value.Length > 0) sb.AppendLine("  " + PathOf(kv.Key.transform) + ": " + kv.Value.Replace("\n", " | "));
-        }
-        return sb.ToString();
+        return "scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + ":" + Environment.NewLine + Listing(Texts(root), kv => true);
     }
 
     /// <summary>Texts of active UI objects under root (all when null), and the sprite of every shown card.</summary>
     static Dictionary<Component, string> Texts(Transform root)
     {
         Dictionary<Component, string> d = new Dictionary<Component, string>();
-        foreach (Component c in Live<TextMeshProUGUI>().Concat(Live<Text>()).Concat(Live<TMP_InputField>()).Concat(Live<CardObject>()))
+        foreach (Component c in new[] { typeof(TextMeshProUGUI), typeof(Text), typeof(TMP_InputField), typeof(CardObject) }.SelectMany(Live))
         {
             if (!c.gameObject.activeInHierarchy || Hidden(c.transform)) continue;
             if (root != null && !Below(c.transform, root)) continue;
@@ -197,12 +208,16 @@ public static partial class Host
     /// <summary>Texts of the active UI that changed or appeared since the snapshot.</summary>
     internal static string Changes(Dictionary<Component, string> before)
     {
+        return Listing(Texts(null), kv => !before.TryGetValue(kv.Key, out string old) || old != kv.Value);
+    }
+
+    /// <summary>One line per non-empty text that keep accepts, ordered by the object's path.</summary>
+    static string Listing(Dictionary<Component, string> texts, Func<KeyValuePair<Component, string>, bool> keep)
+    {
         StringBuilder sb = new StringBuilder();
-        foreach (KeyValuePair<Component, string> kv in Texts(null).OrderBy(kv => PathOf(kv.Key.transform), StringComparer.Ordinal))
+        foreach (KeyValuePair<Component, string> kv in texts.OrderBy(kv => PathOf(kv.Key.transform), StringComparer.Ordinal))
         {
-            string old;
-            if (kv.Value.Length > 0 && (!before.TryGetValue(kv.Key, out old) || old != kv.Value))
-                sb.AppendLine("  " + PathOf(kv.Key.transform) + ": " + kv.Value.Replace("\n", " | "));
+            if (kv.Value.Length > 0 && keep(kv)) sb.AppendLine("  " + PathOf(kv.Key.transform) + ": " + kv.Value.Replace("\n", " | "));
         }
         return sb.ToString();
     }
@@ -236,9 +251,9 @@ public static partial class Host
         return p;
     }
 
-    static IEnumerable<Component> Live<T>() where T : Component
+    static IEnumerable<Component> Live(Type t)
     {
-        return Engine.FindAll<T>().Where(c => c != null).Cast<Component>();
+        return ((IEnumerable)findAll.MakeGenericMethod(t).Invoke(null, null)).Cast<Component>().Where(c => c != null);
     }
 
     static Type TypeNamed(string name)
@@ -271,8 +286,7 @@ public static partial class Host
 
     static List<Component> AllOf(Type t)
     {
-        IEnumerable found = (IEnumerable)findAll.MakeGenericMethod(t).Invoke(null, null);
-        return found.Cast<Component>().Where(c => c != null).OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1).ToList();
+        return Live(t).OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1).ToList();
     }
 
     /// <summary>Follows a dotted path of fields, properties and list indices, e.g. "players.2.chalBtn".</summary>

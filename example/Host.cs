@@ -86,26 +86,26 @@ public static partial class Host
     }
 
     /// <summary>Puts the toggles in one ToggleGroup, so turning one on turns the others off.</summary>
-    static ToggleGroup Group(params Toggle[] toggles)
+    static void Group(params Toggle[] toggles)
     {
-        ToggleGroup g = toggles[0].transform.parent.gameObject.GetComponent<ToggleGroup>() ?? toggles[0].transform.parent.gameObject.AddComponent<ToggleGroup>();
+        GameObject parent = toggles[0].transform.parent.gameObject;
+        ToggleGroup g = parent.GetComponent<ToggleGroup>() ?? parent.AddComponent<ToggleGroup>();
         foreach (Toggle t in toggles) t.group = g;
-        return g;
     }
 
     /// <summary>Item prefabs that scenes and the persistent object hold, registered under Host/.</summary>
     static void RegisterItemPrefabs()
     {
-        Prefab("Host/InvitationItem", () => Add<InvitationItem>("InvitationItem").gameObject);
-        Prefab("Host/InviteFriendItem", () => Add<InviteFriendItem>("InviteFriendItem").gameObject);
-        Prefab("Host/LeaderboardItem", () =>
+        Engine.RegisterPrefab("Host/InvitationItem", () => Add<InvitationItem>("InvitationItem").gameObject);
+        Engine.RegisterPrefab("Host/InviteFriendItem", () => Add<InviteFriendItem>("InviteFriendItem").gameObject);
+        Engine.RegisterPrefab("Host/LeaderboardItem", () =>
         {
             LeaderboardItem li = Add<LeaderboardItem>("LeaderboardItem");
             li.statusColor = new[] { Color.gray, Color.green, Color.yellow, Color.red };
             return li.gameObject;
         });
         // A store or diamond-conversion row: two labels (name, price) then the buy button.
-        Prefab("Host/StoreItem", () =>
+        Engine.RegisterPrefab("Host/StoreItem", () =>
         {
             GameObject go = Obj("StoreItem");
             Label(go.transform, string.Empty, "label");

@@ -28,23 +28,23 @@ public static partial class Host
         for (int i = 1; i <= 5; i++)
         {
             int n = i;
-            Prefab("Players/Boy" + n, () => PlayerModel("Boy" + n));
-            Prefab("Players/Girl" + n, () => PlayerModel("Girl" + n));
+            Engine.RegisterPrefab("Players/Boy" + n, () => PlayerModel("Boy" + n));
+            Engine.RegisterPrefab("Players/Girl" + n, () => PlayerModel("Girl" + n));
         }
         for (int i = 1; i <= 4; i++)
         {
             int n = i;
-            Prefab("ChipContainer/ChipContainer" + n, () =>
+            Engine.RegisterPrefab("ChipContainer/ChipContainer" + n, () =>
             {
                 GameObject go = Obj("ChipContainer" + n);
-                ManyObj("chips", n * 2, go.transform);
+                Many<Transform>("chips", n * 2, go.transform);
                 return go;
             });
         }
         for (int i = 1; i <= 3; i++)
         {
             int n = i;
-            Prefab("Dealers/Dealer" + n, () =>
+            Engine.RegisterPrefab("Dealers/Dealer" + n, () =>
             {
                 GameObject go = Obj("Dealer" + n);
                 Dealer d = Add<Dealer>("Model", go.transform);
@@ -52,8 +52,8 @@ public static partial class Host
                 return go;
             });
         }
-        Prefab("Chips/Chip", () => Obj("Chip"));
-        Prefab("Host/Card", () =>
+        Engine.RegisterPrefab("Chips/Chip", () => Obj("Chip"));
+        Engine.RegisterPrefab("Host/Card", () =>
         {
             // The table deals each copy its card; the prefab holds none.
             CardObject c = Add<CardObject>("Card");
@@ -92,7 +92,7 @@ public static partial class Host
         GameObject root = Obj(howToPlay ? "HowToPlay" : "GameScene");
         root.AddComponent<Camera>();
         root.AddComponent<Animator>();
-        MonoBehaviour s = howToPlay ? (MonoBehaviour)AddTo(root, typeof(HowToPlay)) : (MonoBehaviour)AddTo(root, typeof(GameScene));
+        MonoBehaviour s = (MonoBehaviour)AddTo(root, howToPlay ? typeof(HowToPlay) : typeof(GameScene));
 
         Transform seats = Obj("Seats", root.transform).transform;
         List<PlayerController> players = new List<PlayerController>();
@@ -113,27 +113,23 @@ public static partial class Host
         });
         UnderPrefix(s, "sideShowPopup", "SS_");
         MyPlayerController me = (MyPlayerController)players[2];
-        me.sideshowAccept.transform.SetParent(((Popup)Field(s, "sideShowPopup")).transform, false);
-        me.sideshowDeclin.transform.SetParent(((Popup)Field(s, "sideShowPopup")).transform, false);
+        Transform sideShow = ((Popup)Field(s, "sideShowPopup")).transform;
+        me.sideshowAccept.transform.SetParent(sideShow, false);
+        me.sideshowDeclin.transform.SetParent(sideShow, false);
 
-        // The back menu's buttons, as the scene wires them.
+        // The back menu's buttons and the switch-table button, as the scene wires them.
         Transform back = ((Popup)Field(s, "backMenuPopup")).transform;
-        foreach (string m in new[] { "OnBackToLobby", "OnSwitchTable", "OnSoundSetting" })
-            Wire(Obj(m, back), (UnityAction)System.Delegate.CreateDelegate(typeof(UnityAction), s, m));
+        UnityAction handler(string m) => (UnityAction)System.Delegate.CreateDelegate(typeof(UnityAction), s, m);
+        foreach (string m in new[] { "OnBackToLobby", "OnSwitchTable", "OnSoundSetting" }) Wire(Obj(m, back), handler(m));
+        Wire((GameObject)Field(s, "switchTableBtn"), handler("OnSwitchTable"));
 
-        if (howToPlay)
-        {
-            HowToPlay h = (HowToPlay)s;
-            Wire(h.switchTableBtn, h.OnSwitchTable);
-        }
-        else
+        if (!howToPlay)
         {
             GameScene g = (GameScene)s;
             g.variationDescription.SetActive(false);
             Under(g, "variationDescription", "variationInfoText");
             g.myCards = Many<CardObject>("myCard", 3, g.myCardPopup.transform).ToArray();
             g.varitioanInfoString = new List<string>(VariationInfo);
-            Wire(g.switchTableBtn, g.OnSwitchTable);
         }
 
         Add<DealerManager>("DealerManager", root.transform);

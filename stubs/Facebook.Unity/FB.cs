@@ -29,7 +29,7 @@ namespace Facebook.Unity
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
-            AccessToken.CurrentAccessToken = new AccessToken("TEST_TOKEN_" + SignInUser.Id, SignInUser.Id);
+            AccessToken.CurrentAccessToken = new AccessToken("TEST_TOKEN_" + SignInUser.Id);
             JSONObject raw = new JSONObject();
             raw.AddField("user_id", SignInUser.Id);
             raw.AddField("access_token", AccessToken.CurrentAccessToken.TokenString);
@@ -103,12 +103,10 @@ namespace Facebook.Unity
         public static AccessToken CurrentAccessToken { get; internal set; }
 
         public string TokenString { get; private set; }
-        public string UserId { get; private set; }
 
-        internal AccessToken(string tokenString, string userId)
+        internal AccessToken(string tokenString)
         {
             TokenString = tokenString;
-            UserId = userId;
         }
     }
 }

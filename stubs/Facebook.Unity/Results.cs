@@ -43,10 +43,7 @@ namespace Facebook.Unity
                     List<object> l = new List<object>();
                     foreach (JSONObject item in o.list) l.Add(ToValue(item));
                     return l;
-                case JSONObject.Type.STRING: return o.str;
-                case JSONObject.Type.NUMBER: return o.i;
-                case JSONObject.Type.BOOL: return o.b;
-                default: return null;
+                default: return o.Value();
             }
         }
     }

@@ -60,21 +60,14 @@ namespace Firebase.DynamicLinks
             DomainUriPrefix = domainUriPrefix;
         }
 
-        public Uri LongDynamicLink
-        {
-            get
-            {
-                string prefix = DomainUriPrefix.Contains("://") ? DomainUriPrefix : "https://" + DomainUriPrefix;
-                string text = prefix.TrimEnd('/') + "/?link=" + Uri.EscapeDataString(Link.ToString());
-                if (AndroidParameters != null) text += "&apn=" + Uri.EscapeDataString(AndroidParameters.PackageName);
-                if (IOSParameters != null) text += "&ibi=" + Uri.EscapeDataString(IOSParameters.BundleId);
-                return new Uri(text);
-            }
-        }
-
+        // The long link, which the scripts use when no short link comes back.
         public override string ToString()
         {
-            return LongDynamicLink.ToString();
+            string prefix = DomainUriPrefix.Contains("://") ? DomainUriPrefix : "https://" + DomainUriPrefix;
+            string text = prefix.TrimEnd('/') + "/?link=" + Uri.EscapeDataString(Link.ToString());
+            if (AndroidParameters != null) text += "&apn=" + Uri.EscapeDataString(AndroidParameters.PackageName);
+            if (IOSParameters != null) text += "&ibi=" + Uri.EscapeDataString(IOSParameters.BundleId);
+            return new Uri(text).ToString();
         }
     }
 

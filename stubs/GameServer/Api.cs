@@ -6,7 +6,6 @@ using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
-using Microsoft.AspNetCore.WebUtilities;
 
 public class Api
 {
@@ -37,17 +36,7 @@ public class Api
 
     async Task<string> Handle(string name, HttpContext ctx)
     {
-        string field;
-        if (ctx.Request.HasFormContentType)
-        {
-            field = (await ctx.Request.ReadFormAsync())["Data"].ToString();
-        }
-        else
-        {
-            // WWWForm.data posted without a content type: the body is still "Data=<urlencoded>".
-            string body = await new StreamReader(ctx.Request.Body).ReadToEndAsync();
-            field = QueryHelpers.ParseQuery(body)["Data"].ToString();
-        }
+        string field = (await ctx.Request.ReadFormAsync())["Data"].ToString();
         JsonObject data = JsonNode.Parse(Crypto.Decrypt(field)).AsObject();
         Console.WriteLine("[api] " + name + " " + Crypto.Print(data));
         JsonObject reply;
@@ -74,8 +63,6 @@ public class Api
                         found = u;
                     if (found == null)
                         return Crypto.Reply(404, "User not found");
-                    if (Crypto.Str(d["DeviceId"]) != string.Empty)
-                        found.DeviceId = Crypto.Str(d["DeviceId"]);
                     return Crypto.Reply(200, "Login successful", store.UserJson(found));
                 }
             case "NewSignUp":
@@ -87,14 +74,12 @@ public class Api
                     User n = store.NewUser(Crypto.Str(d["Name"]), fb, Crypto.Long(d["Gender"]), Crypto.Long(d["AvatarIndex"]));
                     n.LoginType = Crypto.Long(d["LoginType"]);
                     n.ProfileType = Crypto.Long(d["ProfileType"]);
-                    n.DeviceId = Crypto.Str(d["DeviceId"]);
                     n.FirstName = Crypto.Str(d["FirstName"]);
                     n.LastName = Crypto.Str(d["LastName"]);
                     n.Mobile = Crypto.Str(d["Mobile"]);
                     n.Email = Crypto.Str(d["Email"]);
                     n.Password = Crypto.Str(d["Password"]);
-                    if (Crypto.Str(d["ProfileImage"]) != string.Empty)
-                        n.ProfileImage = SaveImage(n, Crypto.Str(d["ProfileImage"]));
+                    SaveImage(n, d);
                     return Crypto.Reply(200, "Sign up successful", store.UserJson(n));
                 }
             case "UpdateProfile":
@@ -104,8 +89,7 @@ public class Api
                 u.Gender = Crypto.Long(d["Gender"]);
                 u.AvatarIndex = Crypto.Long(d["AvatarIndex"]);
                 u.ProfileType = Crypto.Long(d["ProfileType"]);
-                if (Crypto.Str(d["ProfileImage"]) != string.Empty)
-                    u.ProfileImage = SaveImage(u, Crypto.Str(d["ProfileImage"]));
+                SaveImage(u, d);
                 return Crypto.Reply(200, "Profile updated", new JsonObject
                 {
                     ["Name"] = u.Name, ["Gender"] = u.Gender, ["AvatarIndex"] = u.AvatarIndex, ["ProfileType"] = u.ProfileType, ["ProfileImage"] = u.ProfileImage,
@@ -135,23 +119,23 @@ public class Api
             case "GetInAppDetails":
                 {
                     JsonArray list = new JsonArray();
-                    foreach (object[] p in Store.Products)
+                    foreach (Store.Product p in Store.Products)
                         list.Add(new JsonObject
                         {
-                            ["Id"] = (string)p[0], ["IosStoreId"] = (string)p[0], ["AndroidStoreId"] = (string)p[0],
-                            ["CurrencyType"] = (long)p[1], ["Label"] = (string)p[2], ["Price"] = (long)p[3],
+                            ["Id"] = p.Id, ["IosStoreId"] = p.Id, ["AndroidStoreId"] = p.Id,
+                            ["CurrencyType"] = p.CurrencyType, ["Label"] = p.Label, ["Price"] = p.Price,
                         });
                     return Crypto.Reply(200, "In-app products", new JsonObject { ["InAppList"] = list });
                 }
             case "PurchaseInApp":
                 {
-                    object[] p = Store.Products.FirstOrDefault(x => (string)x[0] == Crypto.Str(d["InAppId"]));
+                    Store.Product p = Array.Find(Store.Products, x => x.Id == Crypto.Str(d["InAppId"]));
                     if (u == null || p == null)
                         return Crypto.Reply(404, "Unknown user or product");
-                    if ((long)p[1] == 0) u.Silver += (long)p[4];
-                    else if ((long)p[1] == 1) u.Gold += (long)p[4];
-                    else u.Diamonds += (long)p[4];
-                    return Crypto.Reply(200, "Purchase successful: " + p[2], store.ChipsJson(u));
+                    if (p.CurrencyType == 0) u.Silver += p.Amount;
+                    else if (p.CurrencyType == 1) u.Gold += p.Amount;
+                    else u.Diamonds += p.Amount;
+                    return Crypto.Reply(200, "Purchase successful: " + p.Label, store.ChipsJson(u));
                 }
             case "getVideoRewards":
                 if (u == null)
@@ -212,11 +196,14 @@ public class Api
         return list;
     }
 
-    // Keeps the PNG in memory and returns the URL it is served at.
-    string SaveImage(User u, string base64)
+    // A sent ProfileImage (Base64 PNG) is kept in memory and the user's ProfileImage becomes the URL it is served at.
+    void SaveImage(User u, JsonObject d)
     {
+        string base64 = Crypto.Str(d["ProfileImage"]);
+        if (base64 == string.Empty)
+            return;
         string name = u.UserId + "_" + DateTime.Now.Ticks + ".png";
         store.Images[name] = Convert.FromBase64String(base64);
-        return host.BaseUrl + "images/" + name;
+        u.ProfileImage = host.BaseUrl + "images/" + name;
     }
 }

@@ -36,7 +36,7 @@ public static class Crypto
 
     public static string Json(JsonNode node)
     {
-        return node == null ? "null" : node.ToJsonString(JsonOptions);
+        return node.ToJsonString(JsonOptions);
     }
 
     // A field's text, whether the game sent it as a string or a number.
@@ -66,19 +66,12 @@ public static class Crypto
     }
 
     // Long string fields (images, log files) are shortened when a request is printed.
-    public static string Print(JsonNode node)
+    public static string Print(JsonObject obj)
     {
-        JsonNode copy = node == null ? null : node.DeepClone();
-        JsonObject obj = copy as JsonObject;
-        if (obj != null)
-        {
-            foreach (string key in new List<string>(((IDictionary<string, JsonNode>)obj).Keys))
-            {
-                string text = Str(obj[key]);
-                if (obj[key] != null && obj[key].GetValueKind() == JsonValueKind.String && text.Length > 120)
-                    obj[key] = "(" + text.Length + " chars)";
-            }
-        }
+        JsonObject copy = (JsonObject)obj.DeepClone();
+        foreach (KeyValuePair<string, JsonNode> p in obj)
+            if (p.Value != null && p.Value.GetValueKind() == JsonValueKind.String && Str(p.Value).Length > 120)
+                copy[p.Key] = "(" + Str(p.Value).Length + " chars)";
         return Json(copy);
     }
 }

@@ -9,8 +9,9 @@ using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 
-public class GameServerHost : IDisposable
+public class GameServerHost
 {
+    const string Usage = "Commands: push <UserId|*> <EVENT> <json> | maintenance on|off | quit";
     public int Port { get; private set; }
     public string BaseUrl { get; private set; } // http://127.0.0.1:<port>/
     public Store Store { get; private set; }
@@ -46,16 +47,8 @@ public class GameServerHost : IDisposable
 
     public void Stop()
     {
-        if (app == null)
-            return;
         app.StopAsync().GetAwaiter().GetResult();
         ((IDisposable)app).Dispose();
-        app = null;
-    }
-
-    public void Dispose()
-    {
-        Stop();
     }
 
     public static void Main(string[] args)
@@ -63,26 +56,26 @@ public class GameServerHost : IDisposable
         JsonNode settings = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameSettingFile.json")));
         JsonNode server = settings["ServerList"][(int)settings["currentServerIndex"]];
         GameServerHost host = Start(new Uri((string)server["ApiServerURL"]).Port);
-        Console.WriteLine("Commands: push <UserId|*> <EVENT> <json> | maintenance on|off | quit");
+        Console.WriteLine(Usage);
         string line;
         while ((line = Console.ReadLine()) != null)
         {
-            string[] parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            string[] parts = line.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0)
                 continue;
             try
             {
-                if (parts[0] == "push" && parts.Length == 3)
+                if (parts[0] == "push" && parts.Length >= 3)
                 {
-                    string[] rest = parts[2].Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
-                    string json = rest.Length > 1 ? rest[1] : "{}";
-                    Console.WriteLine("pushed " + rest[0] + " to " + host.Push(parts[1], rest[0], json) + " socket(s)");
+                    string json = parts.Length > 3 ? parts[3] : "{}";
+                    Console.WriteLine("pushed " + parts[2] + " to " + host.Push(parts[1], parts[2], json) + " socket(s)");
                 }
                 else if (parts[0] == "maintenance" && parts.Length == 2)
                 {
+                    bool on = parts[1] == "on";
                     lock (host.Store.Lock)
-                        host.Store.Maintenance = parts[1] == "on";
-                    Console.WriteLine("maintenance " + (host.Store.Maintenance ? "on" : "off"));
+                        host.Store.Maintenance = on;
+                    Console.WriteLine("maintenance " + (on ? "on" : "off"));
                 }
                 else if (parts[0] == "quit")
                 {
@@ -90,7 +83,7 @@ public class GameServerHost : IDisposable
                 }
                 else
                 {
-                    Console.WriteLine("Commands: push <UserId|*> <EVENT> <json> | maintenance on|off | quit");
+                    Console.WriteLine(Usage);
                 }
             }
             catch (Exception e)

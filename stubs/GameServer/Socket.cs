@@ -17,6 +17,13 @@ public class Connection
     public User User;
     readonly SemaphoreSlim sendLock = new SemaphoreSlim(1, 1);
 
+    // The user is reached on this socket from now on; the caller holds store.Lock.
+    public void Bind(User u)
+    {
+        User = u;
+        u.SocketId = Sid;
+    }
+
     public async Task SendText(string text)
     {
         await sendLock.WaitAsync();
@@ -123,16 +130,10 @@ public class Sockets
         string ackId = frame.Substring(2, i - 2);
         JsonArray arr = JsonNode.Parse(frame.Substring(i)).AsArray();
         string evt = Crypto.Str(arr[0]);
-        JsonNode payload = arr.Count > 1 ? arr[1] : null;
+        // The game sends every payload encrypted. A key it sends twice (SELECTVARIATION's VariationType) keeps its last value, as JSON.parse does.
         JsonObject data = new JsonObject();
-        if (payload != null && payload.GetValueKind() == JsonValueKind.String)
-        {
-            // A key the game sends twice (SELECTVARIATION's VariationType) keeps its last value, as JSON.parse does.
-            foreach (JsonProperty p in JsonDocument.Parse(Crypto.Decrypt(payload.GetValue<string>())).RootElement.EnumerateObject())
-                data[p.Name] = JsonNode.Parse(p.Value.GetRawText());
-        }
-        else if (payload is JsonObject)
-            data = (JsonObject)payload.DeepClone();
+        foreach (JsonProperty p in JsonDocument.Parse(Crypto.Decrypt(arr[1].GetValue<string>())).RootElement.EnumerateObject())
+            data[p.Name] = JsonNode.Parse(p.Value.GetRawText());
         Console.WriteLine("[socket " + c.Sid + "] " + evt + " " + Crypto.Print(data));
 
         JsonObject reply;
@@ -152,39 +153,9 @@ public class Sockets
         switch (evt)
         {
             case "LOGIN":
-                {
-                    if (store.Maintenance)
-                        return Crypto.Reply(405, "The server is under maintenance. Please try again later.");
-                    if (u == null)
-                        return Crypto.Reply(401, "User not found. Please login again.");
-                    c.User = u;
-                    u.SocketId = c.Sid;
-                    JsonObject content = store.ChipsJson(u);
-                    Room room = store.RoomOf(u);
-                    if (room != null)
-                        content["RoomId"] = room.RoomId;
-                    if (u.LastBonusDay != DateTime.Today)
-                    {
-                        u.BonusDay = u.LastBonusDay == DateTime.Today.AddDays(-1) ? (u.BonusDay + 1) % 7 : 0;
-                        u.LastBonusDay = DateTime.Today;
-                        u.Silver += Store.BonusSilver[u.BonusDay];
-                        u.Diamonds += Store.BonusDiamonds[u.BonusDay];
-                        content = store.ChipsJson(u);
-                        if (room != null)
-                            content["RoomId"] = room.RoomId;
-                        JsonArray list = new JsonArray();
-                        for (int k = 0; k < 7; k++)
-                            list.Add(new JsonObject { ["Silver"] = Store.BonusSilver[k], ["Diamonds"] = Store.BonusDiamonds[k] });
-                        content["DailyBonus"] = new JsonObject { ["Today"] = u.BonusDay, ["DailyBonusList"] = list };
-                    }
-                    return Crypto.Reply(200, "Login successful", content);
-                }
+                return SessionRefusal(u) ?? Login(c, u);
             case "GETUSERDETAIL":
-                if (store.Maintenance)
-                    return Crypto.Reply(405, "The server is under maintenance. Please try again later.");
-                if (u == null)
-                    return Crypto.Reply(401, "User not found. Please login again.");
-                return Crypto.Reply(200, "User detail", store.UserJson(u));
+                return SessionRefusal(u) ?? Crypto.Reply(200, "User detail", store.UserJson(u));
             case "CONVERTDIAMOND":
                 {
                     if (u == null)
@@ -225,8 +196,7 @@ public class Sockets
                     Room room;
                     if (!store.Rooms.TryGetValue(Crypto.Str(d["RoomId"]).Trim(), out room))
                         return Crypto.Reply(404, "No table found with this code.");
-                    u.SocketId = c.Sid;
-                    c.User = u;
+                    c.Bind(u);
                     if (room.SeatOf(u) != null)
                         return Crypto.Reply(200, "Rejoined", store.RoomJson(room));
                     if (store.RoomOf(u) != null)
@@ -284,6 +254,41 @@ public class Sockets
         return null;
     }
 
+    // LOGIN and GETUSERDETAIL are refused under maintenance and for an unknown user; null when they may go on.
+    JsonObject SessionRefusal(User u)
+    {
+        if (store.Maintenance)
+            return Crypto.Reply(405, "The server is under maintenance. Please try again later.");
+        if (u == null)
+            return Crypto.Reply(401, "User not found. Please login again.");
+        return null;
+    }
+
+    // Binds the socket to the user; the first login of a day credits that day's bonus and lists the week's bonuses.
+    JsonObject Login(Connection c, User u)
+    {
+        c.Bind(u);
+        JsonObject bonus = null;
+        if (u.LastBonusDay != DateTime.Today)
+        {
+            u.BonusDay = u.LastBonusDay == DateTime.Today.AddDays(-1) ? (u.BonusDay + 1) % 7 : 0;
+            u.LastBonusDay = DateTime.Today;
+            u.Silver += Store.BonusSilver[u.BonusDay];
+            u.Diamonds += Store.BonusDiamonds[u.BonusDay];
+            JsonArray list = new JsonArray();
+            for (int k = 0; k < 7; k++)
+                list.Add(new JsonObject { ["Silver"] = Store.BonusSilver[k], ["Diamonds"] = Store.BonusDiamonds[k] });
+            bonus = new JsonObject { ["Today"] = u.BonusDay, ["DailyBonusList"] = list };
+        }
+        JsonObject content = store.ChipsJson(u);
+        Room room = store.RoomOf(u);
+        if (room != null)
+            content["RoomId"] = room.RoomId;
+        if (bonus != null)
+            content["DailyBonus"] = bonus;
+        return Crypto.Reply(200, "Login successful", content);
+    }
+
     // Sends an event, encrypted, to one socket; the caller holds store.Lock.
     bool SendTo(string sid, string evt, JsonObject data)
     {
@@ -303,22 +308,16 @@ public class Sockets
     // "*" sends to every open socket; otherwise to the user's socket. Returns how many got it.
     public int Push(string userId, string evt, JsonObject data)
     {
-        int n = 0;
         lock (store.Lock)
         {
-            if (userId == "*")
-            {
-                foreach (string sid in new List<string>(connections.Keys))
-                    if (SendTo(sid, evt, data))
-                        n++;
-            }
-            else
+            if (userId != "*")
             {
                 User u = store.FindUser(userId);
-                if (u != null && Send(u, evt, data))
-                    n++;
+                return u != null && Send(u, evt, data) ? 1 : 0;
             }
+            foreach (string sid in connections.Keys)
+                SendTo(sid, evt, data);
+            return connections.Count;
         }
-        return n;
     }
 }

@@ -7,7 +7,7 @@ public class User
 {
     public long UserId;
     public string Name = string.Empty, FacebookId = string.Empty, Mobile = string.Empty, Password = string.Empty, Email = string.Empty;
-    public string FirstName = string.Empty, LastName = string.Empty, DeviceId = string.Empty, InviteCode = string.Empty, ProfileImage = string.Empty;
+    public string FirstName = string.Empty, LastName = string.Empty, InviteCode = string.Empty, ProfileImage = string.Empty;
     public long Gender, AvatarIndex, ProfileType = 1, LoginType, Gold, Silver, Diamonds;
     public bool IsInvited;
     public int InvitesGiven;
@@ -22,13 +22,13 @@ public class Seat
 {
     public User User;
     public int SitIndex;
-    public long JoiningAmount, RoundTotal, RoundWin;
+    public long JoiningAmount;
 }
 
 public class Room
 {
     public string RoomId;
-    public long RoomType, BootAmount, CurrencyType, VariationType;
+    public long RoomType, BootAmount, CurrencyType;
     public Seat[] Seats = new Seat[5];
     public DateTime Created = DateTime.Now;
 
@@ -43,13 +43,14 @@ public class Store
     public static readonly long[] BonusSilver = { 1000, 2000, 3000, 5000, 7500, 10000, 20000 };
     public static readonly long[] BonusDiamonds = { 0, 0, 1, 0, 2, 0, 5 };
 
-    // Products of GetInAppDetails: Id, CurrencyType (0 silver, 1 gold, 2 diamonds), Label, Price, Amount credited.
-    public static readonly object[][] Products =
+    // A product of GetInAppDetails: CurrencyType 0 silver, 1 gold, 2 diamonds; Amount is what a purchase credits.
+    public record Product(string Id, long CurrencyType, string Label, long Price, long Amount);
+    public static readonly Product[] Products =
     {
-        new object[] { "chips_100k", 0L, "1,00,000 Chips", 99L, 100000L },
-        new object[] { "chips_1m", 0L, "10,00,000 Chips", 499L, 1000000L },
-        new object[] { "gold_10k", 1L, "10,000 Gold", 199L, 10000L },
-        new object[] { "diamonds_50", 2L, "50 Diamonds", 149L, 50L },
+        new Product("chips_100k", 0, "1,00,000 Chips", 99, 100000),
+        new Product("chips_1m", 0, "10,00,000 Chips", 499, 1000000),
+        new Product("gold_10k", 1, "10,000 Gold", 199, 10000),
+        new Product("diamonds_50", 2, "50 Diamonds", 149, 50),
     };
 
     public readonly object Lock = new object();
@@ -138,7 +139,7 @@ public class Store
             ["UserId"] = u.UserId, ["SitIndex"] = s.SitIndex, ["SocketId"] = u.SocketId ?? string.Empty,
             ["PlayerName"] = u.Name, ["PlayerGender"] = u.Gender, ["PlayerAvatarIndex"] = u.AvatarIndex,
             ["ProfileType"] = u.ProfileType, ["ProfileImage"] = u.ProfileImage, ["FacebookId"] = u.FacebookId,
-            ["PlayerChips"] = u.Currency(r.CurrencyType), ["BlindCount"] = 0, ["RoundTotal"] = s.RoundTotal, ["RoundWin"] = s.RoundWin,
+            ["PlayerChips"] = u.Currency(r.CurrencyType), ["BlindCount"] = 0, ["RoundTotal"] = 0, ["RoundWin"] = 0,
             ["JoiningAmount"] = s.JoiningAmount, ["PlayerStatus"] = 0, ["PlayerLastAmount"] = 0, ["Cards"] = new JsonArray(),
         };
     }
@@ -152,7 +153,7 @@ public class Store
         return new JsonObject
         {
             ["RoomId"] = r.RoomId, ["RoomType"] = r.RoomType, ["BootAmount"] = r.BootAmount, ["CurrencyType"] = r.CurrencyType,
-            ["VariationType"] = r.VariationType, ["GameStatus"] = 1, ["PotAmount"] = 0, ["CurrentPlayerSitIndex"] = 0,
+            ["VariationType"] = 0, ["GameStatus"] = 1, ["PotAmount"] = 0, ["CurrentPlayerSitIndex"] = 0,
             ["TotalPlayer"] = r.Count, ["Tips"] = 0, ["LastDealerChangeTime"] = (long)(DateTime.Now - r.Created).TotalSeconds,
             ["PlayerTurnTime"] = 40000, ["Joker"] = new JsonObject { ["Type"] = 1, ["Value"] = 2 }, ["DealerId"] = 0,
             ["DealSitIndex"] = 0, ["Timer"] = 0, ["UserData"] = users,

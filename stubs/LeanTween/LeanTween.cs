@@ -65,15 +65,13 @@ public static class LeanTween
     {
         if (gameObject == null)
             return null;
-        // Removing first keeps a single subscription, also after Engine.Reset dropped it.
-        Engine.OnFrame -= Update;
-        Engine.OnFrame += Update;
         LTDescr tween = new LTDescr(gameObject, to, time, get, set);
         tweens.Add(tween);
         return tween;
     }
 
-    private static void Update(float unscaledDeltaTime)
+    /// <summary>Engine.Step calls it once a frame.</summary>
+    internal static void Update(float deltaTime)
     {
         // Tweens added while these run (from onComplete) start on the next frame.
         foreach (LTDescr t in tweens.ToArray())
@@ -85,7 +83,7 @@ public static class LeanTween
                 t.done = true;
                 continue;
             }
-            t.Update(t.ignoreTimeScale ? unscaledDeltaTime : unscaledDeltaTime * Time.timeScale);
+            t.Update(deltaTime);
         }
         tweens.RemoveAll(t => t.done);
     }
@@ -94,7 +92,6 @@ public static class LeanTween
 public class LTDescr
 {
     internal readonly GameObject gameObject;
-    internal bool ignoreTimeScale;
     internal bool done;
 
     private readonly Vector3 to;
@@ -127,9 +124,9 @@ public class LTDescr
         return this;
     }
 
+    /// <summary>Nothing scales time here (see Time), so every tween already runs on real time.</summary>
     public LTDescr setIgnoreTimeScale(bool ignoreTimeScale)
     {
-        this.ignoreTimeScale = ignoreTimeScale;
         return this;
     }
 

@@ -20,11 +20,6 @@ public static class NativeCamera
 
     public static Texture2D LoadImageAtPath(string imagePath, int maxSize = -1, bool markTextureNonReadable = true, bool generateMipmaps = true, bool linearColorSpace = false)
     {
-        return LoadPng(imagePath);
-    }
-
-    internal static Texture2D LoadPng(string imagePath)
-    {
         if (string.IsNullOrEmpty(imagePath) || !File.Exists(imagePath)) return null;
         Texture2D texture = new Texture2D(2, 2);
         return texture.LoadImage(File.ReadAllBytes(imagePath)) ? texture : null;

@@ -16,6 +16,6 @@ public static class NativeGallery
 
     public static Texture2D LoadImageAtPath(string imagePath, int maxSize = -1, bool markTextureNonReadable = true, bool generateMipmaps = true, bool linearColorSpace = false)
     {
-        return NativeCamera.LoadPng(imagePath);
+        return NativeCamera.LoadImageAtPath(imagePath);
     }
 }

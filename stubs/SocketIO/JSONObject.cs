@@ -12,7 +12,6 @@ public class JSONObject
     public List<JSONObject> list;
     public List<string> keys;
     public string str;
-    public float n;
     public long i;
     public bool b;
 
@@ -20,6 +19,7 @@ public class JSONObject
     bool isInteger;
     double num;
 
+    public float n { get { return (float)num; } }
     public float f { get { return n; } }
 
     public JSONObject()
@@ -65,7 +65,6 @@ public class JSONObject
         o.type = Type.NUMBER;
         o.isInteger = true;
         o.i = value;
-        o.n = value;
         o.num = value;
         return o;
     }
@@ -75,7 +74,6 @@ public class JSONObject
         JSONObject o = new JSONObject(null);
         o.type = Type.NUMBER;
         o.num = value;
-        o.n = (float)value;
         o.i = (long)value;
         return o;
     }
@@ -101,7 +99,6 @@ public class JSONObject
         list = o.list;
         keys = o.keys;
         str = o.str;
-        n = o.n;
         i = o.i;
         b = o.b;
         isInteger = o.isInteger;
@@ -125,7 +122,6 @@ public class JSONObject
     public void AddField(string name, string value) { AddField(name, CreateStringObject(value)); }
     public void AddField(string name, int value) { AddField(name, Number((long)value)); }
     public void AddField(string name, long value) { AddField(name, Number(value)); }
-    public void AddField(string name, bool value) { AddField(name, Bool(value)); }
 
     public void AddField(string name, float value)
     {
@@ -195,16 +191,21 @@ public class JSONObject
         for (int k = 0; k < keys.Count; k++)
         {
             JSONObject v = list[k];
-            switch (v.type)
-            {
-                case Type.STRING: result[keys[k]] = v.str; break;
-                case Type.NUMBER: result[keys[k]] = v.isInteger ? (object)v.i : v.num; break;
-                case Type.BOOL: result[keys[k]] = v.b; break;
-                case Type.NULL: result[keys[k]] = null; break;
-                default: result[keys[k]] = v.ToString(); break;
-            }
+            result[keys[k]] = v.type == Type.OBJECT || v.type == Type.ARRAY ? v.ToString() : v.Value();
         }
         return result;
+    }
+
+    /// The value of a string, number (integers as long), bool or null.
+    internal object Value()
+    {
+        switch (type)
+        {
+            case Type.STRING: return str;
+            case Type.NUMBER: return isInteger ? (object)i : num;
+            case Type.BOOL: return b;
+            default: return null;
+        }
     }
 
     // ---- printing ----

@@ -20,8 +20,7 @@ namespace SocketIO
         public string url;
 
         /// The underlying connection: Close() drops it, and the component connects again after a delay while it is meant to be connected.
-        public SocketHandle socket { get { return handle ?? (handle = new SocketHandle(this)); } }
-        SocketHandle handle;
+        public SocketHandle socket { get { return new SocketHandle(this); } }
 
         public string sid { get; private set; }
 
@@ -84,11 +83,6 @@ namespace SocketIO
         public void AllOff()
         {
             handlers.Clear();
-        }
-
-        public void Emit(string ev)
-        {
-            Send(ev, null, null);
         }
 
         public void Emit(string ev, JSONObject data)

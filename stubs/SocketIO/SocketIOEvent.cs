@@ -3,7 +3,7 @@ namespace SocketIO
 {
     public class SocketIOEvent
     {
-        public string name { get; set; }
+        public string name { get; }
         public JSONObject data { get; set; }
 
         public SocketIOEvent(string name, JSONObject data = null)

@@ -62,13 +62,11 @@ namespace UnityEngine.Purchasing
     {
         public string id { get; private set; }
         public string storeSpecificId { get; private set; }
-        public ProductType type { get; private set; }
 
-        internal ProductDefinition(string id, string storeSpecificId, ProductType type)
+        internal ProductDefinition(string id, string storeSpecificId)
         {
             this.id = id;
             this.storeSpecificId = storeSpecificId;
-            this.type = type;
         }
     }
 
@@ -90,7 +88,7 @@ namespace UnityEngine.Purchasing
         {
             // The device is an Android one: the store id is Google Play's.
             string storeId = storeIDs == null ? null : storeIDs.For(GooglePlay.Name);
-            products.Add(new ProductDefinition(id, string.IsNullOrEmpty(storeId) ? id : storeId, type));
+            products.Add(new ProductDefinition(id, string.IsNullOrEmpty(storeId) ? id : storeId));
             return this;
         }
     }
@@ -139,7 +137,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
     }
 
     public interface IStoreListener
@@ -171,11 +168,6 @@ namespace UnityEngine.Purchasing
             {
                 this.listener = listener;
                 this.products = products;
-            }
-
-            public void InitiatePurchase(string productId)
-            {
-                InitiatePurchase(products.WithID(productId));
             }
 
             public void InitiatePurchase(Product product)

@@ -1,10 +1,8 @@
-// Stand-in for the Unity engine: CanvasGroup (alpha, interactable, blocksRaycasts of a UI subtree).
+// Stand-in for the Unity engine: CanvasGroup (the alpha of a UI subtree).
 namespace UnityEngine
 {
     public class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 }

@@ -13,8 +13,6 @@ namespace UnityEngine.UI
         {
             public string text { get; set; }
 
-            public OptionData() { }
-
             public OptionData(string text)
             {
                 this.text = text;

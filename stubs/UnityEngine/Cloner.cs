@@ -15,8 +15,8 @@ namespace UnityEngine
         internal static Object Instantiate(Object original, Transform parent)
         {
             if ((object)original == null || original.destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source == null) return CopyPlain(original);
+            // The scripts instantiate GameObjects and components only.
+            GameObject source = original as GameObject ?? ((Component)original).gameObject;
 
             // Objects first (so references can be remapped), then fields, then wake-up.
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
@@ -30,10 +30,11 @@ namespace UnityEngine
                 t.localRotation = source.transform.rotation;
             }
             foreach (var (from, to) in pairs)
-                for (Type type = from.GetType(); type != typeof(MonoBehaviour) && type != typeof(Behaviour) && type != typeof(Component) && type != typeof(Transform); type = type.BaseType)
-                    CopyFields(type, from, to, map);
-            foreach (var (from, to) in pairs)
+            {
+                for (Type type = from.GetType(); type != typeof(MonoBehaviour) && type != typeof(Behaviour) && type != typeof(Component); type = type.BaseType)
+                    CopyFields(type, from, to, map, 0);
                 if (from is Behaviour b) ((Behaviour)to).SetEnabledSilently(b.enabled);
+            }
             foreach (var (from, to) in pairs)
                 Lifecycle.Added(to);
             return original is GameObject ? copy : map[original];
@@ -68,7 +69,7 @@ namespace UnityEngine
         // The game's scripts copy their public and [SerializeField] fields, as the engine serializes them (other
         // fields keep what the new instance's initializers gave); the engine's own components (the stand-ins in
         // this assembly) copy their whole state except readonly fields.
-        private static void CopyFields(Type type, object from, object to, Dictionary<Object, Object> map)
+        private static void CopyFields(Type type, object from, object to, Dictionary<Object, Object> map, int depth)
         {
             bool engineType = type.Assembly == typeof(Cloner).Assembly;
             foreach (FieldInfo f in type.GetFields(All))
@@ -82,7 +83,7 @@ namespace UnityEngine
                     continue;
                 }
                 if (f.IsInitOnly || !(engineType || f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
-                f.SetValue(to, CopyValue(value, fresh, map, 0, engineType));
+                f.SetValue(to, CopyValue(value, fresh, map, depth, engineType));
             }
         }
 
@@ -115,9 +116,7 @@ namespace UnityEngine
             {
                 object copy = fresh != null && fresh.GetType() == type ? fresh : RuntimeHelpers.GetUninitializedObject(type);
                 for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
-                    foreach (FieldInfo f in t.GetFields(All))
-                        if (!f.IsNotSerialized && !f.IsLiteral && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField))))
-                            f.SetValue(copy, CopyValue(f.GetValue(value), f.GetValue(copy), map, depth + 1, false));
+                    CopyFields(t, value, copy, map, depth + 1);
                 return copy;
             }
             // Not serializable by the engine: the engine's components share it, the game's scripts keep their own.
@@ -131,16 +130,6 @@ namespace UnityEngine
             foreach (Delegate d in from.listeners)
                 if (d.Target is Object target && map.TryGetValue(target, out Object mapped))
                     to.listeners.Add(Delegate.CreateDelegate(d.GetType(), mapped, d.Method));
-        }
-
-        private static Object CopyPlain(Object original)
-        {
-            Object copy = (Object)RuntimeHelpers.GetUninitializedObject(original.GetType());
-            for (Type t = original.GetType(); t != null && t != typeof(object); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(All))
-                    if (!f.IsInitOnly && !f.IsLiteral) f.SetValue(copy, f.GetValue(original));
-            copy.name = original.name + "(Clone)";
-            return copy;
         }
     }
 }

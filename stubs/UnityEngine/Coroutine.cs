@@ -37,8 +37,7 @@ namespace UnityEngine
         {
             object w = waitFor;
             if (w == null) return true;
-            if (w is WaitForSeconds) return Time.timeAsDouble >= resumeAt;
-            if (w is WaitForSecondsRealtime) return Time.realtimeSinceStartupAsDouble >= resumeAt;
+            if (w is WaitForSeconds || w is WaitForSecondsRealtime) return Time.timeAsDouble >= resumeAt;
             if (w is CustomYieldInstruction c) return !c.keepWaiting;
             if (w is AsyncOperation a) return a.isDone;
             if (w is Coroutine co) return co.finished;
@@ -77,7 +76,7 @@ namespace UnityEngine
                 }
                 waitFor = y;
                 if (y is WaitForSeconds ws) resumeAt = Time.timeAsDouble + ws.seconds;
-                else if (y is WaitForSecondsRealtime wr) resumeAt = Time.realtimeSinceStartupAsDouble + wr.waitTime;
+                else if (y is WaitForSecondsRealtime wr) resumeAt = Time.timeAsDouble + wr.waitTime;
                 return;
             }
             if (!finished) Stop();

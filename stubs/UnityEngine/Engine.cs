@@ -36,8 +36,6 @@ namespace UnityEngine
         private static string persistentDataPath;
         private static string resourcesPath;
 
-        public static event Action<float> OnFrame;
-
         private static int mainThreadId = -1;
 
         // The thread that drives the engine (the first to call Build, LoadScene or Step).
@@ -209,7 +207,7 @@ namespace UnityEngine
                 if (mb.started && Live(mb)) Lifecycle.Call(mb, "LateUpdate");
             try
             {
-                OnFrame?.Invoke(deltaTime);
+                LeanTween.Update(deltaTime);
             }
             catch (Exception e)
             {
@@ -227,11 +225,6 @@ namespace UnityEngine
         private static bool Live(MonoBehaviour mb)
         {
             return !mb.destroyed && mb.awoken && mb.enabled && mb.gameObject.activeInHierarchy;
-        }
-
-        public static void Run(float seconds, float step = 1f / 30)
-        {
-            for (float t = 0; t < seconds; t += step) Step(step);
         }
 
         public static void RunUntil(Func<bool> done, float timeoutSeconds = 10, float step = 1f / 30)
@@ -265,17 +258,7 @@ namespace UnityEngine
             Input.Clear();
             Application.ClearLogHandlers();
             PlayerPrefs.Forget();
-            if (OnFrame != null)
-                foreach (Delegate d in OnFrame.GetInvocationList())
-                    if (!(d.Method.DeclaringType?.FullName ?? "").Contains("LeanTween")) OnFrame -= (Action<float>)d;
-            MethodInfo cancelAll = Type.GetType("LeanTween")?.GetMethod("cancelAll", Type.EmptyTypes);
-            try
-            {
-                cancelAll?.Invoke(null, null);
-            }
-            catch (TargetInvocationException)
-            {
-            }
+            LeanTween.cancelAll();
         }
 
         public static void PressKey(KeyCode key)
@@ -285,14 +268,18 @@ namespace UnityEngine
 
         public static void SendApplicationPause(bool paused)
         {
-            foreach (MonoBehaviour mb in behaviours.ToArray())
-                if (!mb.destroyed && mb.awoken) Lifecycle.Call(mb, "OnApplicationPause", paused);
+            SendToAwake("OnApplicationPause", paused);
         }
 
         public static void SendApplicationQuit()
         {
+            SendToAwake("OnApplicationQuit");
+        }
+
+        private static void SendToAwake(string message, params object[] args)
+        {
             foreach (MonoBehaviour mb in behaviours.ToArray())
-                if (!mb.destroyed && mb.awoken) Lifecycle.Call(mb, "OnApplicationQuit");
+                if (!mb.destroyed && mb.awoken) Lifecycle.Call(mb, message, args);
         }
 
         public static IEnumerable<T> FindAll<T>() where T : Component
@@ -334,9 +321,7 @@ namespace UnityEngine
                 {
                     Lifecycle.Disable(mb);
                     if (mb.awoken) Lifecycle.Call(mb, "OnDestroy");
-                    mb.StopAllCoroutines();
-                    invokes.RemoveAll(e => e.owner == mb);
-                    behaviours.Remove(mb);
+                    Unregister(mb);
                 }
                 c.gameObject.components.Remove(c);
                 c.destroyed = true;
@@ -351,15 +336,18 @@ namespace UnityEngine
             foreach (Component c in go.components)
             {
                 c.destroyed = true;
-                if (c is MonoBehaviour mb)
-                {
-                    mb.StopAllCoroutines();
-                    invokes.RemoveAll(e => e.owner == mb);
-                    behaviours.Remove(mb);
-                }
+                if (c is MonoBehaviour mb) Unregister(mb);
             }
             go.destroyed = true;
             objects.Remove(go);
+        }
+
+        // A destroyed behaviour's coroutines and invokes end, and frames no longer reach it.
+        private static void Unregister(MonoBehaviour mb)
+        {
+            mb.StopAllCoroutines();
+            invokes.RemoveAll(e => e.owner == mb);
+            behaviours.Remove(mb);
         }
     }
 }

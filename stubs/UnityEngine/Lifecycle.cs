@@ -47,18 +47,22 @@ namespace UnityEngine
             return null;
         }
 
-        internal static bool Has(MonoBehaviour mb, string name)
-        {
-            return Find(mb.GetType(), name, 0) != null;
-        }
-
         // A component was added to (or copied into) a GameObject.
         internal static void Added(Component c)
         {
             if (!(c is MonoBehaviour mb) || c.gameObject.isAsset) return;
             Engine.behaviours.Add(mb);
-            if (Engine.building > 0) Engine.pendingAwake.Add(mb);
-            else if (c.gameObject.activeInHierarchy) Wake(mb);
+            WakeOrQueue(mb);
+        }
+
+        // While a scene is being built, a behaviour not yet awake waits until all its objects exist.
+        private static void WakeOrQueue(MonoBehaviour mb)
+        {
+            if (Engine.building > 0 && !mb.awoken)
+            {
+                if (!Engine.pendingAwake.Contains(mb)) Engine.pendingAwake.Add(mb);
+            }
+            else Wake(mb);
         }
 
         internal static void Wake(MonoBehaviour mb)
@@ -86,14 +90,7 @@ namespace UnityEngine
         internal static void Activated(GameObject go)
         {
             if (go.isAsset) return;
-            foreach (MonoBehaviour mb in Behaviours(go, true))
-            {
-                if (Engine.building > 0 && !mb.awoken)
-                {
-                    if (!Engine.pendingAwake.Contains(mb)) Engine.pendingAwake.Add(mb);
-                }
-                else Wake(mb);
-            }
+            foreach (MonoBehaviour mb in Behaviours(go, true)) WakeOrQueue(mb);
         }
 
         internal static void Deactivated(GameObject go)

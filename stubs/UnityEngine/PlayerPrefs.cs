@@ -69,8 +69,6 @@ namespace UnityEngine
             return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture);
         }
 
-        public static string GetString(string key) { return GetString(key, ""); }
-
         public static string GetString(string key, string defaultValue)
         {
             return Read(key, "s") ?? defaultValue;
@@ -84,11 +82,6 @@ namespace UnityEngine
                 Values().Clear();
                 Persist();
             }
-        }
-
-        public static void Save()
-        {
-            lock (gate) Persist();
         }
 
         // Engine.Reset: drop the in-memory copy; the next call reads the file of the current data path.

@@ -19,10 +19,6 @@ namespace UnityEngine
         {
         }
 
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers)
-        {
-        }
-
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
@@ -77,13 +73,9 @@ namespace UnityEngine
 
         public string url { get; private set; }
 
-        public bool isDone { get { return done; } }
-
         public override bool keepWaiting { get { return !done; } }
 
         public string error { get { return done ? err : null; } }
-
-        public byte[] bytes { get { return done ? body : new byte[0]; } }
 
         public string text { get { return done ? Encoding.UTF8.GetString(body) : ""; } }
 
@@ -114,17 +106,10 @@ namespace UnityEngine
     {
         private readonly StringBuilder fields = new StringBuilder();
 
-        public Dictionary<string, string> headers { get; } = new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
-
         public void AddField(string fieldName, string value)
         {
             if (fields.Length > 0) fields.Append('&');
             fields.Append(Uri.EscapeDataString(fieldName)).Append('=').Append(Uri.EscapeDataString(value ?? ""));
-        }
-
-        public void AddField(string fieldName, int i)
-        {
-            AddField(fieldName, i.ToString());
         }
 
         public byte[] data { get { return Encoding.UTF8.GetBytes(fields.ToString()); } }
