@@ -25,6 +25,17 @@ public class LoginJobTests
             return World.Server.Store.Users.Find(u => u.FacebookId == facebookId);
     }
 
+    // A new social user signs in (with that command) and reaches Avatar; returns the social id.
+    static string NewUserAtAvatar(string signIn)
+    {
+        World.Boot("Login");
+        GameManager.isShowHowToPlay = true;
+        GameManager.PlayerGender = 1; GameManager.AvatarIndex = 0; GameManager.ProfileType = 1; GameManager.cameraImage = null;
+        World.Do(signIn);
+        UntilAvatarReady();
+        return Environment.GetEnvironmentVariable("SIGNIN_USER_ID");
+    }
+
     static void UntilAvatarReady()
     {
         World.Until(() => World.Scene == "Avatar" && AvatarScene.intance != null && AvatarScene.intance.maleList.Concat(AvatarScene.intance.femaleList).Any(m => m.activeSelf));
@@ -34,12 +45,7 @@ public class LoginJobTests
     [Fact]
     public void GoogleNewUserSignsUpAndIsLoggedInAgainAtLoginStart()
     {
-        World.Boot("Login");
-        string id = Environment.GetEnvironmentVariable("SIGNIN_USER_ID");
-        GameManager.isShowHowToPlay = true;
-        GameManager.PlayerGender = 1; GameManager.AvatarIndex = 0; GameManager.ProfileType = 1; GameManager.cameraImage = null;
-        World.Do("call GoogleManager LoginGoogle");
-        UntilAvatarReady();
+        string id = NewUserAtAvatar("call GoogleManager LoginGoogle");
         Assert.Equal("GOOGLE_" + id, GameManager.SocialId);
         Assert.Equal(id.Substring(0, 10), GameManager.MobileNumber);
         Assert.Equal("Test Player", AvatarScene.intance.nameInput.text);
@@ -70,12 +76,7 @@ public class LoginJobTests
     [Fact]
     public void AvatarChoicesPhotoSignUpAndProfileEdit()
     {
-        World.Boot("Login");
-        string id = Environment.GetEnvironmentVariable("SIGNIN_USER_ID");
-        GameManager.isShowHowToPlay = true;
-        GameManager.PlayerGender = 1; GameManager.AvatarIndex = 0; GameManager.ProfileType = 1; GameManager.cameraImage = null;
-        World.Do("call FBManger LoginFB");
-        UntilAvatarReady();
+        string id = NewUserAtAvatar("call FBManger LoginFB");
         AvatarScene a = AvatarScene.intance;
         Assert.True(a.maleList[0].activeSelf);
         World.Do("call AvatarScene OnPre");
