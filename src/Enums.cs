@@ -32,7 +32,8 @@ public enum CardValue
 }
 
 /// <summary>
-/// Hand ranks in ascending order; a hand's points are the rank times 3000 plus its tiebreak.
+/// Hand ranks in ascending order; a hand's points are the rank times 6000 plus its tiebreak,
+/// which never reaches the next band.
 /// </summary>
 public enum HandType
 {

@@ -67,9 +67,9 @@ public class SimpleGame
         if (getNumOfSameCard() == 3)
         {
             result.handType = HandType.Trail;
-            // Each hand type adds a band 3000 wide on top of a tiebreak. The largest tiebreak, 14
-            // + 14*14 + 14*210 = 3150, can still go past one band.
-            result.point = (int)result.handType * 3000 + getTotalPoint();
+            // Each hand type adds a band 6000 wide on top of a tiebreak; the largest tiebreak, the
+            // doubled A-2-3 run (5968), stays inside one band.
+            result.point = (int)result.handType * 6000 + getTotalPoint();
             result.description = result.handType.ToString() + " of " + cards[1].ToString();
         }
         // Pure Sequence
@@ -77,21 +77,21 @@ public class SimpleGame
         {
             result.handType = HandType.PureSequence;
             // A-2-3 sorts as 2, 3, A; its tiebreak is doubled so it beats every other run.
-            result.point = (int)result.handType * 3000 + (getTotalPoint() * (isA23() ? 2 : 1));
+            result.point = (int)result.handType * 6000 + (getTotalPoint() * (isA23() ? 2 : 1));
             result.description = result.handType.ToString();
         }
         // Sequence
         else if (isSequence())
         {
             result.handType = HandType.Sequence;
-            result.point = (int)result.handType * 3000 + (getTotalPoint() * (isA23() ? 2 : 1));
+            result.point = (int)result.handType * 6000 + (getTotalPoint() * (isA23() ? 2 : 1));
             result.description = result.handType.ToString();
         }
         // Color
         else if (isColor())
         {
             result.handType = HandType.Color;
-            result.point = (int)result.handType * 3000 + getTotalPoint();
+            result.point = (int)result.handType * 6000 + getTotalPoint();
             result.description = result.handType.ToString() + " of " + cards[2].ToString();
         }
         // Pair
@@ -100,14 +100,14 @@ public class SimpleGame
             result.handType = HandType.Pair;
             // After sorting, the middle card always belongs to the pair, so adding it times 50
             // ranks pairs by their pair value first.
-            result.point = (int)result.handType * 3000 + ((cards[0].Point) + (cards[1].Point) + (cards[2].Point)) + (cards[1].Point * 50);
+            result.point = (int)result.handType * 6000 + ((cards[0].Point) + (cards[1].Point) + (cards[2].Point)) + (cards[1].Point * 50);
             result.description = result.handType.ToString() + " of " + cards[1].ToString();
         }
         // High Card
         else
         {
             result.handType = HandType.HighCard;
-            result.point = (int)result.handType * 3000 + (getTotalPoint());
+            result.point = (int)result.handType * 6000 + (getTotalPoint());
             result.description = result.handType.ToString() + " of " + cards[2].ToString();
         }
     }

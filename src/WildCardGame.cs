@@ -21,6 +21,7 @@ public class WildCardGame : SimpleGame
         cards = c;
         sortCard();
         doBestPossible();
+        sortCard();
         calculateResult();
         ArrageByBaseCard();
     }

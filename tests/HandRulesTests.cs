@@ -37,6 +37,18 @@ public class HandRulesTests
     }
 
     [Fact]
+    public void NoTiebreakReachesTheNextHandType()
+    {
+        int aceHigh = Simple(C(CardType.Spade, CardValue.Ace), C(CardType.Diamond, CardValue.King), C(CardType.Club, CardValue.Five));
+        int lowPair = Simple(C(CardType.Heart, CardValue.Two), C(CardType.Club, CardValue.Two), C(CardType.Diamond, CardValue.Three));
+        Assert.True(aceHigh < lowPair);
+
+        int a23 = Simple(C(CardType.Heart, CardValue.Ace), C(CardType.Diamond, CardValue.Two), C(CardType.Club, CardValue.Three));
+        int lowPure = Simple(C(CardType.Heart, CardValue.Five), C(CardType.Heart, CardValue.Six), C(CardType.Heart, CardValue.Seven));
+        Assert.True(a23 < lowPure);
+    }
+
+    [Fact]
     public void WildCardsMakeTheBestHand()
     {
         var wild = new List<CardValue> { CardValue.Four };
@@ -44,6 +56,10 @@ public class HandRulesTests
         var one = new WildCardGame(Hand(C(CardType.Club, CardValue.Five), C(CardType.Spade, CardValue.Six), C(CardType.Heart, CardValue.Four)), wild);
         Assert.Equal(HandType.Sequence, one.result.handType);
         Assert.Contains(one.cards, c => c.Value == CardValue.Seven);
+
+        var middle = new WildCardGame(Hand(C(CardType.Club, CardValue.Four), C(CardType.Heart, CardValue.Eight), C(CardType.Heart, CardValue.Ten)), wild);
+        Assert.Equal(HandType.PureSequence, middle.result.handType);
+        Assert.True(middle.result.point > Simple(C(CardType.Club, CardValue.Nine), C(CardType.Heart, CardValue.Ten), C(CardType.Spade, CardValue.Jack)));
 
         var onePair = new WildCardGame(Hand(C(CardType.Club, CardValue.Nine), C(CardType.Spade, CardValue.Nine), C(CardType.Heart, CardValue.Four)), wild);
         Assert.Equal(HandType.Trail, onePair.result.handType);
