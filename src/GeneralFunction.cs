@@ -57,10 +57,10 @@ public class GeneralFunction : MonoBehaviour
         Input.multiTouchEnabled = false;
 
         GameManager.logFilePath = Application.persistentDataPath + "/logfile.txt";
+        if (!File.Exists(GameManager.logFilePath))
+            File.WriteAllText(GameManager.logFilePath, string.Empty);
 
-        // Every Unity log line is appended to the file, but only if the file already exists; this
-        // handler never creates it, so logging to disk stays off until something else creates the
-        // file.
+        // Every Unity log line is appended to the file, which is created empty above when missing.
         Application.logMessageReceived += delegate (string condition, string stackTrace, LogType type)
         {
             if (File.Exists(GameManager.logFilePath))
@@ -447,6 +447,7 @@ public class GeneralFunction : MonoBehaviour
         else
         {
             GameManager.isLogin = false;
+            StopSocket();
             LoadSceneByName("Login");
             showToast(d.Message, 7.0f);
         }
@@ -550,6 +551,7 @@ public class GeneralFunction : MonoBehaviour
             else
             {
                 GameManager.isLogin = false;
+                StopSocket();
                 LoadSceneByName("Login");
                 showToast(obj.Message, 7.0f);
             }
@@ -564,13 +566,14 @@ public class GeneralFunction : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears the in-memory player state and shows the loading view. It also signs out of Facebook
-    /// or Google, whichever provider was used for a social login.
+    /// Clears the in-memory player state, closes the socket and shows the loading view. It also
+    /// signs out of Facebook or Google, whichever provider was used for a social login.
     /// </summary>
     public void ResetUserData()
     {
         intance.loadingView1.SetActive(true);
         GameManager.isLogin = false;
+        StopSocket();
         GameManager.AvatarIndex = 0;
         GameManager.cameraImage = null;
         GameManager.socialImage = null;

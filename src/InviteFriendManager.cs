@@ -67,6 +67,8 @@ public class InviteFriendManager : MonoBehaviour
         if (item.bootAmount * 128 > GameManager.CurrentCurrency)
         {
             GeneralFunction.intance.showToast(LocalizationManager.intance.getStringWithFont("You don't have sufficient chips. Please buy chips."));
+            if (HomeScene.intance != null)
+                HomeScene.intance.UpdateGUI();
             return;
         }
         GameManager.goToInvitation = true;

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// A dialog on its own GameObject. Open and Close play a short scale animation; the Forcefully
 /// versions show or hide at once (used where popups switch every turn). isOpen changes at once in
-/// both cases. current is the popup opened last.
+/// both cases. current is the popup opened last with Open.
 /// </summary>
 public class Popup : MonoBehaviour
 {
@@ -21,6 +21,7 @@ public class Popup : MonoBehaviour
     public void Open()
     {
         OpenForcefully();
+        current = this;
         transform.localScale = Vector3.one * 0.8f;
         LeanTween.scale(gameObject, Vector3.one, animationTime).setIgnoreTimeScale(true);
     }
@@ -31,7 +32,6 @@ public class Popup : MonoBehaviour
         closing = false;
         transform.localScale = Vector3.one;
         gameObject.SetActive(true);
-        current = this;
     }
 
     public void Close()

@@ -598,8 +598,8 @@
 
      /// <summary>
      /// Sends the whole log file as Base64 inside the encrypted payload. networkError is not
-     /// touched and nothing is logged through PrintWWWLog. A missing log file throws before the
-     /// request is sent.
+     /// touched and nothing is logged through PrintWWWLog. GeneralFunction.Awake creates the log
+     /// file, so it is there to read.
      /// </summary>
      public IEnumerator sendLogWebService()
      {

@@ -134,7 +134,7 @@ public class HomeJobTests
     public void HomeTenTapsSendLogThenLanguageRateAndLogout()
     {
         User u = ToHome();
-        File.WriteAllText(GameManager.logFilePath, "test log");
+        Assert.True(File.Exists(GameManager.logFilePath));
         for (int i = 1; i <= 9; i++)
             World.Do("call HomeScene SendLogFile");
         Assert.Equal("1", World.Toast());

@@ -137,7 +137,7 @@ public class InviteJobTests
         World.Until(() => World.Scene == "GameScene" && pushed.SeatOf(me) != null && GameManager.RoomId == pushed.RoomId);
     }
 
-    // Rule: accepting needs boot x 128 chips; a refused invitation is removed with a toast and no join.
+    // Rule: accepting needs boot x 128 chips; a refused invitation is removed with a toast, no join and Home's count refreshed.
     [Fact]
     public void AcceptingNeedsAtLeast128BootsOfChipsAndARefusedInvitationIsGone()
     {
@@ -156,6 +156,8 @@ public class InviteJobTests
         Assert.False(GameManager.goToInvitation);
         Assert.Contains("sufficient chips", World.Toast());
         Assert.Equal("HomeScene", World.Scene);
+        Assert.Equal("0", HomeScene.intance.invitationText.text);
+        Assert.False(HomeScene.intance.invitationContainer.activeSelf);
 
         World.Do(Link(Invitation("700002", 500, 0, "Fair", "1")));
         World.Until(() => m.invitationList.Count == 1);

@@ -118,6 +118,25 @@ public class SessionJobTests
         Assert.Equal("User not found. Please login again.", World.Toast());
     }
 
+    // Logging out closes the socket, so the next account's Home connects and logs in again; the first user is offline.
+    [Fact]
+    public void LoggingOutThenInAsAnotherUserLogsTheNewUserIn()
+    {
+        User first = SignIn(true);
+        UntilHomeIdle(first);
+        World.Do("call HomeScene Logout");
+        World.Until(() => World.Scene == "Login");
+        string sid = World.NewSocialId();
+        User second;
+        lock (World.Server.Store.Lock)
+            second = World.Server.Store.NewUser("Asha", sid, 0, 0);
+        Environment.SetEnvironmentVariable("SIGNIN_USER_ID", sid);
+        World.Do("call FBManger LoginFB");
+        UntilHomeIdle(second);
+        Assert.Equal(second.UserId.ToString(), GameManager.UserId);
+        Assert.Null(first.SocketId);
+    }
+
     // UPDATECHIPS refreshes the chips and Home; UNAUTHORIZED resets the user and goes to Login with the server's message.
     [Fact]
     public void UpdateChipsAndUnauthorizedPushes()
@@ -203,6 +222,29 @@ public class SessionJobTests
         World.Do("key escape");
         World.Until(() => World.Scene == "Login");
         Assert.False(Engine.QuitRequested);
+    }
+
+    // Escape at the table on my own turn, my move panel up, opens the back menu and closes it again.
+    [Fact]
+    public void EscapeOnMyTurnAtTheTableTogglesTheBackMenu()
+    {
+        TableJobTests.Capture();
+        try
+        {
+            User[] s = TableJobTests.Sit(0, 0, 2);
+            TableJobTests.StartRound(s);
+            World.Run(3);
+            TableJobTests.Turn(TableJobTests.Me, s[2], 5, 100);
+            Assert.True(((MyPlayerController)GameScene.intance.myPlayer).playerUI2.isOpen);
+            World.Do("key escape");
+            Assert.True(GameScene.intance.backMenuPopup.isOpen);
+            World.Do("key escape");
+            Assert.False(GameScene.intance.backMenuPopup.isOpen);
+        }
+        finally
+        {
+            TableJobTests.Release();
+        }
     }
 
     // Confirm dialog: labels, each button closes and runs only its own action, old listeners are dropped; toasts restart their fade.
