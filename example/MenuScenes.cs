@@ -78,5 +78,6 @@ public static partial class Host
 
         ShareDialoagManager sd = Add<ShareDialoagManager>("ShareDialoagManager");
         UnderPrefix(sd, "ECD_Dialog", "ECD_");
+        Wire(sd.SD_EnterCodeBtn, sd.ECD_Dialog.Open);
     }
 }

@@ -129,6 +129,8 @@ public static partial class Host
             g.variationDescription.SetActive(false);
             Under(g, "variationDescription", "variationInfoText");
             g.myCards = Many<CardObject>("myCard", 3, g.myCardPopup.transform).ToArray();
+            // The scene holds the my-cards popup's cards face up.
+            foreach (CardObject c in g.myCards) SetField(c, "_isOpen", true);
             g.varitioanInfoString = new List<string>(VariationInfo);
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using TMPro;
 using Xunit;
 using T = TableJobTests;
@@ -45,6 +46,8 @@ public class MovesJobTests : IDisposable
         T.Turn(T.Me, s[2], 3, 200);
         AssertMove(Move("seeBtn"), 4, 200);
         Assert.True(Me.isCardSeen && !Me.seeBtn.gameObject.activeSelf);
+        string shown = World.Do("call MyPlayerController showMyCardUI");
+        Assert.Equal(3, shown.Split('\n').Count(l => l.Contains("/myCard") && l.Contains("[card] ")));
         Assert.Equal(99800, Me.playerChips);
         Assert.Equal("Chaal 200", Chaal);
         AssertMove(Move("raiseBtn"), 3, 400);

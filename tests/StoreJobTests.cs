@@ -99,6 +99,8 @@ public class StoreJobTests
         World.Do("call ShareDialoagManager OnInviteCodeSubmit");
         Assert.Equal("Please enter code to submit", World.Toast());
         long silver = Chips(u), inviterSilver = Chips(inviter);
+        World.Do("tap ShareDialoagManager SD_EnterCodeBtn");
+        Assert.True(sd.ECD_Dialog.isOpen);
         World.Do("set ShareDialoagManager ECD_InviteCode " + inviter.InviteCode);
         World.Do("call ShareDialoagManager OnInviteCodeSubmit");
         World.Until(() => GameManager.isInvited);

@@ -154,19 +154,17 @@ public class TableJobTests : IDisposable
     public void TableRejoinMidRoundRestoresStatusesTurnTimerAndVariationChoice()
     {
         User[] s = Sit(0, 0, 2);
-        GameScene g = GameScene.intance;
-        JsonObject room;
-        lock (World.Server.Store.Lock)
-            room = World.Server.Store.RoomJson(World.Server.Store.RoomOf(Me));
-        int[] status = { 2, 3, 5 }, last = { 0, 200, 100 };
-        foreach (JsonNode u in room["UserData"].AsArray())
+        string roomId = GameManager.RoomId;
+        Func<string, GameScene> rejoin = json =>
         {
-            u["PlayerStatus"] = status[(int)u["SitIndex"]];
-            u["PlayerLastAmount"] = last[(int)u["SitIndex"]];
-        }
-        room["GameStatus"] = 2; room["PotAmount"] = 700; room["CurrentPlayerSitIndex"] = 1; room["Timer"] = 10; room["DealSitIndex"] = 2;
-        Action setup = () => typeof(GameScene).GetMethod("SetupGame", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(g, new object[] { new JSONObject(room.ToJsonString()) });
-        setup();
+            GameScene old = GameScene.intance;
+            World.Server.SetRoom(roomId, json.Replace('\'', '"'));
+            GeneralFunction.intance.LoadSceneWithLoadingScreen("GameScene");
+            World.Until(() => GameScene.intance != old && GameScene.intance.myPlayer.playerId == Me.UserId.ToString());
+            return GameScene.intance;
+        };
+        GameScene g = rejoin("{'GameStatus':2,'PotAmount':700,'CurrentPlayerSitIndex':1,'Timer':10,'DealSitIndex':2,'UserData':[{'SitIndex':0,'PlayerStatus':2},"
+            + "{'SitIndex':1,'PlayerStatus':3,'PlayerLastAmount':200,'Cards':" + Cards(14, 3, 9) + "},{'SitIndex':2,'PlayerStatus':5,'PlayerLastAmount':100}]}");
         World.Run(0.3f);
         MyPlayerController me = (MyPlayerController)g.myPlayer;
         Assert.True(P(s[0]).isPacked);
@@ -177,8 +175,7 @@ public class TableJobTests : IDisposable
         Assert.Equal(28f / 38, g.timerFill.fillAmount, 3);
         Assert.Equal(P(s[2]).dealCoinPosition.position, g.dealCoin.transform.position);
 
-        room["GameStatus"] = 3; room["Timer"] = 5; room["DealSitIndex"] = 0;
-        setup();
+        rejoin("{'GameStatus':3,'Timer':5,'DealSitIndex':0,'CurrentPlayerSitIndex':0}");
         World.Run(0.1f);
         Assert.True(VariationPopupManager.intance.variationPopup.isOpen);
         Assert.Equal("15", VariationPopupManager.intance.otherTimerText.text);

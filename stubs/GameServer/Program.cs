@@ -11,7 +11,7 @@ using Microsoft.Extensions.Logging;
 
 public class GameServerHost
 {
-    const string Usage = "Commands: push <UserId|*> <EVENT> <json> | maintenance on|off | quit";
+    const string Usage = "Commands: push <UserId|*> <EVENT> <json> | room <RoomId> <json> | maintenance on|off | quit";
     public int Port { get; private set; }
     public string BaseUrl { get; private set; } // http://127.0.0.1:<port>/
     public Store Store { get; private set; }
@@ -45,6 +45,13 @@ public class GameServerHost
         return Sockets.Push(userId, evt, JsonNode.Parse(json).AsObject());
     }
 
+    // Sets what the room's join replies carry from then on: its fields, and in UserData each seat's fields by SitIndex.
+    public void SetRoom(string roomId, string json)
+    {
+        lock (Store.Lock)
+            Store.Rooms[roomId].JoinState = JsonNode.Parse(json).AsObject();
+    }
+
     public void Stop()
     {
         app.StopAsync().GetAwaiter().GetResult();
@@ -69,6 +76,11 @@ public class GameServerHost
                 {
                     string json = parts.Length > 3 ? parts[3] : "{}";
                     Console.WriteLine("pushed " + parts[2] + " to " + host.Push(parts[1], parts[2], json) + " socket(s)");
+                }
+                else if (parts[0] == "room" && parts.Length >= 3)
+                {
+                    host.SetRoom(parts[1], line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries)[2]);
+                    Console.WriteLine("room " + parts[1] + " set for its join replies");
                 }
                 else if (parts[0] == "maintenance" && parts.Length == 2)
                 {

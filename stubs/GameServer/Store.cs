@@ -31,6 +31,8 @@ public class Room
     public long RoomType, BootAmount, CurrencyType;
     public Seat[] Seats = new Seat[5];
     public DateTime Created = DateTime.Now;
+    // What the console's room command set for join replies: room fields, and in UserData seat fields by SitIndex.
+    public JsonObject JoinState = new JsonObject();
 
     public int Count { get { int n = 0; foreach (Seat s in Seats) if (s != null) n++; return n; } }
     public Seat SeatOf(User u) { foreach (Seat s in Seats) if (s != null && s.User == u) return s; return null; }
@@ -150,7 +152,7 @@ public class Store
         foreach (Seat s in r.Seats)
             if (s != null)
                 users.Add(SeatJson(r, s));
-        return new JsonObject
+        JsonObject json = new JsonObject
         {
             ["RoomId"] = r.RoomId, ["RoomType"] = r.RoomType, ["BootAmount"] = r.BootAmount, ["CurrencyType"] = r.CurrencyType,
             ["VariationType"] = 0, ["GameStatus"] = 1, ["PotAmount"] = 0, ["CurrentPlayerSitIndex"] = 0,
@@ -158,5 +160,17 @@ public class Store
             ["PlayerTurnTime"] = 40000, ["Joker"] = new JsonObject { ["Type"] = 1, ["Value"] = 2 }, ["DealerId"] = 0,
             ["DealSitIndex"] = 0, ["Timer"] = 0, ["UserData"] = users,
         };
+        foreach (KeyValuePair<string, JsonNode> kv in r.JoinState)
+        {
+            if (kv.Key != "UserData")
+                json[kv.Key] = kv.Value?.DeepClone();
+            else
+                foreach (JsonNode set in kv.Value.AsArray())
+                    foreach (JsonNode seat in users)
+                        if ((int)seat["SitIndex"] == (int)set["SitIndex"])
+                            foreach (KeyValuePair<string, JsonNode> f in set.AsObject())
+                                seat[f.Key] = f.Value?.DeepClone();
+        }
+        return json;
     }
 }
