@@ -10,7 +10,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The typed commands: call, tap, set, show, key, pause, resume, link, photo, wait, quit.
+/// The typed commands: call, tap, set, show, key, pause, resume, link, photo, quit (Program runs wait).
 /// Each returns what it printed; texts of the active UI that a command changed are listed after it.
 /// </summary>
 public static partial class Host
@@ -55,12 +55,6 @@ public static partial class Host
                     string path = w.Length > 1 ? Rest(line, 1) : null;
                     NativeCamera.PhotoPath = path;
                     outp.AppendLine("picked photo: " + (path ?? "none (cancel)"));
-                    break;
-                case "wait":
-                    float s = float.Parse(w[1], CultureInfo.InvariantCulture);
-                    // Simulated frames, with a short sleep each so network replies can arrive.
-                    Engine.RunUntil(() => false, s);
-                    outp.AppendLine("waited " + s + " s");
                     break;
                 case "quit":
                     return "quit" + Environment.NewLine;

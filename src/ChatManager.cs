@@ -10,7 +10,6 @@ public class ChatManager : MonoBehaviour
     public static ChatManager intance;
 
     public TextMeshProUGUI chatLogText;
-    public int maxLogLines = 30;
 
     void Awake()
     {
@@ -23,8 +22,6 @@ public class ChatManager : MonoBehaviour
     /// </summary>
     public void SendMessagePrivate(string userId, string socketId, string message)
     {
-        if (message == null || message.Trim().Length == 0)
-            return;
         JSONObject data = new JSONObject();
         data.AddField("UserId", GameManager.UserId);
         data.AddField("ReceiverId", userId);
@@ -35,15 +32,10 @@ public class ChatManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Adds a line to the chat log, keeping the last maxLogLines lines.
+    /// Adds a line to the chat log.
     /// </summary>
     public void OnRecivedMessaga(string text)
     {
-        string log = chatLogText.text;
-        log = string.IsNullOrEmpty(log) ? text : log + "\n" + text;
-        string[] lines = log.Split('\n');
-        if (lines.Length > maxLogLines)
-            log = string.Join("\n", lines, lines.Length - maxLogLines, maxLogLines);
-        chatLogText.text = log;
+        chatLogText.text = string.IsNullOrEmpty(chatLogText.text) ? text : chatLogText.text + "\n" + text;
     }
 }

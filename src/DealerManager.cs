@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
@@ -37,7 +36,7 @@ public class DealerManager : MonoBehaviour
             if (currentDealerModel != null)
                 Destroy(currentDealerModel);
             currentDealerId = GameManager.RoomDealerId;
-            string path = dealerModelPaths[(int)(Math.Abs(currentDealerId) % dealerModelPaths.Count)];
+            string path = dealerModelPaths[(int)(currentDealerId % dealerModelPaths.Count)];
             currentDealerModel = Instantiate(Resources.Load<GameObject>(path), dealerContainer);
             currentDealerObject = currentDealerModel.GetComponentInChildren<Dealer>();
         }

@@ -50,8 +50,7 @@ public class LocalizationManager : MonoBehaviour
 
     public void setupLanguage(int index)
     {
-        if (index >= 0 && index < fonts.Count)
-            currentLanguageIndex = index;
+        currentLanguageIndex = index;
     }
 
     /// <summary>
@@ -61,7 +60,7 @@ public class LocalizationManager : MonoBehaviour
     {
         int index = currentLanguageIndex;
         List<string> values;
-        if (index <= 0 || index >= fonts.Count || !strings.TryGetValue(english, out values) || index >= values.Count)
+        if (index <= 0 || !strings.TryGetValue(english, out values))
             return english;
         if (string.IsNullOrEmpty(fonts[index]))
             return values[index];

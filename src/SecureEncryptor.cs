@@ -53,13 +53,8 @@ public class SecureEncryptor
         if (string.IsNullOrEmpty(cipherText))
             return defaultValue;
         long value;
-        try
-        {
-            if (long.TryParse(Decrypt(cipherText), NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
-                return value;
-        }
-        catch (FormatException) { }
-        catch (CryptographicException) { }
+        if (long.TryParse(Decrypt(cipherText), NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
+            return value;
         return defaultValue;
     }
 
@@ -78,13 +73,7 @@ public class SecureEncryptor
         string stored = PlayerPrefs.GetString(key, string.Empty);
         if (stored.Length == 0)
             return defaultValue;
-        try
-        {
-            return Decrypt(stored);
-        }
-        catch (FormatException) { }
-        catch (CryptographicException) { }
-        return defaultValue;
+        return Decrypt(stored);
     }
 
     public void SetString(string key, string value)

@@ -14,15 +14,6 @@ public class HomeJobTests
 
     private static User ToHome(long silver = 100000, long gender = 1) { return World.SignInAtHome("Home Tester", silver, gender); }
 
-    private static string Console(Action a)
-    {
-        TextWriter old = System.Console.Out;
-        StringWriter w = new StringWriter();
-        System.Console.SetOut(w);
-        try { a(); } finally { System.Console.SetOut(old); }
-        return w.ToString();
-    }
-
     [Fact]
     public void HomeShowsProfileAndDailyBonusThenSimplePlayJoinsTable()
     {
@@ -149,20 +140,12 @@ public class HomeJobTests
         Assert.False(HomeScene.intance.settingLanguageToggles[0].isOn);
         Assert.NotEqual(NoChips, LocalizationManager.intance.getStringWithFont(NoChips));
 
-        Assert.Contains("OpenURL " + GameManager.storeURL, Console(() => World.Do("call HomeScene OnRateNow")));
+        Assert.Contains("OpenURL " + GameManager.storeURL, World.Printed(() => World.Do("call HomeScene OnRateNow")));
 
         World.Do("call HomeScene Logout");
         World.Until(() => World.Scene == "Login");
         Assert.False(GameManager.isLogin);
         Assert.Equal(string.Empty, GameManager.PlayerName);
-    }
-
-    [Fact]
-    public void HomeHowToPlayOpensTheDemoTable()
-    {
-        ToHome();
-        World.Do("call HomeScene OpenHowToPlay");
-        World.Until(() => World.Scene == "HowToPlay");
     }
 
     [Fact]
@@ -264,7 +247,7 @@ public class HomeJobTests
         SoundSetting s = SoundSetting.intance;
         AudioClip clip = new AudioClip { name = "chip" };
         Action all = () => { s.Vibrate(); s.playEffectSound(clip); s.playPlayerTurnSound(clip); s.TTS("Hello"); };
-        string on = Console(all);
+        string on = World.Printed(all);
         Assert.Contains("[Handheld] Vibrate", on);
         Assert.Equal(2, on.Split("[sound] chip").Length - 1);
         Assert.Contains("Speak: Hello", on);
@@ -272,7 +255,7 @@ public class HomeJobTests
         World.Do("tap SoundSetting disableAllToggle");
         Assert.Equal("vibrationToggle is not interactable", World.Do("tap SoundSetting vibrationToggle").Trim());
         Assert.False(s.ttsToggle.interactable || s.effectSoundToggle.interactable || s.playerTurnSoundToggle.interactable);
-        string off = Console(all);
+        string off = World.Printed(all);
         Assert.DoesNotContain("Vibrate", off);
         Assert.DoesNotContain("[sound]", off);
         Assert.DoesNotContain("Speak", off);
@@ -280,6 +263,6 @@ public class HomeJobTests
 
         World.Do("tap SoundSetting disableAllToggle");
         Assert.True(s.vibrationToggle.interactable);
-        Assert.Contains("[Handheld] Vibrate", Console(all));
+        Assert.Contains("[Handheld] Vibrate", World.Printed(all));
     }
 }

@@ -8,12 +8,7 @@ public class HowToPlayJobTests
     [Fact]
     public void FirstLoginOpensTheDemoTableWhosePagesLeadHome()
     {
-        string sid = World.NewSocialId();
-        User me;
-        lock (World.Server.Store.Lock)
-            me = World.Server.Store.NewUser("Learner", sid, 1, 0);
-        World.Boot("Login", sid);
-        World.Do("call FBManger LoginFB");
+        User me = World.SignIn("Learner", false);
         World.Until(() => World.Scene == "HowToPlay" && HowToPlay.intance != null);
         World.Run(0.5f);
 
@@ -21,6 +16,7 @@ public class HowToPlayJobTests
         Assert.True(GameManager.isShowHowToPlay);
         Assert.True(h.myPlayer.isActive);
         Assert.Equal(me.UserId.ToString(), h.myPlayer.playerId);
+        Assert.Equal(me.Silver, GameManager.Silver);
         Assert.Equal(new[] { true, false, true, false, false }, h.players.ConvertAll(p => p.isActive).ToArray());
 
         TutorialManager t = Engine.FindAll<TutorialManager>().First();

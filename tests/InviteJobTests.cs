@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -10,32 +9,18 @@ public class InviteJobTests
     // A known Facebook user with those friends at Home.
     static User SignInAtHome(string friendIds)
     {
-        string sid = World.NewSocialId();
         User me;
-        lock (World.Server.Store.Lock)
-            me = World.Server.Store.NewUser("Host", sid, 1, 0);
         Environment.SetEnvironmentVariable("SIGNIN_FRIEND_IDS", friendIds);
         try
         {
-            World.Boot("Login", sid);
-            GameManager.isShowHowToPlay = true;
-            World.Do("call FBManger LoginFB");
-            World.Until(() => World.Scene == "HomeScene" && me.SocketId != null && !GeneralFunction.intance.loadingView1.activeSelf);
+            me = World.SignIn("Host");
+            World.UntilHome(me);
         }
         finally
         {
             Environment.SetEnvironmentVariable("SIGNIN_FRIEND_IDS", null);
         }
         return me;
-    }
-
-    static List<string> Logs(Action act)
-    {
-        List<string> lines = new List<string>();
-        Application.LogCallback cb = (m, s, t) => lines.Add(m);
-        Application.logMessageReceived += cb;
-        try { act(); } finally { Application.logMessageReceived -= cb; }
-        return lines;
     }
 
     // Job 9: friends from the Facebook list that are online are listed (seated ones not selectable), invited, and the code shared.
@@ -79,12 +64,13 @@ public class InviteJobTests
         Assert.Equal(100, got.bootAmount);
         Assert.Equal("Host", got.playerName);
 
-        List<string> shared = Logs(() =>
+        // Each printed share, from its prefix to the next one.
+        string[] shared = System.Text.RegularExpressions.Regex.Split(World.Printed(() =>
         {
             World.Do("call InviteFriendPopup onShareTableCode");
             World.Do("call InviteFriendPopup onShareOnWhatsAppTableCode");
             World.Do("call InviteFriendPopup onShareOnFBTableCode");
-        });
+        }), "(?=Share: |Share on WhatsApp: |FB share link: )");
         foreach (string prefix in new[] { "Share: ", "Share on WhatsApp: ", "FB share link: " })
             Assert.Contains(shared, l => l.StartsWith(prefix) && l.Contains("inviteData"));
         Assert.Contains(shared, l => l.StartsWith("Share: ") && l.Contains("Table code : " + room.RoomId));

@@ -95,6 +95,7 @@ public class LoginJobTests
         World.Do("photo " + png);
         World.Do("call AvatarScene OnCameraBtn");
         World.Run(0.1f);
+        File.Delete(png);
         Texture photo = a.profileImage1.texture;
         Assert.Equal(4, photo.width);
         Assert.Equal(4, photo.height);

@@ -7,9 +7,9 @@ using T = TableJobTests;
 // Job 7: my moves at the table (MyPlayerController), their amounts and limits, and answering a side show.
 public class MovesJobTests : IDisposable
 {
-    public MovesJobTests() { T.Capture(); }
+    public MovesJobTests() { World.Capture(); }
 
-    public void Dispose() { T.Release(); }
+    public void Dispose() { World.Release(); }
 
     static MyPlayerController Me { get { return (MyPlayerController)GameScene.intance.myPlayer; } }
 

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -7,56 +6,12 @@ using Xunit;
 // Jobs 4 and 19: socket login and routing, keeping the session.
 public class SessionJobTests
 {
-    // A known Facebook user signs in; the socket's LOGIN reply routes from there.
-    static User SignIn(bool howToPlaySeen, Action<Store, User> serverSide = null)
-    {
-        string sid = World.NewSocialId();
-        User me;
-        lock (World.Server.Store.Lock)
-        {
-            me = World.Server.Store.NewUser("Kiran", sid, 1, 0);
-            if (serverSide != null) serverSide(World.Server.Store, me);
-        }
-        World.Boot("Login", sid);
-        GameManager.isShowHowToPlay = howToPlaySeen;
-        GameManager.ProfileType = 1;
-        World.Do("call FBManger LoginFB");
-        return me;
-    }
-
-    static void UntilHomeIdle(User me)
-    {
-        World.Until(() => World.Scene == "HomeScene" && me.SocketId != null && HomeScene.intance != null && !GeneralFunction.intance.loadingView1.activeSelf);
-    }
-
-
-    static string ServerLog(Action<Func<string>> act)
-    {
-        TextWriter old = Console.Out;
-        StringWriter sw = new StringWriter();
-        TextWriter sync = TextWriter.Synchronized(sw);
-        Console.SetOut(sync);
-        try { act(() => { lock (sync) return sw.ToString(); }); } finally { Console.SetOut(old); }
-        return sw.ToString();
-    }
-
-    // Job 4: a known user goes Home, the socket connects and logs in, and the first time HowToPlay opens.
-    [Fact]
-    public void SocketLoginOpensHowToPlayTheFirstTime()
-    {
-        User me = SignIn(false);
-        World.Until(() => World.Scene == "HowToPlay");
-        Assert.Equal(me.UserId.ToString(), GameManager.UserId);
-        Assert.NotNull(me.SocketId);
-        Assert.Equal(me.Silver, GameManager.Silver);
-    }
-
     // LOGIN routing: a seat in a room rejoins it; at Home the reply refreshes in place, with the daily bonus only when one is given.
     [Fact]
     public void LoginRejoinsARoomOrRefreshesHomeWithTheDailyBonus()
     {
         Room room = null;
-        User me = SignIn(true, (s, u) =>
+        User me = World.SignIn("Kiran", true, (s, u) =>
         {
             room = s.NewRoom(0, 100, 0);
             room.Seats[2] = new Seat { User = u, SitIndex = 2, JoiningAmount = u.Silver };
@@ -70,7 +25,7 @@ public class SessionJobTests
             me.LastBonusDay = DateTime.Today.AddDays(-1);
         }
         World.Do("call GeneralFunction EmitLogin");
-        UntilHomeIdle(me);
+        World.UntilHome(me);
 
         lock (World.Server.Store.Lock)
             me.LastBonusDay = DateTime.Today.AddDays(-1);
@@ -93,8 +48,8 @@ public class SessionJobTests
     [Fact]
     public void MaintenanceShowsItsMessageAndAnotherStatusLogsOut()
     {
-        User me = SignIn(true);
-        UntilHomeIdle(me);
+        User me = World.SignIn("Kiran");
+        World.UntilHome(me);
         try
         {
             lock (World.Server.Store.Lock) World.Server.Store.Maintenance = true;
@@ -122,8 +77,8 @@ public class SessionJobTests
     [Fact]
     public void LoggingOutThenInAsAnotherUserLogsTheNewUserIn()
     {
-        User first = SignIn(true);
-        UntilHomeIdle(first);
+        User first = World.SignIn("Kiran");
+        World.UntilHome(first);
         World.Do("call HomeScene Logout");
         World.Until(() => World.Scene == "Login");
         string sid = World.NewSocialId();
@@ -132,7 +87,7 @@ public class SessionJobTests
             second = World.Server.Store.NewUser("Asha", sid, 0, 0);
         Environment.SetEnvironmentVariable("SIGNIN_USER_ID", sid);
         World.Do("call FBManger LoginFB");
-        UntilHomeIdle(second);
+        World.UntilHome(second);
         Assert.Equal(second.UserId.ToString(), GameManager.UserId);
         Assert.Null(first.SocketId);
     }
@@ -141,8 +96,8 @@ public class SessionJobTests
     [Fact]
     public void UpdateChipsAndUnauthorizedPushes()
     {
-        User me = SignIn(true);
-        UntilHomeIdle(me);
+        User me = World.SignIn("Kiran");
+        World.UntilHome(me);
         Assert.Equal(1, World.Server.Push(me.UserId.ToString(), "UPDATECHIPS", "{\"Gold\":12,\"Silver\":34567,\"Diamonds\":8}"));
         World.Until(() => GameManager.Silver == 34567);
         Assert.Equal(12, GameManager.Gold);
@@ -161,8 +116,8 @@ public class SessionJobTests
     [Fact]
     public void NetworkOverlayAndPauseResume()
     {
-        User me = SignIn(true);
-        UntilHomeIdle(me);
+        User me = World.SignIn("Kiran");
+        World.UntilHome(me);
         GameManager.socketError = true;
         World.Run(0.6f);
         Assert.True(GeneralFunction.intance.networkError.activeSelf);
@@ -173,17 +128,17 @@ public class SessionJobTests
         Assert.False(AudioListener.pause);
 
         string status = "UPDATESTATUS {\"UserId\":\"" + me.UserId + "\",\"Status\":";
-        string log = ServerLog(text =>
+        string log = World.Printed(() =>
         {
             World.Do("pause");
             World.Run(5);
             World.Do("resume");
-            World.Until(() => text().Contains(status + "1}"));
+            World.Until(() => World.Log.Contains(status + "1}"));
         });
         Assert.Contains(status + "2}", log);
         Assert.DoesNotContain("LOGIN", log);
 
-        log = ServerLog(text =>
+        log = World.Printed(() =>
         {
             World.Do("pause");
             World.Run(31);
@@ -228,7 +183,7 @@ public class SessionJobTests
     [Fact]
     public void EscapeOnMyTurnAtTheTableTogglesTheBackMenu()
     {
-        TableJobTests.Capture();
+        World.Capture();
         try
         {
             User[] s = TableJobTests.Sit(0, 0, 2);
@@ -243,7 +198,7 @@ public class SessionJobTests
         }
         finally
         {
-            TableJobTests.Release();
+            World.Release();
         }
     }
 

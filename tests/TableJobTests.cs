@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -8,50 +7,30 @@ using Xunit;
 // Job 6: the game table driven by the server's pushes; its seat, turn, timer and pot rules.
 public class TableJobTests : IDisposable
 {
-    static readonly TextWriter stdout = Console.Out;
-    static StringWriter buffer;
-    static TextWriter log;
+    public TableJobTests() { World.Capture(); }
 
-    public TableJobTests() { Capture(); }
+    public void Dispose() { World.Release(); }
 
-    public void Dispose() { Release(); }
-
-    /// <summary>Everything printed (the game's log, the server's requests, sounds, speech) is kept for the test to read.</summary>
-    internal static void Capture()
-    {
-        buffer = new StringWriter();
-        log = TextWriter.Synchronized(buffer);
-        Console.SetOut(log);
-    }
-
-    internal static void Release() { Console.SetOut(stdout); }
-
-    internal static string Log { get { lock (log) return buffer.ToString(); } }
+    static string Log { get { return World.Log; } }
 
     internal static User Me;
 
     /// <summary>Signs in a new user at Home, seats players named after their seat in a new room of boot 100, and joins it.</summary>
     internal static User[] Sit(long roomType, params int[] others)
     {
-        string social = World.NewSocialId();
         User[] seats = new User[5];
-        Room room;
-        lock (World.Server.Store.Lock)
+        Room room = null;
+        Me = World.SignIn("Me", true, (st, me) =>
         {
-            Me = World.Server.Store.NewUser("Me", social, 1, 0);
-            room = World.Server.Store.NewRoom(roomType, 100, 0);
+            room = st.NewRoom(roomType, 100, 0);
             foreach (int s in others)
             {
-                seats[s] = World.Server.Store.NewUser("P" + s, string.Empty, s % 2, s);
+                seats[s] = st.NewUser("P" + s, string.Empty, s % 2, s);
                 seats[s].SocketId = "away";
                 room.Seats[s] = new Seat { User = seats[s], SitIndex = s, JoiningAmount = seats[s].Silver };
             }
-        }
-        World.Boot("Login", social);
-        GameManager.isShowHowToPlay = true;
-        GameManager.lastAppPauseTime = -100;
-        World.Do("call FBManger LoginFB");
-        World.Until(() => World.Scene == "HomeScene" && Me.SocketId != null && !GeneralFunction.intance.loadingView1.activeSelf);
+        });
+        World.UntilHome(Me);
         GameManager.RoomId = room.RoomId;
         GeneralFunction.intance.LoadSceneWithLoadingScreen("GameScene");
         World.Until(() => World.Scene == "GameScene" && GameScene.intance.myPlayer.playerId == Me.UserId.ToString());
@@ -319,9 +298,9 @@ public class TableJobTests : IDisposable
 // Job 8: the dealer picks the variation within the timer; the others see who is choosing.
 public class VariationJobTests : IDisposable
 {
-    public VariationJobTests() { TableJobTests.Capture(); }
+    public VariationJobTests() { World.Capture(); }
 
-    public void Dispose() { TableJobTests.Release(); }
+    public void Dispose() { World.Release(); }
 
     [Fact]
     public void VariationDealerChoosesInTimeOthersWatchAndTheRoundShowsIt()
@@ -335,7 +314,7 @@ public class VariationJobTests : IDisposable
         World.Run(5);
         Assert.Equal("15", v.timerText.text);
         World.Do("call VariationPopupManager OnSelectVariation 2");
-        World.Until(() => TableJobTests.Log.Contains("] SELECTVARIATION {"));
+        World.Until(() => World.Log.Contains("] SELECTVARIATION {"));
         Assert.Equal(2, (int)TableJobTests.Sent("SELECTVARIATION")["VariationType"]);
         World.Run(0.5f);
         Assert.False(v.variationSelectionPopup.isOpen);

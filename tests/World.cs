@@ -9,9 +9,14 @@ using Xunit;
 
 // Test helper: starts the server stand-in once in this process on a free loopback port, points the game's settings at it,
 // and boots the host (persistent object and scene builders) afresh for each test, with its own data folder.
+// The folders it makes are removed when the next boot or the test process ends.
 static class World
 {
     static GameServerHost server;
+    static string res, data;
+    static readonly TextWriter stdout = Console.Out;
+    static StringWriter buffer;
+    static TextWriter log;
 
     public static GameServerHost Server { get { Start(); return server; } }
 
@@ -20,7 +25,8 @@ static class World
         if (server != null)
             return;
         server = GameServerHost.Start(0);
-        string res = Path.Combine(Path.GetTempPath(), "cardgame-tests-" + Guid.NewGuid().ToString("N"));
+        AppDomain.CurrentDomain.ProcessExit += (s, e) => { Delete(res); Delete(data); };
+        res = Path.Combine(Path.GetTempPath(), "cardgame-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(res);
         foreach (string f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources")))
             File.Copy(f, Path.Combine(res, Path.GetFileName(f)));
@@ -36,11 +42,18 @@ static class World
         Environment.SetEnvironmentVariable("SIGNIN_USER_ID", socialId ?? NewSocialId());
         Engine.Reset();
         ForgetEarlierBoots();
-        string data = Path.Combine(Path.GetTempPath(), "cardgame-tests-" + Guid.NewGuid().ToString("N"));
+        Delete(data);
+        data = Path.Combine(Path.GetTempPath(), "cardgame-tests-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("HOST_DATA_DIR", data);
         Host.Boot();
         Engine.LoadScene(scene);
         Engine.Step(1f / 30);
+    }
+
+    static void Delete(string dir)
+    {
+        if (dir != null && Directory.Exists(dir))
+            Directory.Delete(dir, true);
     }
 
     // What a new process starts without: the handlers that earlier boots left on the SDKs' static events, and the store controller.
@@ -53,24 +66,59 @@ static class World
         typeof(InAppPurchaseManager).GetField("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
-    /// <summary>A known Facebook user (made in the server's store) logs in and lands on Home, its daily bonus shown.</summary>
-    public static User SignInAtHome(string name, long silver = 100000, long gender = 1)
+    /// <summary>A known Facebook user (made in the server's store, where serverSide may change it first) signs in from Login.</summary>
+    public static User SignIn(string name, bool howToPlaySeen = true, Action<Store, User> serverSide = null)
     {
         string fb = NewSocialId();
         User u;
         lock (Server.Store.Lock)
         {
-            u = Server.Store.NewUser(name, fb, gender, 1);
-            u.Silver = silver;
+            u = Server.Store.NewUser(name, fb, 1, 0);
+            if (serverSide != null) serverSide(Server.Store, u);
         }
         Boot("Login", fb);
-        GameManager.isShowHowToPlay = true;
+        GameManager.isShowHowToPlay = howToPlaySeen;
         GameManager.goToInvitation = GameManager.switchTable = false;
         GameManager.CurrencyType = 0;
+        GameManager.ProfileType = 1;
+        GameManager.lastAppPauseTime = -100;
         Do("call FBManger LoginFB");
+        return u;
+    }
+
+    /// <summary>Runs frames until the user is at Home, logged in on the socket, the loading view gone.</summary>
+    public static void UntilHome(User u)
+    {
+        Until(() => Scene == "HomeScene" && HomeScene.intance != null && u.SocketId != null && !GeneralFunction.intance.loadingView1.activeSelf);
+    }
+
+    /// <summary>A known Facebook user logs in and lands on Home, its daily bonus shown.</summary>
+    public static User SignInAtHome(string name, long silver = 100000, long gender = 1)
+    {
+        User u = SignIn(name, true, (s, x) => { x.Silver = silver; x.Gender = gender; x.AvatarIndex = 1; });
         Until(() => HomeScene.intance != null && HomeScene.intance.dailyBonus.isOpen);
         Run(0.5f);
         return u;
+    }
+
+    /// <summary>From here until Release, everything printed (the game's log, the server's requests, sounds, speech) is kept in Log.</summary>
+    public static void Capture()
+    {
+        buffer = new StringWriter();
+        log = TextWriter.Synchronized(buffer);
+        Console.SetOut(log);
+    }
+
+    public static void Release() { Console.SetOut(stdout); }
+
+    public static string Log { get { lock (log) return buffer.ToString(); } }
+
+    /// <summary>What act printed; act may read Log while it runs.</summary>
+    public static string Printed(Action act)
+    {
+        Capture();
+        try { act(); } finally { Release(); }
+        return Log;
     }
 
     public static string Toast() { return GeneralFunction.intance.toastView.GetComponentInChildren<TMPro.TextMeshProUGUI>().text; }

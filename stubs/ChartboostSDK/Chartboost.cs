@@ -22,7 +22,7 @@ namespace ChartboostSDK
         }
     }
 
-    public enum CBImpressionError { Internal, NoAdFound, NetworkFailure }
+    public enum CBImpressionError { NoAdFound = 1 }
 
     public static class Chartboost
     {

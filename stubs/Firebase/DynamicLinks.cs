@@ -40,7 +40,7 @@ namespace Firebase.DynamicLinks
         }
     }
 
-    public enum DynamicLinkPathLength { Default, Short, Unguessable }
+    public enum DynamicLinkPathLength { Short = 1 }
 
     public class DynamicLinkOptions
     {

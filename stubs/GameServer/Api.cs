@@ -72,12 +72,8 @@ public class Api
                     if (existing != null)
                         return Crypto.Reply(200, "User already exists", store.UserJson(existing));
                     User n = store.NewUser(Crypto.Str(d["Name"]), fb, Crypto.Long(d["Gender"]), Crypto.Long(d["AvatarIndex"]));
-                    n.LoginType = Crypto.Long(d["LoginType"]);
                     n.ProfileType = Crypto.Long(d["ProfileType"]);
-                    n.FirstName = Crypto.Str(d["FirstName"]);
-                    n.LastName = Crypto.Str(d["LastName"]);
                     n.Mobile = Crypto.Str(d["Mobile"]);
-                    n.Email = Crypto.Str(d["Email"]);
                     n.Password = Crypto.Str(d["Password"]);
                     SaveImage(n, d);
                     return Crypto.Reply(200, "Sign up successful", store.UserJson(n));

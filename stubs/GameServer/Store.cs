@@ -6,9 +6,9 @@ using System.Text.Json.Nodes;
 public class User
 {
     public long UserId;
-    public string Name = string.Empty, FacebookId = string.Empty, Mobile = string.Empty, Password = string.Empty, Email = string.Empty;
-    public string FirstName = string.Empty, LastName = string.Empty, InviteCode = string.Empty, ProfileImage = string.Empty;
-    public long Gender, AvatarIndex, ProfileType = 1, LoginType, Gold, Silver, Diamonds;
+    public string Name = string.Empty, FacebookId = string.Empty, Mobile = string.Empty, Password = string.Empty;
+    public string InviteCode = string.Empty, ProfileImage = string.Empty;
+    public long Gender, AvatarIndex, ProfileType = 1, Gold, Silver, Diamonds;
     public bool IsInvited;
     public int InvitesGiven;
     public DateTime LastBonusDay;
@@ -118,8 +118,7 @@ public class Store
     {
         return new JsonObject
         {
-            ["UserId"] = u.UserId, ["Name"] = u.Name, ["FacebookId"] = u.FacebookId, ["Mobile"] = u.Mobile, ["Email"] = u.Email,
-            ["FirstName"] = u.FirstName, ["LastName"] = u.LastName, ["LoginType"] = u.LoginType,
+            ["UserId"] = u.UserId, ["Name"] = u.Name, ["FacebookId"] = u.FacebookId,
             ["Gender"] = u.Gender, ["AvatarIndex"] = u.AvatarIndex, ["Gold"] = u.Gold, ["Silver"] = u.Silver, ["Diamonds"] = u.Diamonds,
             ["UserLevel"] = "1", ["IsInvited"] = u.IsInvited ? 1 : 0, ["InviteCode"] = u.InviteCode,
             ["UserInviteLimit"] = InviteLimit, ["UserInviteReward"] = InviteReward, ["UserInvitedReward"] = InvitedReward,

@@ -14,7 +14,7 @@ namespace Google
         public bool RequestProfile;
     }
 
-    public enum GoogleSignInStatusCode { Canceled, Error }
+    public enum GoogleSignInStatusCode { }
 
     public class GoogleSignInUser
     {
@@ -30,12 +30,7 @@ namespace Google
     {
         public class SignInException : Exception
         {
-            public GoogleSignInStatusCode Status { get; private set; }
-
-            public SignInException(GoogleSignInStatusCode status, string message) : base(message)
-            {
-                Status = status;
-            }
+            public GoogleSignInStatusCode Status { get; }
         }
 
         public static GoogleSignInConfiguration Configuration { get; set; }

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public static class NativeCamera
 {
-    public enum Permission { Denied = 0, Granted = 1, ShouldAsk = 2 }
+    public enum Permission { Granted = 1 }
 
     public delegate void CameraCallback(string path);
 

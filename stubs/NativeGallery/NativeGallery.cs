@@ -3,7 +3,7 @@ using UnityEngine;
 
 public static class NativeGallery
 {
-    public enum Permission { Denied = 0, Granted = 1, ShouldAsk = 2 }
+    public enum Permission { Granted = 1 }
 
     public delegate void MediaPickCallback(string path);
 

@@ -123,12 +123,6 @@ public class JSONObject
     public void AddField(string name, int value) { AddField(name, Number((long)value)); }
     public void AddField(string name, long value) { AddField(name, Number(value)); }
 
-    public void AddField(string name, float value)
-    {
-        // Parsed back from the float's shortest text so 0.1f prints as 0.1.
-        AddField(name, Number(double.Parse(value.ToString("R", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture)));
-    }
-
     public void SetField(string name, string value)
     {
         int index = keys == null ? -1 : keys.IndexOf(name);

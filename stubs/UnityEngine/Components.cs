@@ -10,12 +10,9 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip { get; set; }
         public bool mute { get; set; }
 
         public void Play() { }
-
-        public void Stop() { }
     }
 
     public class Animator : Behaviour
@@ -34,8 +31,6 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public void Play() { }
-
-        public void Stop() { }
 
         public void Clear() { }
     }

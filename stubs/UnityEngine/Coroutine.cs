@@ -13,7 +13,6 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour owner;
         private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal readonly IEnumerator Root;
         private object waitFor;
         private double resumeAt;
         internal int lastFrame = -1;
@@ -22,7 +21,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            Root = routine;
             stack.Push(routine);
         }
 
@@ -103,10 +101,6 @@ namespace UnityEngine
         }
 
         public override bool keepWaiting { get { return false; } }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
     }
 
     public abstract class CustomYieldInstruction

@@ -5,7 +5,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Threading;
 
 namespace UnityEngine
 {
@@ -225,15 +224,6 @@ namespace UnityEngine
         private static bool Live(MonoBehaviour mb)
         {
             return !mb.destroyed && mb.awoken && mb.enabled && mb.gameObject.activeInHierarchy;
-        }
-
-        public static void RunUntil(Func<bool> done, float timeoutSeconds = 10, float step = 1f / 30)
-        {
-            for (float t = 0; t < timeoutSeconds && !done(); t += step)
-            {
-                Step(step);
-                Thread.Sleep(1);
-            }
         }
 
         public static void Reset()

@@ -29,12 +29,6 @@ namespace UnityEngine
             if (routine != null) routine.Stop();
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in Engine.coroutines.ToArray())
-                if (co.owner == this && co.Root == routine) co.Stop();
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine co in Engine.coroutines.ToArray())
@@ -49,11 +43,6 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             Engine.invokes.Add(new Engine.InvokeEntry { owner = this, method = methodName, at = Time.time + time, repeat = repeatRate });
-        }
-
-        public void CancelInvoke()
-        {
-            Engine.invokes.RemoveAll(e => e.owner == this);
         }
 
         public void CancelInvoke(string methodName)
