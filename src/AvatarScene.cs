@@ -153,7 +153,7 @@ public class AvatarScene : MonoBehaviour
         {
             // Loads Resources/Gender/<gender>/<avatarIndex>. Asset folders must follow this
             // layout, and a missing asset yields a null texture.
-            texture2D = Resources.Load<Texture2D>("Gender\\" + gender + "\\" + avatarIndex);
+            texture2D = Resources.Load<Texture2D>("Gender/" + gender + "/" + avatarIndex);
         }
         else if (profileType == 2)
         {

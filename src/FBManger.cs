@@ -128,8 +128,8 @@ public class FBManger : MonoBehaviour
 
     void getUserDataCallback(IGraphResult result)
     {
-        ("User Detail : " + result.RawResult).Log();
-        if (result != null)
+        ("User Detail : " + result?.RawResult).Log();
+        if (result != null && result.Error == null)
         {
             // Picture URL is built from the id rather than taken from the picture field.
             GameManager.SocialId = result.ResultDictionary.GetValueOrDefault<string>("id", true);
@@ -164,7 +164,7 @@ public class FBManger : MonoBehaviour
 
     void getFriendListCallback(IGraphResult result)
     {
-        ("Friend Detail : " + result.RawResult).Log();
+        ("Friend Detail : " + result?.RawResult).Log();
         if (result != null && result.Error == null && result.Cancelled == false)
         {
             friendList = new JSONObject(result.RawResult).GetField("data");

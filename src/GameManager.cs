@@ -144,7 +144,7 @@ public class GameManager : MonoBehaviour {
             if (ProfileType == (int)ProfileTypes.FBProfile)
                 return socialImage;
             else if (ProfileType == (int)ProfileTypes.DefultAvatar)
-                return Resources.Load<Texture2D>("Gender\\" + PlayerGender + "\\" + AvatarIndex);
+                return Resources.Load<Texture2D>("Gender/" + PlayerGender + "/" + AvatarIndex);
 
             return cameraImage;
         }

@@ -84,13 +84,11 @@ public class GeneralFunction : MonoBehaviour
         if (File.Exists(GameManager.logFilePath))
         {
             FileInfo f = new FileInfo(GameManager.logFilePath);
-            // Past 4194304 bytes (4 MB) the file is cut to roughly its newer half. For 10
-            // characters the kept text starts at index 5 and is 3 long, so the last two characters
-            // are also dropped.
+            // Past 4194304 bytes (4 MB) the file is cut to its newer half.
             if (f.Length > 4194304)//4MB
             {
                 string tempStr = File.ReadAllText(GameManager.logFilePath);
-                File.WriteAllText(GameManager.logFilePath, tempStr.Substring(tempStr.Length / 2, ((tempStr.Length / 2) - 2)));
+                File.WriteAllText(GameManager.logFilePath, tempStr.Substring(tempStr.Length / 2));
             }
         }
 

@@ -3,6 +3,7 @@ using System.Collections;
 using Google;
 using System;
 using System.Threading.Tasks;
+using Firebase.Extensions;
 
 /// <summary>
 /// Wraps Google Sign-In. The configuration asks for an ID token and the profile, and the result is
@@ -36,9 +37,8 @@ public class GoogleManager : MonoBehaviour
         GoogleSignIn.Configuration.RequestProfile = true;
 
         "Calling LoginGoogle".Log();
-        // ContinueWith without a scheduler may run the handler off Unity's main thread, and that
-        // handler touches UI objects.
-        GoogleSignIn.DefaultInstance.SignIn().ContinueWith(OnAuthenticationFinished);
+        // The handler touches UI objects, so it runs on Unity's main thread.
+        GoogleSignIn.DefaultInstance.SignIn().ContinueWithOnMainThread(OnAuthenticationFinished);
     }
 
     public void LogoutGoogle()
@@ -84,7 +84,7 @@ public class GoogleManager : MonoBehaviour
             // takes the first 10 characters of the user id, which needs an id at least that long.
             GameManager.SocialId = "GOOGLE_" + task.Result.UserId;
             GameManager.isFBLogin = false;
-            GameManager.SocialPictureUrl = task.Result.ImageUrl.ToString();
+            GameManager.SocialPictureUrl = task.Result.ImageUrl != null ? task.Result.ImageUrl.ToString() : string.Empty;
             GameManager.MobileNumber = task.Result.UserId.Substring(0, 10);
             GameManager.PlayerName = task.Result.DisplayName;
             GameManager.FirstName = task.Result.GivenName;

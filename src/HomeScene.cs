@@ -133,7 +133,8 @@ public class HomeScene : MonoBehaviour
         kittyVariationPlayBtn.SetActive(GameManager.PlayerGender == 0);
         bgMusic.mute = GameManager.isDisableAllSound || !GameManager.isBGSound;
 
-        bgMusic.Play();
+        if (!bgMusic.isPlaying)
+            bgMusic.Play();
 
         GameManager.needLeaderboardUpdate = true;
     }

@@ -50,15 +50,15 @@ public class InviteFriendPopup : MonoBehaviour
             PathLength = Firebase.DynamicLinks.DynamicLinkPathLength.Short
         };
 
-        // Completes on a background continuation; until then deepLink stays empty, so sharing
-        // early sends no link and the Facebook Uri cannot be built from it.
+        // Completes on a background continuation; until then the long link is shared.
+        deepLink = "\n\n\n" + dynamicLink.LongDynamicLink.ToString();
         Firebase.DynamicLinks.DynamicLinks.GetShortLinkAsync(dynamicLink, shortOptions)
           .ContinueWith(task =>
           {
               if (task.IsCanceled || task.IsFaulted)
               {  
                   // On failure the long link is used instead.
-                  deepLink = "\n\n\n" + dynamicLink.ToString();
+                  deepLink = "\n\n\n" + dynamicLink.LongDynamicLink.ToString();
                   return;
               }
               var shortLink = task.Result;

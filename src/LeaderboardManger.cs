@@ -56,9 +56,8 @@ public class LeaderboardManger : MonoBehaviour
             // next number. Example: 900, 900, 500 gives ranks 1, 1, 2. The list is assumed to
             // arrive sorted by chips.
             int rank = 0;
-            // Starting at 0 means a first player with exactly 0 chips never increments the rank
-            // and is shown as rank 0.
-            long recordValue = 0;
+            // Starting below any chip count, so the first player always takes rank 1.
+            long recordValue = -1;
             foreach (JSONObject jsonObject in WebSeviceData.leaderBoardData.Content.GetField("Silver").list)
             {
                 var _prefab = Instantiate(prefab, silverContent);
@@ -83,7 +82,7 @@ public class LeaderboardManger : MonoBehaviour
 
             // Ranking restarts for the gold list.
             rank = 0;
-            recordValue = 0;
+            recordValue = -1;
             foreach (JSONObject jsonObject in WebSeviceData.leaderBoardData.Content.GetField("Gold").list)
             {
                 var _prefab = Instantiate(prefab, goldContent);

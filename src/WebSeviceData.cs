@@ -358,7 +358,7 @@
          else if (profileType == 1)
          {
              // A missing resource leaves the texture null.
-             image.texture = Resources.Load<Texture2D>("Gender\\" + gender + @"\" + avatarIndex);
+             image.texture = Resources.Load<Texture2D>("Gender/" + gender + "/" + avatarIndex);
          }
          else
          {
@@ -370,8 +370,8 @@
      #region Web Service Functions
 
      /// <summary>
-     /// On a transport error this method starts itself again with the same arguments. There is no
-     /// delay and no retry limit, so it keeps retrying until a response arrives.
+     /// On a transport error this method runs itself again with the same arguments a second later,
+     /// and waits for it, so it keeps retrying until a response arrives.
      /// </summary>
      public IEnumerator InAppPurchaseWebservice(string inAppId, string transactionId)
      {
@@ -404,7 +404,8 @@
          else
          {
              networkError = true;
-             StartCoroutine(InAppPurchaseWebservice(inAppId, transactionId));
+             yield return new WaitForSeconds(1);
+             yield return StartCoroutine(InAppPurchaseWebservice(inAppId, transactionId));
          }
          request.Dispose();
      }

@@ -32,6 +32,9 @@ public class LoginJobTests
         GameManager.isShowHowToPlay = true;
         GameManager.PlayerGender = 1; GameManager.AvatarIndex = 0; GameManager.ProfileType = 1; GameManager.cameraImage = null;
         World.Do(signIn);
+        // The sign-in is answered on the main thread, in a later frame.
+        System.Threading.Thread.Sleep(300);
+        Assert.Equal(string.Empty, GameManager.SocialId);
         UntilAvatarReady();
         return Environment.GetEnvironmentVariable("SIGNIN_USER_ID");
     }
@@ -47,6 +50,7 @@ public class LoginJobTests
     {
         string id = NewUserAtAvatar("call GoogleManager LoginGoogle");
         Assert.Equal("GOOGLE_" + id, GameManager.SocialId);
+        Assert.Equal(string.Empty, GameManager.SocialPictureUrl);
         Assert.Equal(id.Substring(0, 10), GameManager.MobileNumber);
         Assert.Equal("Test Player", AvatarScene.intance.nameInput.text);
 

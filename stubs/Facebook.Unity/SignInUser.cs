@@ -10,6 +10,7 @@ namespace Facebook.Unity
         public static string FirstName { get { return Env("SIGNIN_FIRST_NAME", "Test"); } }
         public static string LastName { get { return Env("SIGNIN_LAST_NAME", "Player"); } }
         public static string Email { get { return Env("SIGNIN_EMAIL", string.Empty); } }
+        public static string PictureUrl { get { return Env("SIGNIN_PICTURE_URL", string.Empty); } }
 
         public static List<string> FriendIds
         {

@@ -61,13 +61,16 @@ namespace Firebase.DynamicLinks
         }
 
         // The long link, which the scripts use when no short link comes back.
-        public override string ToString()
+        public Uri LongDynamicLink
         {
-            string prefix = DomainUriPrefix.Contains("://") ? DomainUriPrefix : "https://" + DomainUriPrefix;
-            string text = prefix.TrimEnd('/') + "/?link=" + Uri.EscapeDataString(Link.ToString());
-            if (AndroidParameters != null) text += "&apn=" + Uri.EscapeDataString(AndroidParameters.PackageName);
-            if (IOSParameters != null) text += "&ibi=" + Uri.EscapeDataString(IOSParameters.BundleId);
-            return new Uri(text).ToString();
+            get
+            {
+                string prefix = DomainUriPrefix.Contains("://") ? DomainUriPrefix : "https://" + DomainUriPrefix;
+                string text = prefix.TrimEnd('/') + "/?link=" + Uri.EscapeDataString(Link.ToString());
+                if (AndroidParameters != null) text += "&apn=" + Uri.EscapeDataString(AndroidParameters.PackageName);
+                if (IOSParameters != null) text += "&ibi=" + Uri.EscapeDataString(IOSParameters.BundleId);
+                return new Uri(text);
+            }
         }
     }
 

@@ -1,7 +1,16 @@
-// Stand-in for Firebase.Extensions: the namespace that GeneralFunction imports (no member of it is called).
+// Stand-in for Firebase.Extensions: ContinueWithOnMainThread runs a task's continuation on the engine's main thread.
+using System;
+using System.Threading.Tasks;
+using UnityEngine;
+
 namespace Firebase.Extensions
 {
-    internal static class NamespaceMarker
+    public static class TaskExtension
     {
+        // The continuation runs in the frame after the task completes.
+        public static Task ContinueWithOnMainThread<T>(this Task<T> task, Action<Task<T>> continuation)
+        {
+            return task.ContinueWith(t => Engine.Post(() => continuation(t)));
+        }
     }
 }

@@ -47,8 +47,8 @@ namespace Google
                 FamilyName = SignInUser.LastName,
                 DisplayName = SignInUser.FirstName + " " + SignInUser.LastName,
                 Email = SignInUser.Email,
-                // No picture service: a file that is not there, so the download fails without the network.
-                ImageUrl = new Uri("file:///nonexistent/picture.png")
+                // An account without a profile photo has none.
+                ImageUrl = SignInUser.PictureUrl.Length > 0 ? new Uri(SignInUser.PictureUrl) : null
             };
             Debug.Log("Google sign-in as " + user.UserId);
             return Task.FromResult(user);

@@ -12,7 +12,9 @@ namespace UnityEngine
     {
         public bool mute { get; set; }
 
-        public void Play() { }
+        public bool isPlaying { get; private set; }
+
+        public void Play() { isPlaying = true; }
     }
 
     public class Animator : Behaviour
