@@ -44,11 +44,11 @@ public class CardObject : MonoBehaviour {
     }
 
     public void UpdateGUI () {
-        string l = "Cards\\Close";
+        string l = "Cards/Close";
 
         // Unknown cards always show the back, even when open.
         if((isOpen)&&(Type!=CardType.UNKNOWN))
-            l = "Cards\\"+Type.ToString()+"_"+Value.ToString();
+            l = "Cards/"+Type.ToString()+"_"+Value.ToString();
 
         // The sprite path is built from the enum names, so renaming an enum value breaks the
         // lookup.

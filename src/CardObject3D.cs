@@ -11,9 +11,9 @@ public class CardObject3D : MonoBehaviour
 
     public void UpdateGUI()
     {
-        string l = "Cards\\Close";
+        string l = "Cards/Close";
         if (card != null && card.Type != CardType.UNKNOWN)
-            l = "Cards\\" + card.Type.ToString() + "_" + card.Value.ToString();
+            l = "Cards/" + card.Type.ToString() + "_" + card.Value.ToString();
         GetComponent<Image>().sprite = Resources.Load<Sprite>(l);
     }
 }

@@ -583,7 +583,7 @@ public class HowToPlay : MonoBehaviour
         if (isTapAnimationPlay > 0 && currentTimerTime <= (totalTimerTime / (5 - isTapAnimationPlay)) && GameManager.RoomGameStatus == 2)
         {
             isTapAnimationPlay--;
-            if (NextPlayingPlayer(currentTrunPlayer) != currentTrunPlayer)
+            if (currentTrunPlayer != null && NextPlayingPlayer(currentTrunPlayer) != currentTrunPlayer)
             {
                 NextPlayingPlayer(currentTrunPlayer).TapAnimation();
             }
@@ -591,7 +591,7 @@ public class HowToPlay : MonoBehaviour
 
         // The think animation starts once, at 70% remaining (31.5 s of 45). It is skipped while
         // the side-show popup is open or when the current player's status is 7.
-        if (!isThinkAnimationPlay && currentTimerTime <= (totalTimerTime * 0.7) && GameManager.RoomGameStatus == 2 && !sideShowPopup.isOpen && currentTrunPlayer.playerStatus != 7)
+        if (currentTrunPlayer != null && !isThinkAnimationPlay && currentTimerTime <= (totalTimerTime * 0.7) && GameManager.RoomGameStatus == 2 && !sideShowPopup.isOpen && currentTrunPlayer.playerStatus != 7)
         {
             isThinkAnimationPlay = true;
             currentTrunPlayer.ThinkAnimation();

@@ -230,9 +230,9 @@ public class MyPlayerController : PlayerController
     public override void setModelAndProfilePic() {
         if (_model != null)
             Destroy(_model.transform.parent.gameObject);
-        string modelPath = (playerGender == (long)DataEnums.GENDER.MALE) ?"Players\\Boy":"Players\\Girl"; 
-        // Avatar prefabs are numbered from 1, so avatar index 0 loads "Players\\Boy1" or
-        // "Players\\Girl1".
+        string modelPath = (playerGender == (long)DataEnums.GENDER.MALE) ?"Players/Boy":"Players/Girl"; 
+        // Avatar prefabs are numbered from 1, so avatar index 0 loads "Players/Boy1" or
+        // "Players/Girl1".
         _model = Instantiate(Resources.Load<GameObject>(modelPath + (playerAvatarIndex + 1)), transform).GetComponentInChildren<PlayerAnimation>();
         _model.cards3d.ForEach(obj =>
         {
@@ -267,8 +267,8 @@ public class MyPlayerController : PlayerController
 
     public override void OnPlayerTurnStart()
     {
-        // After four blind moves, the cards are seen automatically at the start of the turn.
-        if (playerBlindCount >= 4)
+        // After four blind moves, unseen cards are seen automatically at the start of the turn.
+        if (playerBlindCount >= 4 && !isCardSeen)
             OnSeeBtn();
         playerUI1.CloseForcefully();
         playerUI2.OpenForcefully();
@@ -339,9 +339,9 @@ public class MyPlayerController : PlayerController
         chalBtn.GetComponentInChildren<TextMeshProUGUI>().text = !isCardSeen ?"Blind " + chaalAmount : "Chaal " + chaalAmount;
         if (isCardSeen)
         {
-            // A seen player may raise below 128 times the boot, a blind player below 64 times,
-            // which keeps the doubled amount within the max bet shown.
-            raiseBtn.gameObject.SetActive(chaalAmount< GameManager.RoomBootAmount * 128L);
+            // A seen player may raise while the doubled amount stays within the max bet shown (128
+            // times the boot), a blind player below 64 times the boot.
+            raiseBtn.gameObject.SetActive(chaalAmount * 2L <= GameManager.RoomBootAmount * 128L);
         }
         else
         {
@@ -354,11 +354,11 @@ public class MyPlayerController : PlayerController
     {
         UpdateStatus((long)DataEnums.PLAYER_STATUS.PACKED,0);
         OnPlayerTurnEnd();
-        // UpdateBtn below sets the see button again from isPacked, which is still set by the
-        // server.
+        // Putting the cards down marks the player packed, so UpdateBtn below keeps the see button
+        // hidden.
         seeBtn.gameObject.SetActive(false);
-        UpdateBtn();
         setOpenCloseCards(false);
+        UpdateBtn();
     }
 
     public void OnShowbtn()

@@ -181,11 +181,12 @@ public class PlayerController : MonoBehaviour {
         string cn="";
 
         // Stack prefab by balance: 49999 picks container 1, 50000 picks container 2, 5000000 and
-        // up picks container 4. Each call adds another instance without clearing the old one.
+        // up picks container 4. The old stack is removed first.
         if(playerChips<50000) cn = "ChipContainer/ChipContainer1";
         else if(playerChips<500000) cn = "ChipContainer/ChipContainer2";
         else if(playerChips<5000000) cn = "ChipContainer/ChipContainer3";
         else cn = "ChipContainer/ChipContainer4";
+        for(int i=chipContainer.childCount-1;i>=0;i--) Destroy(chipContainer.GetChild(i).gameObject);
         Instantiate(Resources.Load<GameObject>(cn),chipContainer);
     }
     public void unsetupPlayer(){
@@ -212,7 +213,7 @@ public class PlayerController : MonoBehaviour {
         if(_model != null ) Destroy(_model.transform.parent.gameObject);
         // Gender 0 loads the Girl models, any other value loads Boy; avatar index 0 maps to prefab
         // suffix 1.
-        string p = (playerGender!=0) ?"Players\\Boy" : "Players\\Girl";
+        string p = (playerGender!=0) ?"Players/Boy" : "Players/Girl";
         _model = Instantiate(Resources.Load<GameObject>(p+(playerAvatarIndex+1)),transform).GetComponentInChildren<PlayerAnimation>();
 
 
@@ -586,14 +587,16 @@ public class PlayerController : MonoBehaviour {
         _model.playerAnimator.SetTrigger("StopThink");
     }
     /// <summary>
-    /// Puts the cards down first and retries after 3 s, because clapping only plays once the player
-    /// is packed.
+    /// Puts visible cards down first and retries after 3 s, because clapping only plays once the
+    /// player is packed; a player without visible cards claps at once.
     /// </summary>
     public void Clapping(){
         if(!isPacked){
             PutCard();
-            Invoke("Clapping",3);
-            return;
+            if(isPacked){
+                Invoke("Clapping",3);
+                return;
+            }
         }
         _model.playerAnimator.SetTrigger("Clapping");
     }

@@ -84,7 +84,9 @@ public class VariationPopupManager : MonoBehaviour
     }
     public void StartTimer(int tl){
         timeLeft = tl;
-        // First tick runs at once, so the full count is shown before it starts dropping.
+        // A countdown still running is replaced. The first tick runs at once, so the full count is
+        // shown before it starts dropping.
+        CancelInvoke("UpdateTimer");
         InvokeRepeating("UpdateTimer", 0 ,1);
     }
     public void StopTimer(){

@@ -61,6 +61,21 @@ public class MovesJobTests : IDisposable
         T.Turn(T.Me, s[0], 3, 400);
         AssertMove(Move("packBtn"), 2, 0);
         Assert.Equal(99000, Me.playerChips);
+
+        // After four blinds the next turn sees the cards once; later turns send no more SEECARD.
+        T.StartRound(s);
+        for (int i = 0; i < 4; i++)
+        {
+            T.Turn(T.Me, s[0], 5, 100);
+            Move("chalBtn");
+        }
+        Func<int> seeCards = () => World.Log.Split('\n').Count(l => l.Contains("] PLAYERSTATUSUPDATE {") && l.Contains("\"Status\":4,"));
+        int seen = seeCards();
+        T.Turn(T.Me, s[0], 5, 100);
+        World.Until(() => seeCards() > seen);
+        T.Turn(T.Me, s[0], 5, 100);
+        World.Run(0.5f);
+        Assert.Equal(seen + 1, seeCards());
     }
 
     [Fact]
@@ -83,9 +98,9 @@ public class MovesJobTests : IDisposable
         Assert.Equal("Chaal 300", Chaal);
         pre.SetPlayerStatus(1, 100);
         Assert.Equal("Chaal 200", Chaal);
-        pre.SetPlayerStatus(3, 12700);
+        pre.SetPlayerStatus(3, 6400);
         Assert.True(Me.raiseBtn.gameObject.activeSelf);
-        pre.SetPlayerStatus(3, 12800);
+        pre.SetPlayerStatus(3, 6500);
         Assert.False(Me.raiseBtn.gameObject.activeSelf);
         pre.SetPlayerStatus(3, 0);
         prePre.SetPlayerStatus(3, 500);

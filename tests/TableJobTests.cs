@@ -253,9 +253,10 @@ public class TableJobTests : IDisposable
     {
         User[] s = Sit(0, 0, 4);
         GameScene g = GameScene.intance;
-        User pal;
+        User pal, next;
         lock (World.Server.Store.Lock)
         {
+            next = World.Server.Store.NewUser("Next", string.Empty, 0, 1);
             pal = World.Server.Store.NewUser("Pal", string.Empty, 0, 2);
             pal.SocketId = Me.SocketId;
         }
@@ -285,6 +286,10 @@ public class TableJobTests : IDisposable
         Push("ONPLAYERLEAVE", "{'UserId':'" + s[4].UserId + "'}");
         Assert.False(g.players[0].isActive);
         Assert.False(g.dealCoin.activeSelf);
+        // The next player in that seat has one chip stack, not the leaver's too.
+        Push("ONPLAYERJOIN", World.Server.Store.SeatJson(new Room(), new Seat { User = next, SitIndex = 4, JoiningAmount = 100000 }).ToJsonString());
+        Assert.Same(g.players[0], P(next));
+        Assert.Equal(1, g.players[0].chipContainer.childCount);
 
         string old = GameManager.RoomId;
         World.Do("call GameScene OnSwitchTable");
@@ -319,6 +324,7 @@ public class VariationJobTests : IDisposable
         World.Run(0.5f);
         Assert.False(v.variationSelectionPopup.isOpen);
 
+        TableJobTests.Push("ONUPDATEGAMESTATUS", "{'GameStatus':3,'DealUserId':'" + s[0].UserId + "','DealSitIndex':0}");
         TableJobTests.Push("ONUPDATEGAMESTATUS", "{'GameStatus':3,'DealUserId':'" + s[0].UserId + "','DealSitIndex':0}");
         Assert.True(v.variationPopup.isOpen);
         Assert.Equal("P0 is selecting variation.", v.playerDetailText.text);
