@@ -57,8 +57,7 @@ public class InviteFriendPopup : MonoBehaviour
           {
               if (task.IsCanceled || task.IsFaulted)
               {  
-                  // On failure the long link is used instead.
-                  deepLink = "\n\n\n" + dynamicLink.LongDynamicLink.ToString();
+                  // On failure the long link set above stays.
                   return;
               }
               var shortLink = task.Result;
