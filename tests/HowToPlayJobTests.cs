@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 15: the demo table and the tutorial pages.
+// The demo table and the tutorial pages.
 public class HowToPlayJobTests
 {
     [Fact]

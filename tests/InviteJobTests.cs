@@ -23,7 +23,7 @@ public class InviteJobTests
         return me;
     }
 
-    // Job 9: friends from the Facebook list that are online are listed (seated ones not selectable), invited, and the code shared.
+    // Friends from the Facebook list that are online are listed (seated ones not selectable), invited, and the code shared.
     [Fact]
     public void AtTheTableOnlineFriendsAreListedInvitedAndTheCodeShared()
     {
@@ -87,7 +87,7 @@ public class InviteJobTests
         return "link http://www.cardgame.example/?inviteData=" + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(json));
     }
 
-    // Job 10: a link (not our own) and a pushed invitation are listed; declining keeps the popup for the other, accepting joins its room.
+    // A link (not our own) and a pushed invitation are listed; declining keeps the popup for the other, accepting joins its room.
     [Fact]
     public void InvitationsFromALinkAndThePushAreListedDeclinedOrAcceptedIntoTheRoom()
     {

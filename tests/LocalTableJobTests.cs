@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 17: the local hand table through the GamePlay scene (the scoring rules are in HandRulesTests).
+// The local hand table through the GamePlay scene (the scoring rules are in HandRulesTests).
 public class LocalTableJobTests
 {
     static GamePlayManger Table { get { return Engine.FindAll<GamePlayManger>().First(); } }

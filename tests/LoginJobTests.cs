@@ -44,7 +44,7 @@ public class LoginJobTests
         World.Until(() => World.Scene == "Avatar" && AvatarScene.intance != null && AvatarScene.intance.maleList.Concat(AvatarScene.intance.femaleList).Any(m => m.activeSelf));
     }
 
-    // Job 2/3: Google sign-in of a new user, empty name refused, sign-up; then a returning logged-in user is logged in at Login's start.
+    // Google sign-in of a new user, empty name refused, sign-up; then a returning logged-in user is logged in at Login's start.
     [Fact]
     public void GoogleNewUserSignsUpAndIsLoggedInAgainAtLoginStart()
     {
@@ -76,7 +76,7 @@ public class LoginJobTests
         Assert.Equal(u.UserId.ToString(), GameManager.UserId);
     }
 
-    // Job 3: gender and avatar next/previous wrap, camera and gallery photo (cancel keeps it), sign-up uploads it; edit from Home, close goes back.
+    // Gender and avatar next/previous wrap, camera and gallery photo (cancel keeps it), sign-up uploads it; edit from Home, close goes back.
     [Fact]
     public void AvatarChoicesPhotoSignUpAndProfileEdit()
     {

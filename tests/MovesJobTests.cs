@@ -4,7 +4,7 @@ using TMPro;
 using Xunit;
 using T = TableJobTests;
 
-// Job 7: my moves at the table (MyPlayerController), their amounts and limits, and answering a side show.
+// My moves at the table (MyPlayerController), their amounts and limits, and answering a side show.
 public class MovesJobTests : IDisposable
 {
     public MovesJobTests() { World.Capture(); }

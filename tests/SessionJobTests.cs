@@ -112,7 +112,7 @@ public class SessionJobTests
         Assert.Equal("Logged in on another device", World.Toast());
     }
 
-    // Job 19: the error overlay follows the socket's error; pause and resume send UPDATESTATUS 2 and 1, a pause over 30 s logs in again.
+    // The error overlay follows the socket's error; pause and resume send UPDATESTATUS 2 and 1, a pause over 30 s logs in again.
     [Fact]
     public void NetworkOverlayAndPauseResume()
     {

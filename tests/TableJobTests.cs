@@ -4,7 +4,7 @@ using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
-// Job 6: the game table driven by the server's pushes; its seat, turn, timer and pot rules.
+// The game table driven by the server's pushes; its seat, turn, timer and pot rules.
 public class TableJobTests : IDisposable
 {
     public TableJobTests() { World.Capture(); }
@@ -300,7 +300,7 @@ public class TableJobTests : IDisposable
     }
 }
 
-// Job 8: the dealer picks the variation within the timer; the others see who is choosing.
+// The dealer picks the variation within the timer; the others see who is choosing.
 public class VariationJobTests : IDisposable
 {
     public VariationJobTests() { World.Capture(); }

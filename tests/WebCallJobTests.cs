@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 18: the web calls WebSeviceData offers to callers, against the server stand-in.
+// The web calls WebSeviceData offers to callers, against the server stand-in.
 public class WebCallJobTests
 {
     private static void Await(IEnumerator call)
