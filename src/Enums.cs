@@ -76,7 +76,7 @@ public enum GameStatus
     Wait = 1
 }
 
-public enum RoomType2
+public enum RoomTypes
 {
     Practice = 0,
     PracticeVariation = 1,

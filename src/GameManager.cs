@@ -266,10 +266,10 @@ public class GameManager : MonoBehaviour {
     {
         get
         {
-            return RoomType == (int)RoomType2.PracticeVariation || RoomType == (int)RoomType2.FriendsVariation || RoomType == (int)RoomType2.CashVariation;
+            return RoomType == (int)RoomTypes.PracticeVariation || RoomType == (int)RoomTypes.FriendsVariation || RoomType == (int)RoomTypes.CashVariation;
         }
     }
-    public static long RoomType = (int)RoomType2.Practice;
+    public static long RoomType = (int)RoomTypes.Practice;
     public static long RoomGameStatus = (int)GameStatus.Wait;
     public static long RoomBootAmount = (int)0;
     public static long RoomDealerId = (int)0;
