@@ -20,9 +20,9 @@ public class GamePlayManger : MonoBehaviour
     {
         // Restores the last chosen variant; any change is saved right away.
         dropdown.value = PlayerPrefs.GetInt("Variation");
-        dropdown.onValueChanged.AddListener((arg0) =>
+        dropdown.onValueChanged.AddListener((variation) =>
         {
-            PlayerPrefs.SetInt("Variation", arg0);
+            PlayerPrefs.SetInt("Variation", variation);
         });
     }
 
@@ -30,9 +30,9 @@ public class GamePlayManger : MonoBehaviour
     {
         // Variant 4 deals only Ten through Ace, so 4 suits times 5 values makes 20 cards; other
         // variants get the full 52.
-        int min = 2;
-        if(dropdown.value==4)
-            min = 10;
+        int min = (int)CardValue.Two;
+        if(dropdown.value==(int)RoomVariationName.FaceOff)
+            min = (int)CardValue.Ten;
 
         deck = new List<CardObject>();
 
@@ -61,9 +61,9 @@ public class GamePlayManger : MonoBehaviour
 
         // Variant 1 uses a fixed wild list; variant 2 picks one random value from Two (2) up to
         // Ace (14), since Random.Range excludes its upper bound.
-        if(dropdown.value==1)
+        if(dropdown.value==(int)RoomVariationName.AK47)
             wildcards = new List<CardValue> { CardValue.Ace, CardValue.King, CardValue.Four, CardValue.Seven };
-        if(dropdown.value==2)
+        if(dropdown.value==(int)RoomVariationName.Joker)
         {
             wildcards = new List<CardValue>();
             wildcards.Add((CardValue)Random.Range(2,15));
@@ -129,11 +129,11 @@ public class GamePlayManger : MonoBehaviour
         {
             // Dropdown values 1 and 2 both score with the wild list built in onDeal; 3 is
             // lowest-card wild, 5 is points-only, and every other value uses plain scoring.
-            if (dropdown.value == 1 || dropdown.value == 2)
+            if (dropdown.value == (int)RoomVariationName.AK47 || dropdown.value == (int)RoomVariationName.Joker)
                 p.game = new WildCardGame(p.getCradList(), wildcards);
-            else if (dropdown.value == 3)
+            else if (dropdown.value == (int)RoomVariationName.LowestJoker)
                 p.game = new LowestWildCardGame(p.getCradList());
-            else if (dropdown.value == 5)
+            else if (dropdown.value == (int)RoomVariationName.WildCard)
                 p.game = new Game999(p.getCradList());
             else
                 p.game = new SimpleGame(p.getCradList());
@@ -145,21 +145,21 @@ public class GamePlayManger : MonoBehaviour
         // with it is a draw.
         players.Sort((a, b) => b.result.point.CompareTo(a.result.point));
 
-        var data = players.FindAll((a) => a.result.point == players[0].result.point);
+        var winners = players.FindAll((a) => a.result.point == players[0].result.point);
         // Variant 6 takes its winners from players[4], the lowest score after the descending sort,
         // so it needs at least five players.
-        if(dropdown.value==6)
-            data = players.FindAll((a) => a.result.point == players[4].result.point);        
+        if(dropdown.value==(int)RoomVariationName.Muflis)
+            winners = players.FindAll((a) => a.result.point == players[4].result.point);        
 
-        if (data.Count == 1)
-            messageLbl.text = data[0].playerName + " is Winner";
+        if (winners.Count == 1)
+            messageLbl.text = winners[0].playerName + " is Winner";
         else
         {
             messageLbl.text = " Draw : ";
-            data.ForEach((a) => messageLbl.text += a.playerName + " , ");
+            winners.ForEach((a) => messageLbl.text += a.playerName + " , ");
         }
 
-        data.ForEach((a) => a.winParticle.SetActive(true));
+        winners.ForEach((a) => a.winParticle.SetActive(true));
     }
 
     public void ResetGame()

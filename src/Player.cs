@@ -42,12 +42,12 @@ public class Player : MonoBehaviour
     /// </summary>
     public List<Card> getCradList()
     {
-        List<Card> tempObj = new List<Card>();
+        List<Card> cardList = new List<Card>();
         for (int i = 0; i < 3; i++)
         {
-            tempObj.Add(cards[i].card);
+            cardList.Add(cards[i].card);
         }
-        return tempObj;
+        return cardList;
     }
 
     public void calculatePoint(bool showPoint = false)
@@ -59,11 +59,10 @@ public class Player : MonoBehaviour
             lblHandType.text = result.handType.ToString();
         for (int i = 0; i < 3; i++)
         {
-            int temp = i;
             // A card is animated only where scoring replaced it, as happens when a wild card is
             // given a chosen value.
             if (game.cards[i].Type != cards[i].card.Type || game.cards[i].Value != cards[i].card.Value)
-                cardAnim(temp, game.cards[temp], cards[temp].card);
+                cardAnim(i, game.cards[i], cards[i].card);
         }
     }
 
@@ -71,16 +70,16 @@ public class Player : MonoBehaviour
     /// Flips between the dealt card and its scored substitute over and over: each tween finishes by
     /// calling this again after a two-second delay.
     /// </summary>
-    void cardAnim(int temp, Card a, Card b)
+    void cardAnim(int index, Card a, Card b)
     {
         // Shows whichever of the two cards is not on display right now.
-        cards[temp].card = cards[temp].card.Equals(a) ? b : a;
-        cards[temp].UpdateGUI();
-        LeanTween.scaleX(cards[temp].gameObject, 1, 0.2f).setOnComplete(delegate ()
+        cards[index].card = cards[index].card.Equals(a) ? b : a;
+        cards[index].UpdateGUI();
+        LeanTween.scaleX(cards[index].gameObject, 1, 0.2f).setOnComplete(delegate ()
         {
-            LeanTween.scaleX(cards[temp].gameObject, 0f, 0.2f).setOnComplete(() =>
+            LeanTween.scaleX(cards[index].gameObject, 0f, 0.2f).setOnComplete(() =>
             {
-                cardAnim(temp, a, b);
+                cardAnim(index, a, b);
             }).setDelay(2f);
         });
     }

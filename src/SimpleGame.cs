@@ -47,12 +47,12 @@ public class SimpleGame
                 {
                     if (baseCard.Contains(cards[i]))
                     {
-                        int indexOfThatI = baseCard.IndexOf(cards[i]);
-                        int indexsOfThatI = cards.IndexOf(baseCard[indexOfThatI]);
+                        int dealtIndex = baseCard.IndexOf(cards[i]);
+                        int currentIndex = cards.IndexOf(baseCard[dealtIndex]);
 
-                        Card temp = cards[indexOfThatI];
-                        cards[indexOfThatI] = cards[indexsOfThatI];
-                        cards[indexsOfThatI] = temp;
+                        Card temp = cards[dealtIndex];
+                        cards[dealtIndex] = cards[currentIndex];
+                        cards[currentIndex] = temp;
                     }
                 }
             }

@@ -72,18 +72,18 @@ public class WildCardGame : SimpleGame
             else if (otherCards[0].Type == otherCards[1].Type)
             {
                 cards = otherCards;
-                CardValue val = CardValue.Ace;
+                CardValue highestFree = CardValue.Ace;
                 // For a color, the wild becomes the highest value not already held, searching from
                 // Ace down.
-                for (int i = 14; i >= 2; i--)
+                for (int i = (int)CardValue.Ace; i >= (int)CardValue.Two; i--)
                 {
                     if (!cards.Exists((a) => (int)a.Value == i))
                     {
-                        val = (CardValue)i;
+                        highestFree = (CardValue)i;
                         break;
                     }
                 }
-                cards.Add(new Card(otherCards[0].Type, val));
+                cards.Add(new Card(otherCards[0].Type, highestFree));
             }
             else
             {
