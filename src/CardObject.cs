@@ -44,14 +44,14 @@ public class CardObject : MonoBehaviour {
     }
 
     public void UpdateGUI () {
-        string l = "Cards/Close";
+        string spritePath = "Cards/Close";
 
         // Unknown cards always show the back, even when open.
         if((isOpen)&&(Type!=CardType.UNKNOWN))
-            l = "Cards/"+Type.ToString()+"_"+Value.ToString();
+            spritePath = "Cards/"+Type.ToString()+"_"+Value.ToString();
 
         // The sprite path is built from the enum names, so renaming an enum value breaks the
         // lookup.
-        GetComponent<Image>().sprite=Resources.Load<Sprite>(l);
+        GetComponent<Image>().sprite=Resources.Load<Sprite>(spritePath);
     }
 }

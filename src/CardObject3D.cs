@@ -11,9 +11,9 @@ public class CardObject3D : MonoBehaviour
 
     public void UpdateGUI()
     {
-        string l = "Cards/Close";
+        string spritePath = "Cards/Close";
         if (card != null && card.Type != CardType.UNKNOWN)
-            l = "Cards/" + card.Type.ToString() + "_" + card.Value.ToString();
-        GetComponent<Image>().sprite = Resources.Load<Sprite>(l);
+            spritePath = "Cards/" + card.Type.ToString() + "_" + card.Value.ToString();
+        GetComponent<Image>().sprite = Resources.Load<Sprite>(spritePath);
     }
 }

@@ -79,7 +79,7 @@ public class GameScene : MonoBehaviour
 
     bool isThinkAnimationPlay = false;
     bool isclockTickOn = false;
-    int isTapAnimationPlay = 3;
+    int tapAnimationsLeft = 3;
 
     /// <summary>
     /// The local player always sits in slot 2 of the players list. SetupGame rotates every server
@@ -392,16 +392,15 @@ public class GameScene : MonoBehaviour
         GameManager.RoomTotalPlayer         = data.GetField("TotalPlayer").i;
         GameManager.RoomTips                = data.GetField("Tips").i;
 
-        DateTime now = DateTime.Now;
         // The server sends the seconds elapsed since the last dealer change, so the change time is
         // now minus that value. For example, 30 gives the time 30 seconds ago.
-        GameManager.RoomLastDealerChanged   = now.AddSeconds((long)data.GetField("LastDealerChangeTime").f * -1);
+        GameManager.RoomLastDealerChanged   = DateTime.Now.AddSeconds((long)data.GetField("LastDealerChangeTime").f * -1);
         // The server sends the turn time in milliseconds. The local timer is 2 seconds shorter, so
         // 40000 ms gives a 38 second bar.
         totalTimerTime                      = data.GetField("PlayerTurnTime").i / 1000f - 2f;
 
         // The local user's server seat becomes the starting point for the on-screen rotation.
-        long leftSitIndex                   = data.GetField("UserData").list.Find((obj) => obj.GetField("UserId").MyStr.Equals(GameManager.UserId)).GetField("SitIndex").i;
+        long sitIndex                       = data.GetField("UserData").list.Find((obj) => obj.GetField("UserId").MyStr.Equals(GameManager.UserId)).GetField("SitIndex").i;
 
         GameManager.RoomJoker               = JsonUtility.FromJson<Card>(data.GetField("Joker").ToString());
         
@@ -412,17 +411,17 @@ public class GameScene : MonoBehaviour
         setupVariationAndJoker();
         //******************** SetSetUpVariation ********************
 
-        int k = 2;
+        int slot = 2;
         //******************** Setup 5 player ********************
         for (int i = 0; i < 5; i++)
         {
             // Slot 2 gets the local seat and each next slot gets the next seat, wrapping at 5. For
             // example, with local seat 3, slots 2,3,4,0,1 hold seats 3,4,0,1,2. This must run
             // before the user data lookups below, which find slots by sitIndex.
-            players[k].sitIndex = leftSitIndex;
+            players[slot].sitIndex = sitIndex;
 
-            k = (k + 1) % 5;
-            leftSitIndex = (leftSitIndex + 1) % 5;
+            slot = (slot + 1) % 5;
+            sitIndex = (sitIndex + 1) % 5;
         }
         //******************** Setup 5 player ********************
 
@@ -437,7 +436,7 @@ public class GameScene : MonoBehaviour
         {
             // Waiting: no cards are dealt, so the joker is hidden and each seated player's status
             // is reset.
-            case 1: //WAITING
+            case (int)GameStatus.Wait: //WAITING
                 GameManager.isDealing = false;
                 jokerObject.gameObject.SetActive(false);
                 ShowTabelMessage("New round starting soon...");
@@ -517,8 +516,7 @@ public class GameScene : MonoBehaviour
     {
         GeneralFunction.intance.loadingView1.SetActive(false);
         AudioListener.pause = false;
-        string tts = "wellcome " + myPlayer.playerName.GetEnglish();
-        SoundSetting.intance.TTS(tts);
+        SoundSetting.intance.TTS("wellcome " + myPlayer.playerName.GetEnglish());
     }
 
 
@@ -531,7 +529,7 @@ public class GameScene : MonoBehaviour
         variationInfoText.text  = varitioanInfoString[(int)GameManager.RoomVariationType].WrapText();
 
         //Seq Variation
-        if (GameManager.isVariationRoom && GameManager.RoomVariationType == 2)
+        if (GameManager.isVariationRoom && GameManager.RoomVariationType == (int)RoomVariationName.Joker)
         {
             jokerObject.gameObject.SetActive(true);
             jokerObject.card = GameManager.RoomJoker;
@@ -635,7 +633,7 @@ public class GameScene : MonoBehaviour
 
             // The status is set before the seat is cleared, so the departure still shows its
             // status update.
-            leftPlayer.SetPlayerStatus(2);
+            leftPlayer.SetPlayerStatus((int)DataEnums.PLAYER_STATUS.PACKED);
             leftPlayer.unsetupPlayer();
 
             // When the player who left is the local one, the client returns home instead of
@@ -691,7 +689,7 @@ public class GameScene : MonoBehaviour
     public void ReStartTimer()
     {
         // 3 tap cues per turn. The fourth threshold is unused because the count stops at 0.
-        isTapAnimationPlay = 3;
+        tapAnimationsLeft = 3;
         isThinkAnimationPlay = false;
         isclockTickOn = false;
 
@@ -740,9 +738,9 @@ public class GameScene : MonoBehaviour
         // Tap thresholds are total/2, total/3 and total/4 as the count falls from 3 to 1. With 38
         // seconds these are 19, about 12.7 and 9.5 seconds left. The next player is tapped only in
         // the playing state.
-        if (isTapAnimationPlay > 0 && currentTimerTime <= totalTimerTime / (5 - isTapAnimationPlay) && GameManager.RoomGameStatus == 2) //Playing
+        if (tapAnimationsLeft > 0 && currentTimerTime <= totalTimerTime / (5 - tapAnimationsLeft) && GameManager.RoomGameStatus == 2) //Playing
         {
-            isTapAnimationPlay--;
+            tapAnimationsLeft--;
             if (currentTrunPlayer != null && NextPlayingPlayer(currentTrunPlayer) != currentTrunPlayer)
             {
                 NextPlayingPlayer(currentTrunPlayer).TapAnimation();
@@ -752,7 +750,7 @@ public class GameScene : MonoBehaviour
         // The think animation starts once per turn at 70% of the time remaining (26.6 of 38
         // seconds). It does not start while the side show popup is open or when the player's
         // status is 7.
-        if (currentTrunPlayer != null && !isThinkAnimationPlay && currentTimerTime <= totalTimerTime * 0.7f && GameManager.RoomGameStatus == 2 && !sideShowPopup.isOpen && currentTrunPlayer.playerStatus != 7)
+        if (currentTrunPlayer != null && !isThinkAnimationPlay && currentTimerTime <= totalTimerTime * 0.7f && GameManager.RoomGameStatus == 2 && !sideShowPopup.isOpen && currentTrunPlayer.playerStatus != (int)DataEnums.PLAYER_STATUS.SIDESHOWREQUEST)
         {
             isThinkAnimationPlay = true;
             currentTrunPlayer.ThinkAnimation();
@@ -812,7 +810,7 @@ public class GameScene : MonoBehaviour
                 StopTimer();
                 break;
 
-            case 1: //WAITING
+            case (int)GameStatus.Wait: //WAITING
                 GameManager.isDealing = false;
                 ShowTabelMessage("New round starting soon...");
                 SoundSetting.intance.TTS("new round starting soon", 4.5f);
@@ -821,7 +819,7 @@ public class GameScene : MonoBehaviour
 
                 // GameManager.RoomGameStatus is set to 1 explicitly, matching this case, before
                 // the players are reset.
-                GameManager.RoomGameStatus = 1;
+                GameManager.RoomGameStatus = (int)GameStatus.Wait;
                 players.ForEach(delegate (PlayerController obj) {
                     if (obj.isActive)
                     {
@@ -1062,7 +1060,7 @@ public class GameScene : MonoBehaviour
         }
 
         // The game returns to waiting with an empty pot once results are shown.
-        GameManager.RoomGameStatus = 1;
+        GameManager.RoomGameStatus = (int)GameStatus.Wait;
         GameManager.RoomPotAmount = 0;
 
         // Fills one winner card per slot, so the winner's card list needs at least

@@ -60,7 +60,7 @@ public class HowToPlay : MonoBehaviour
 
     public static HowToPlay intance;
     private bool isThinkAnimationPlay = false;
-    private int isTapAnimationPlay = 3;
+    private int tapAnimationsLeft = 3;
     private bool isclockTickOn = false;
 
     public PlayerController myPlayer
@@ -94,20 +94,20 @@ public class HowToPlay : MonoBehaviour
             return p;
         }
 
-        List<PlayerController> cp = players.FindAll(obj => !obj.isPacked && obj.isActive);
+        List<PlayerController> playingPlayers = players.FindAll(obj => !obj.isPacked && obj.isActive);
         // Sort by sitIndex rather than list position, because seat numbers are rotated relative to
         // the players list (see SetupGame).
-        cp.Sort((x, y) => x.sitIndex.CompareTo(y.sitIndex));
+        playingPlayers.Sort((x, y) => x.sitIndex.CompareTo(y.sitIndex));
 
-        for (int i = 0; i < cp.Count; i++)
+        for (int i = 0; i < playingPlayers.Count; i++)
         {
-            if (p.playerId.Equals(cp[i].playerId))
+            if (p.playerId.Equals(playingPlayers[i].playerId))
             {
                 if (i == 0)
                 {
-                    return cp[cp.Count - 1];
+                    return playingPlayers[playingPlayers.Count - 1];
                 }
-                return cp[i - 1];
+                return playingPlayers[i - 1];
             }
         }
         return p;
@@ -124,17 +124,17 @@ public class HowToPlay : MonoBehaviour
             return p;
         }
 
-        List<PlayerController> cp = players.FindAll(obj => !obj.isPacked && obj.isActive);
-        cp.Sort((x, y) => x.sitIndex.CompareTo(y.sitIndex));
+        List<PlayerController> playingPlayers = players.FindAll(obj => !obj.isPacked && obj.isActive);
+        playingPlayers.Sort((x, y) => x.sitIndex.CompareTo(y.sitIndex));
 
 
-        for (int i = 0; i < cp.Count; i++)
+        for (int i = 0; i < playingPlayers.Count; i++)
         {
-            if (p.playerId.Equals(cp[i].playerId))
+            if (p.playerId.Equals(playingPlayers[i].playerId))
             {
                 // The modulo wraps the last seat to the first. With 3 playing players and i = 2,
                 // the index is (2 + 1) % 3 = 0.
-                return cp[(i + 1) % (cp.Count)];
+                return playingPlayers[(i + 1) % (playingPlayers.Count)];
             }
         }
 
@@ -183,7 +183,7 @@ public class HowToPlay : MonoBehaviour
 
         // Forces a 16:9 camera aspect so the table layout does not depend on the device screen
         // ratio.
-        GetComponent<Camera>().aspect = ((float)16) / ((float)9);
+        GetComponent<Camera>().aspect = 16f / 9f;
         ShowTabelMessage("", false);
         // Audio stays paused until HideLoading runs 4 seconds after SetupGame, so setup sounds are
         // not heard.
@@ -273,11 +273,11 @@ public class HowToPlay : MonoBehaviour
             players[i].unsetupPlayer();
         }
 
-        GameManager.RoomType = 0;
+        GameManager.RoomType = (int)RoomTypes.Practice;
         switchTableBtn.SetActive(false);
         GameManager.RoomBootAmount = 2;
-        GameManager.CurrencyType = 0;
-        GameManager.RoomVariationType = 0;
+        GameManager.CurrencyType = (int)Currency.Silver;
+        GameManager.RoomVariationType = (int)RoomVariationName.SimpleVariation;
         // The game status is set to 2 so UpdateTimer's tap and think animations, which require
         // status 2, run in the demo.
         GameManager.RoomGameStatus = 2;
@@ -290,7 +290,7 @@ public class HowToPlay : MonoBehaviour
         // This overrides the inspector value. UpdateTimer's thresholds are all fractions of this
         // value.
         totalTimerTime = 45;
-        long j = 0;
+        long sitIndex = 0;
         GameManager.RoomDealerId = 0;
 
         DealerManager.intance.setupDealerModel();
@@ -298,12 +298,12 @@ public class HowToPlay : MonoBehaviour
 
         // Rotate sit indices so the user's seat (players[2]) gets sitIndex 0. The result is
         // players[2]=0, [3]=1, [4]=2, [0]=3, [1]=4.
-        int k = 2;
+        int playerIndex = 2;
         for (int i = 0; i < 5; i++)
         {
-            players[k].sitIndex = j;
-            k = (k + 1) % 5;
-            j = ((j + 1) % 5);
+            players[playerIndex].sitIndex = sitIndex;
+            playerIndex = (playerIndex + 1) % 5;
+            sitIndex = ((sitIndex + 1) % 5);
         }
 
 
@@ -336,13 +336,13 @@ public class HowToPlay : MonoBehaviour
         players[0].playerGender = UnityEngine.Random.Range(0, 2);
         players[0].playerName = "";
         players[0].playerAvatarIndex = UnityEngine.Random.Range(0, 5);
-        players[0].playerProfileType = 1;
+        players[0].playerProfileType = (int)ProfileTypes.DefultAvatar;
         players[0].playerProfileImage = "";
         players[0].playerFBId = "";
         players[0].setModelAndProfilePic();
         players[0].setupChipContainer();
         players[0].SetCard(new JSONObject("[{\"Type\":1,\"Value\":14},{\"Type\":2,\"Value\":12},{\"Type\":4,\"Value\":13}]"));
-        players[0].SetPlayerStatus(5, 10, false);
+        players[0].SetPlayerStatus((int)DataEnums.PLAYER_STATUS.ROUNDTURNSTART_BLIND, 10, false);
 
         ((MyPlayerController)myPlayer).playerUI1.OpenForcefully();
         ((MyPlayerController)myPlayer).playerUI2.CloseForcefully();
@@ -368,7 +368,7 @@ public class HowToPlay : MonoBehaviour
         variationText.text = GameManager.RoomVariationString;
         if (GameManager.isVariationRoom)
         {
-            if (GameManager.RoomVariationType == 2)
+            if (GameManager.RoomVariationType == (int)RoomVariationName.Joker)
             {
                 jokerObject.gameObject.SetActive(true);
                 jokerObject.card = GameManager.RoomJoker;
@@ -475,7 +475,7 @@ public class HowToPlay : MonoBehaviour
         if (players.Exists(obj => obj.playerId.Equals(ent.data.GetField("UserId").MyStr)))
         {
             PlayerController p = players.Find(obj => obj.playerId.Equals(ent.data.GetField("UserId").MyStr));
-            p.SetPlayerStatus(2, 0, false);
+            p.SetPlayerStatus((int)DataEnums.PLAYER_STATUS.PACKED, 0, false);
             p.unsetupPlayer();
             if (p.isMyPlayer)
             {
@@ -534,7 +534,7 @@ public class HowToPlay : MonoBehaviour
 
     public void ReStartTimer()
     {
-        isTapAnimationPlay = 3;
+        tapAnimationsLeft = 3;
         isThinkAnimationPlay = false;
         isclockTickOn = false;
         CancelInvoke("UpdateTimer");
@@ -571,18 +571,18 @@ public class HowToPlay : MonoBehaviour
             sideShowPopup.Close();
         }
         else
-            timerFill.fillAmount = (float)currentTimerTime / (float)totalTimerTime;
+            timerFill.fillAmount = currentTimerTime / totalTimerTime;
 
         // The countdown keeps decreasing after expiry. The checks below therefore compare against
         // values that may be negative.
         currentTimerTime -= timerUpdateTime;
 
-        // This fires up to three times, at 1/2, 1/3 and 1/4 of the total time (isTapAnimationPlay
+        // This fires up to three times, at 1/2, 1/3 and 1/4 of the total time (tapAnimationsLeft
         // 3, 2, 1). With 45 s those points are 22.5, 15 and 11.25 s. The next player taps, unless
         // they are the only one left.
-        if (isTapAnimationPlay > 0 && currentTimerTime <= (totalTimerTime / (5 - isTapAnimationPlay)) && GameManager.RoomGameStatus == 2)
+        if (tapAnimationsLeft > 0 && currentTimerTime <= (totalTimerTime / (5 - tapAnimationsLeft)) && GameManager.RoomGameStatus == 2)
         {
-            isTapAnimationPlay--;
+            tapAnimationsLeft--;
             if (currentTrunPlayer != null && NextPlayingPlayer(currentTrunPlayer) != currentTrunPlayer)
             {
                 NextPlayingPlayer(currentTrunPlayer).TapAnimation();
@@ -591,7 +591,7 @@ public class HowToPlay : MonoBehaviour
 
         // The think animation starts once, at 70% remaining (31.5 s of 45). It is skipped while
         // the side-show popup is open or when the current player's status is 7.
-        if (currentTrunPlayer != null && !isThinkAnimationPlay && currentTimerTime <= (totalTimerTime * 0.7) && GameManager.RoomGameStatus == 2 && !sideShowPopup.isOpen && currentTrunPlayer.playerStatus != 7)
+        if (currentTrunPlayer != null && !isThinkAnimationPlay && currentTimerTime <= (totalTimerTime * 0.7) && GameManager.RoomGameStatus == 2 && !sideShowPopup.isOpen && currentTrunPlayer.playerStatus != (int)DataEnums.PLAYER_STATUS.SIDESHOWREQUEST)
         {
             isThinkAnimationPlay = true;
             currentTrunPlayer.ThinkAnimation();
@@ -652,7 +652,7 @@ public class HowToPlay : MonoBehaviour
             myPlayer.setOpenCloseCards(false);
             StopTimer();
         }
-        else if (GameManager.RoomGameStatus == 1)
+        else if (GameManager.RoomGameStatus == (int)GameStatus.Wait)
         {
             GameManager.isDealing = false;
             ShowTabelMessage("New round starting soon...");
@@ -660,7 +660,7 @@ public class HowToPlay : MonoBehaviour
             StopTimer();
             // The room status is written to 1 again here even though the branch already checked
             // for 1.
-            GameManager.RoomGameStatus = 1;
+            GameManager.RoomGameStatus = (int)GameStatus.Wait;
             players.ForEach(obj => { if (obj.isActive) { obj.SetPlayerStatus(0, 0, false); } });
 
             GameManager.RoomPotAmount = 0;
@@ -784,7 +784,7 @@ public class HowToPlay : MonoBehaviour
         // Statuses 13 and 14 end the round. OnShowResult uses the same codes, 13 for a winner and
         // 14 for everyone else. Turns and the timer are stopped, and any running deal animation is
         // halted.
-        if (ent.data.GetField("PlayerStatus").i == 13 || ent.data.GetField("PlayerStatus").i == 14)
+        if (ent.data.GetField("PlayerStatus").i == (int)EPlayerStatus.WIN || ent.data.GetField("PlayerStatus").i == (int)EPlayerStatus.LOSE)
         {
             if (currentTrunPlayer != null)
             {
@@ -854,10 +854,10 @@ public class HowToPlay : MonoBehaviour
             {
                 winnerPlayer = p;
                 winnerCardJson = obj.GetField("Result").GetField("baseCard");
-                p.SetPlayerStatus(13, obj.GetField("WinAmount").i, true);
+                p.SetPlayerStatus((int)EPlayerStatus.WIN, obj.GetField("WinAmount").i, true);
             }
             else
-                p.SetPlayerStatus(14, 0, false);
+                p.SetPlayerStatus((int)EPlayerStatus.LOSE, 0, false);
         });
 
         if (winAnimation)
@@ -868,7 +868,7 @@ public class HowToPlay : MonoBehaviour
         }
 
         // The room returns to status 1 (between rounds) as soon as results are shown.
-        GameManager.RoomGameStatus = 1;
+        GameManager.RoomGameStatus = (int)GameStatus.Wait;
         GameManager.RoomPotAmount = 0;
         // This copies one card per winner card object, reading winnerCardJson entries by the same
         // index.

@@ -83,8 +83,8 @@ public class MyPlayerController : PlayerController
 
     }
 
-    public override void setOpenCloseCards(bool b) {
-        if (b)
+    public override void setOpenCloseCards(bool isOpen) {
+        if (isOpen)
         {
             PeekCard();
         }
@@ -150,8 +150,8 @@ public class MyPlayerController : PlayerController
         else if (s == (long)DataEnums.PLAYER_STATUS.SIDESHOWREQUEST)
         {
             if (!playerName.GetEnglish().Equals(string.Empty)) {
-                string nextPlaterName = GameScene.intance.PrePlayingPlayer(this).playerName.GetEnglish();
-                SoundSetting.intance.TTS(((playerName.GetEnglish()) + " requested side show" + (!nextPlaterName.Equals(string.Empty) ? " to " + nextPlaterName : string.Empty)));
+                string prePlayerName = GameScene.intance.PrePlayingPlayer(this).playerName.GetEnglish();
+                SoundSetting.intance.TTS(((playerName.GetEnglish()) + " requested side show" + (!prePlayerName.Equals(string.Empty) ? " to " + prePlayerName : string.Empty)));
             }
         }
         else if (s == (long)DataEnums.PLAYER_STATUS.SIDESHOWREQUESTACCEPT)
@@ -388,7 +388,7 @@ public class MyPlayerController : PlayerController
             return;
         }
         UpdateStatus((long)DataEnums.PLAYER_STATUS.SIDESHOWREQUEST, chaalAmount);
-        string nextPlaterName = GameScene.intance.PrePlayingPlayer(this).playerName.GetEnglish();
+        string prePlayerName = GameScene.intance.PrePlayingPlayer(this).playerName.GetEnglish();
         OnPlayerTurnEnd();
         ThrowChipAnimation();
     }
@@ -458,10 +458,10 @@ public class MyPlayerController : PlayerController
     /// Sends the player's move to the server. When calculate is true, the amount is first taken
     /// from the chips and added to the local pot, so the display changes before the server replies.
     /// </summary>
-    public void UpdateStatus(long s, long v , bool calculate = true)
+    public void UpdateStatus(long s, long lastAmount , bool calculate = true)
     {
         playerStatus = s;
-        playerLastAmount = v;
+        playerLastAmount = lastAmount;
         if (calculate)
         {
             playerChips -= playerLastAmount;

@@ -178,16 +178,16 @@ public class PlayerController : MonoBehaviour {
 
     //Stack Container Setup
     public void setupChipContainer(){
-        string cn="";
+        string containerPath="";
 
         // Stack prefab by balance: 49999 picks container 1, 50000 picks container 2, 5000000 and
         // up picks container 4. The old stack is removed first.
-        if(playerChips<50000) cn = "ChipContainer/ChipContainer1";
-        else if(playerChips<500000) cn = "ChipContainer/ChipContainer2";
-        else if(playerChips<5000000) cn = "ChipContainer/ChipContainer3";
-        else cn = "ChipContainer/ChipContainer4";
+        if(playerChips<50000) containerPath = "ChipContainer/ChipContainer1";
+        else if(playerChips<500000) containerPath = "ChipContainer/ChipContainer2";
+        else if(playerChips<5000000) containerPath = "ChipContainer/ChipContainer3";
+        else containerPath = "ChipContainer/ChipContainer4";
         for(int i=chipContainer.childCount-1;i>=0;i--) Destroy(chipContainer.GetChild(i).gameObject);
-        Instantiate(Resources.Load<GameObject>(cn),chipContainer);
+        Instantiate(Resources.Load<GameObject>(containerPath),chipContainer);
     }
     public void unsetupPlayer(){
         isActive = false;
@@ -213,8 +213,8 @@ public class PlayerController : MonoBehaviour {
         if(_model != null ) Destroy(_model.transform.parent.gameObject);
         // Gender 0 loads the Girl models, any other value loads Boy; avatar index 0 maps to prefab
         // suffix 1.
-        string p = (playerGender!=0) ?"Players/Boy" : "Players/Girl";
-        _model = Instantiate(Resources.Load<GameObject>(p+(playerAvatarIndex+1)),transform).GetComponentInChildren<PlayerAnimation>();
+        string modelPath = (playerGender!=(int)Genders.Female) ?"Players/Boy" : "Players/Girl";
+        _model = Instantiate(Resources.Load<GameObject>(modelPath+(playerAvatarIndex+1)),transform).GetComponentInChildren<PlayerAnimation>();
 
 
 
@@ -257,7 +257,7 @@ public class PlayerController : MonoBehaviour {
             messageLbl.text = GameManager.CurrentCoinSprite+playerChips.ToString("D0");
 
         calculate = false;
-        }else if(s==1){
+        }else if(s==(long)DataEnums.PLAYER_STATUS.ROUNDSTART){
 
             playerStatus = s;
             playerLastAmount = lastAmount;
@@ -271,7 +271,7 @@ public class PlayerController : MonoBehaviour {
 
             if(calculate)ThrowChipAnimation();
             GameScene.intance.sideShowPopup.Close();
-        }else if(s==2){
+        }else if(s==(long)DataEnums.PLAYER_STATUS.PACKED){
 
             // If the packing player is the one who asked us for a side show, the open popup is
             // force-closed.
@@ -293,7 +293,7 @@ public class PlayerController : MonoBehaviour {
 
 
             calculate = false;
-        }else if(s==3){
+        }else if(s==(long)DataEnums.PLAYER_STATUS.ROUNDTURNSTART_SEECARD){
 
             playerStatus = s;
             playerLastAmount = lastAmount;
@@ -306,7 +306,7 @@ public class PlayerController : MonoBehaviour {
 
             if(calculate)ThrowChipAnimation();
 
-        }else if(s==4){
+        }else if(s==(long)DataEnums.PLAYER_STATUS.SEECARD){
             //seen
             isCardSeen = true;
             isPacked = false;
@@ -318,7 +318,7 @@ public class PlayerController : MonoBehaviour {
             GameScene.intance.myPlayer.UpdateBtn();
 
             PeekCard();
-        }else if(s==5){
+        }else if(s==(long)DataEnums.PLAYER_STATUS.ROUNDTURNSTART_BLIND){
 
             playerStatus = s;
             playerLastAmount = lastAmount;
@@ -330,9 +330,9 @@ public class PlayerController : MonoBehaviour {
             if(calculate)ThrowChipAnimation();
 
 
-        }else if(s==6){
+        }else if(s==(long)DataEnums.PLAYER_STATUS.SHOW){
 
-            playerStatus = 6; //show
+            playerStatus = (long)DataEnums.PLAYER_STATUS.SHOW; //show
             isCardSeen = true;
             playerLastAmount = lastAmount;
             nameLbl.text = playerName;
@@ -341,10 +341,10 @@ public class PlayerController : MonoBehaviour {
 
             if(!playerName.GetEnglish().Equals(string.Empty))
                 SoundSetting.intance.TTS(playerName.GetEnglish()+" has requested to show");
-        }else if(s==7){
+        }else if(s==(long)DataEnums.PLAYER_STATUS.SIDESHOWREQUEST){
             //SideShow
 
-            playerStatus = 3;
+            playerStatus = (long)DataEnums.PLAYER_STATUS.ROUNDTURNSTART_SEECARD;
             playerLastAmount = lastAmount;
             isCardSeen = true;
             isPacked = false;
@@ -362,7 +362,7 @@ public class PlayerController : MonoBehaviour {
                 SoundSetting.intance.TTS(playerName.GetEnglish()+" requested side show" + (!to.Equals(string.Empty)? " to "+to : string.Empty));
             }
             if(calculate)ThrowChipAnimation();
-        }else if(s==8){
+        }else if(s==(long)DataEnums.PLAYER_STATUS.SIDESHOWREQUESTACCEPT){
 
             isCardSeen = true;
             isPacked = false;
@@ -372,7 +372,7 @@ public class PlayerController : MonoBehaviour {
             calculate = false;
 
             GameScene.intance.sideShowPopup.Close();
-        }else if(s==9){
+        }else if(s==(long)DataEnums.PLAYER_STATUS.SIDESHOWREQUESTREJECT){
 
             isCardSeen = true;
             isPacked = false;
@@ -385,7 +385,7 @@ public class PlayerController : MonoBehaviour {
         }else if(s==10){
 
             // A timeout is stored as status 2 (packed).
-            playerStatus = 2;
+            playerStatus = (long)DataEnums.PLAYER_STATUS.PACKED;
             playerLastAmount = 0;
             isCardSeen = true;
             setOpenCloseCards(false);
@@ -404,10 +404,10 @@ public class PlayerController : MonoBehaviour {
             nameLbl.text = playerName;
             messageLbl.text = "Sideshow";
             // Status 11 also marks the previous player as declined with no charge.
-            GameScene.intance.PrePlayingPlayer(this).SetPlayerStatus(9,0,false);
+            GameScene.intance.PrePlayingPlayer(this).SetPlayerStatus((long)DataEnums.PLAYER_STATUS.SIDESHOWREQUESTREJECT,0,false);
             calculate = false;
 
-        }else if(s==12){
+        }else if(s==(long)DataEnums.PLAYER_STATUS.SIDESHOWWINNER){
             //sideshow win
             
             isCardSeen = true;
@@ -422,7 +422,7 @@ public class PlayerController : MonoBehaviour {
                 SoundSetting.intance.TTS(playerName.GetEnglish()+" won side show");
 
             GameScene.intance.sideShowPopup.Close();
-        }else if(s==13){
+        }else if(s==(long)DataEnums.PLAYER_STATUS.ROUNDWINNER){
             //Winner
 
             isCardSeen = true;
@@ -507,21 +507,21 @@ public class PlayerController : MonoBehaviour {
             _model.cards3d[i].UpdateGUI();
         }
     }
-    public void setOpenClose2DCard(bool b){
+    public void setOpenClose2DCard(bool isOpen){
         if(isMyPlayer) return;
-        card2dContainer.SetActive(b);
+        card2dContainer.SetActive(isOpen);
 
         cards2d.ForEach((CardObject obj)=>{
-            obj.isOpen=b;
+            obj.isOpen=isOpen;
         });
     }
     //isopen 3d and 2d cards
-    public virtual void setOpenCloseCards(bool b){
+    public virtual void setOpenCloseCards(bool isOpen){
 
-        setOpenClose2DCard(b);
+        setOpenClose2DCard(isOpen);
 
         UpdateBtn();
-        if(b) PeekCard();
+        if(isOpen) PeekCard();
         else PutCard();
 
     }

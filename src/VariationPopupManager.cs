@@ -47,7 +47,7 @@ public class VariationPopupManager : MonoBehaviour
         playerDetailText.text = p.playerName+" is selecting variation.";
     }
 
-    public void OnSelectVariation(int v){
+    public void OnSelectVariation(int variationType){
         StopTimer();
         
         JSONObject j = new JSONObject();
@@ -60,7 +60,7 @@ public class VariationPopupManager : MonoBehaviour
         j.AddField("DealSitIndex", GameManager.RoomDealSitIndex);
         j.AddField("DealPlayerUserId", GameManager.RoomDealUserId);
         j.AddField("BootAmount", GameManager.RoomBootAmount);
-        j.AddField("VariationType", v);
+        j.AddField("VariationType", variationType);
 
         
         ExtentionMethods.Log("Client SELECTVARIATION : "+j);
@@ -82,8 +82,8 @@ public class VariationPopupManager : MonoBehaviour
             UpdateTimer();
         }
     }
-    public void StartTimer(int tl){
-        timeLeft = tl;
+    public void StartTimer(int seconds){
+        timeLeft = seconds;
         // A countdown still running is replaced. The first tick runs at once, so the full count is
         // shown before it starts dropping.
         CancelInvoke("UpdateTimer");
