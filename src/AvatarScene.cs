@@ -30,7 +30,7 @@ public class AvatarScene : MonoBehaviour
 
     private int gender, avatarIndex;
     private GameObject currectModel;
-    private int profileType = 1;
+    private int profileType = (int)ProfileTypes.DefultAvatar;
 
     private System.Collections.IEnumerator Start()
     {
@@ -68,9 +68,7 @@ public class AvatarScene : MonoBehaviour
         GeneralFunction.intance.loadingView1.SetActive(false);
         // Music stays muted during sign-up from the login screen as well as when sound is
         // disabled.
-        bool isMute = GameManager.isDisableAllSound || !GameManager.isBGSound || GameManager.comeFromLogin;
-
-        bgMusic.mute = isMute;
+        bgMusic.mute = GameManager.isDisableAllSound || !GameManager.isBGSound || GameManager.comeFromLogin;
         bgMusic.Play();
     }
 
@@ -83,7 +81,7 @@ public class AvatarScene : MonoBehaviour
 
         // The stored index may come from the server or from the other gender's list, so it is
         // clamped to the current list before indexing. An empty list would still throw.
-        if (gender == 0) //Female
+        if (gender == (int)Genders.Female) //Female
         {
             avatarIndex = Mathf.Clamp(avatarIndex, 0, femaleList.Count - 1);
         }
@@ -91,7 +89,7 @@ public class AvatarScene : MonoBehaviour
         {
             avatarIndex = Mathf.Clamp(avatarIndex, 0, maleList.Count - 1);
         }
-        currectModel = gender == 0 ? femaleList[avatarIndex] : maleList[avatarIndex];
+        currectModel = gender == (int)Genders.Female ? femaleList[avatarIndex] : maleList[avatarIndex];
 
         currectModel.SetActive(true);
         // The avatar image depends on gender and index, so the preview is refreshed on every model
@@ -101,7 +99,7 @@ public class AvatarScene : MonoBehaviour
 
     public void OnNext()
     {
-        if (gender == 0)
+        if (gender == (int)Genders.Female)
         {
             // Wraps forward: the last index goes back to 0.
             avatarIndex = (avatarIndex + 1) % femaleList.Count;
@@ -117,7 +115,7 @@ public class AvatarScene : MonoBehaviour
 
     public void OnPre()
     {
-        if (gender == 0)
+        if (gender == (int)Genders.Female)
         {
             // Wraps backward: index 0 goes to the last entry.
             avatarIndex = ((avatarIndex - 1) >= 0) ? avatarIndex - 1 : femaleList.Count - 1;
@@ -130,11 +128,11 @@ public class AvatarScene : MonoBehaviour
         SoundSetting.intance.PlayBtnClick();
     }
 
-    public void ChangeGender(bool b)
+    public void ChangeGender(bool isOn)
     {
         // Toggle groups fire for the toggle turned off as well. Only the one turned on is handled,
         // so the avatar is not updated twice.
-        if (b)
+        if (isOn)
         {
             gender = genderToggle.FindIndex(obj => obj.isOn);
             UpdateAvatar();
@@ -145,11 +143,11 @@ public class AvatarScene : MonoBehaviour
     private void UpdateProfileImage()
     {
         Texture2D texture2D = null;
-        if (profileType == 0)
+        if (profileType == (int)ProfileTypes.FBProfile)
         {
             texture2D = fbImage;
         }
-        else if (profileType == 1)
+        else if (profileType == (int)ProfileTypes.DefultAvatar)
         {
             // Loads Resources/Gender/<gender>/<avatarIndex>. Asset folders must follow this
             // layout, and a missing asset yields a null texture.
@@ -166,14 +164,14 @@ public class AvatarScene : MonoBehaviour
 
     public void OnFBBtn()
     {
-        profileType = 0;
+        profileType = (int)ProfileTypes.FBProfile;
         UpdateProfileImage();
         SoundSetting.intance.PlayBtnClick();
     }
 
     public void OnAvatarBtn()
     {
-        profileType = 1;
+        profileType = (int)ProfileTypes.DefultAvatar;
         UpdateProfileImage();
         SoundSetting.intance.PlayBtnClick();
     }
@@ -272,7 +270,7 @@ public class AvatarScene : MonoBehaviour
         GameManager.AvatarIndex = avatarIndex;
         // The social photo is sent as a camera-type photo, so the server stores it as an uploaded
         // image.
-        if (profileType == 0)
+        if (profileType == (int)ProfileTypes.FBProfile)
         {
             profileType = 2;
             cameraImage = GameManager.socialImage;
@@ -323,9 +321,9 @@ public class AvatarScene : MonoBehaviour
 
             // Boot amounts come as a comma-separated string. An empty or non-numeric entry makes
             // long.Parse throw and stops the coroutine before the scene change.
-            string[] imagestr = WebSeviceData.userData.Content.GetField("BootAmountList").MyStr.Split(',');
+            string[] bootAmounts = WebSeviceData.userData.Content.GetField("BootAmountList").MyStr.Split(',');
             GameManager.bootAmountList = new List<long>();
-            foreach (var s in imagestr)
+            foreach (var s in bootAmounts)
             {
                 GameManager.bootAmountList.Add(long.Parse(s));
             }
@@ -347,21 +345,21 @@ public class AvatarScene : MonoBehaviour
         GeneralFunction.intance.loadingView1.SetActive(true);
         // By default the current texture is passed. A new image is passed only when the photo
         // actually changed, with Equals comparing by reference.
-        Texture2D avtar = GameManager.PlayerProfileTexture;
-        if (profileType == 0)
+        Texture2D uploadTexture = GameManager.PlayerProfileTexture;
+        if (profileType == (int)ProfileTypes.FBProfile)
         {
             profileType = 2;
             cameraImage = GameManager.socialImage;
-            avtar = cameraImage;
+            uploadTexture = cameraImage;
         }
         else if (profileType == 2)
         {
             if (GameManager.cameraImage == null || !GameManager.cameraImage.Equals(cameraImage))
             {
-                avtar = cameraImage;
+                uploadTexture = cameraImage;
             }
         }
-        yield return WebSeviceData.intance.updateProfileWebService(nameInput.text, gender, avatarIndex, profileType, avtar);
+        yield return WebSeviceData.intance.updateProfileWebService(nameInput.text, gender, avatarIndex, profileType, uploadTexture);
 
         WebSeviceData.updateProfileData.Log();
 

@@ -114,9 +114,6 @@ public class FBManger : MonoBehaviour
         result.RawResult.Log();
         if (FB.IsLoggedIn)
         {
-            // AccessToken class will have session details
-            var aToken = AccessToken.CurrentAccessToken;
-
             getUserDetail();
             getFriendList();
         }
@@ -141,17 +138,17 @@ public class FBManger : MonoBehaviour
             GameManager.FirstName = result.ResultDictionary.GetValueOrDefault<string>("first_name", true);
             GameManager.LastName = result.ResultDictionary.GetValueOrDefault<string>("last_name", true);
 
-            string value = string.Empty;
-            if (result.ResultDictionary.TryGetValue("email", out value))
+            string email = string.Empty;
+            if (result.ResultDictionary.TryGetValue("email", out email))
             {
-                GameManager.Email = value;
+                GameManager.Email = email;
             }
             string gender = "male";
             // The default "male" is overwritten by TryGetValue. Gender is changed only when the
             // field exists.
             if (result.ResultDictionary.TryGetValue("gender", out gender))
             {
-                GameManager.PlayerGender = gender.Equals("male") ? 1 : 0;
+                GameManager.PlayerGender = gender.Equals("male") ? (int)Genders.Male : (int)Genders.Female;
             }
 
             LoginScene.intance.afterSocialLogin();

@@ -242,11 +242,11 @@ public class GameManager : MonoBehaviour {
             if (bootAmountList.Count == 0)
                 return 2;
 
-            long val = CurrentCurrency / 1024;
+            long affordableBoot = CurrentCurrency / 1024;
 
             for (int i = 1; i < bootAmountList.Count; i++)
             {
-                if (val < bootAmountList[i])
+                if (affordableBoot < bootAmountList[i])
                 {
                     return bootAmountList[i - 1];
                 }
@@ -271,8 +271,8 @@ public class GameManager : MonoBehaviour {
     }
     public static long RoomType = (int)RoomTypes.Practice;
     public static long RoomGameStatus = (int)GameStatus.Wait;
-    public static long RoomBootAmount = (int)0;
-    public static long RoomDealerId = (int)0;
+    public static long RoomBootAmount = 0;
+    public static long RoomDealerId = 0;
     public static long RoomVariationType = 0;
     /// <summary>
     /// Return Variation Name
@@ -303,12 +303,12 @@ public class GameManager : MonoBehaviour {
             return "Simple";
         }
     }
-    public static long RoomPotAmount = (int)0;
-    public static long RoomDealSitIndex = (int)0;
+    public static long RoomPotAmount = 0;
+    public static long RoomDealSitIndex = 0;
     public static string RoomDealUserId = string.Empty;
-    public static long RoomCurrentPlayerSitIndex = (int)0;
+    public static long RoomCurrentPlayerSitIndex = 0;
     public static string RoomCurrentPlayerUserId = string.Empty;
-    public static long RoomTotalPlayer = (int)0;
+    public static long RoomTotalPlayer = 0;
     public static long RoomTips = 0;
     public static bool _isDealing = false;
     public static bool isDealing
@@ -344,7 +344,7 @@ public class GameManager : MonoBehaviour {
     }
     public static void LogEvent(string eventName, JSONObject data)
     {
-        Analytics.CustomEvent(eventName, (System.Collections.Generic.IDictionary<string,object>)data.ToDictionary());
+        Analytics.CustomEvent(eventName, data.ToDictionary());
     }
 
     public static void setAnalyticsUserID() {

@@ -49,7 +49,7 @@ public class GeneralFunction : MonoBehaviour
 
         // Raising this number wipes every PlayerPrefs key once on the next launch, because the
         // stored value no longer matches.
-        int deleteAllLocalDataVeriosn = 27; // Change version id to reset all local data
+        int deleteAllLocalDataVersion = 27; // Change version id to reset all local data
 
         intance = this;
         DontDestroyOnLoad(this.gameObject);
@@ -69,14 +69,14 @@ public class GeneralFunction : MonoBehaviour
             }
         };
 
-        int val = PlayerPrefs.GetInt("DeleteAllLocalDataVerstion", 0);
+        int savedDataVersion = PlayerPrefs.GetInt("DeleteAllLocalDataVerstion", 0);
 
         // DeleteAll also removes the version key itself, so it is written back straight afterwards
         // or the wipe would repeat on every launch.
-        if (val != deleteAllLocalDataVeriosn)
+        if (savedDataVersion != deleteAllLocalDataVersion)
         {
             PlayerPrefs.DeleteAll(); //Delete all local data
-            PlayerPrefs.SetInt("DeleteAllLocalDataVerstion", deleteAllLocalDataVeriosn);
+            PlayerPrefs.SetInt("DeleteAllLocalDataVerstion", deleteAllLocalDataVersion);
             "Delete All Data...".Log();
         }
 
@@ -87,14 +87,14 @@ public class GeneralFunction : MonoBehaviour
             // Past 4194304 bytes (4 MB) the file is cut to its newer half.
             if (f.Length > 4194304)//4MB
             {
-                string tempStr = File.ReadAllText(GameManager.logFilePath);
-                File.WriteAllText(GameManager.logFilePath, tempStr.Substring(tempStr.Length / 2));
+                string logText = File.ReadAllText(GameManager.logFilePath);
+                File.WriteAllText(GameManager.logFilePath, logText.Substring(logText.Length / 2));
             }
         }
 
         DynamicLinks.DynamicLinkReceived += OnDynamicLink;
 
-        MobileAds.Initialize((adAppId));
+        MobileAds.Initialize(adAppId);
 
         Chartboost.didFailToLoadRewardedVideo += didFailToLoadRewardedVideo;
         Chartboost.didCacheRewardedVideo += didCacheRewardedVideo;
@@ -115,12 +115,12 @@ public class GeneralFunction : MonoBehaviour
         if (receivedEventArgs.ReceivedDynamicLink.Url.ToString().Contains("http://www.cardgame.example/?inviteData="))
         {
             ("Received 89: " + receivedEventArgs.ReceivedDynamicLink.Url.ToString().Replace("http://www.cardgame.example/?inviteData=", string.Empty)).Log();
-            JSONObject receieveData = receivedEventArgs.ReceivedDynamicLink.Url.ToString().Replace("http://www.cardgame.example/?inviteData=", string.Empty).Base64ToJsonObject();
+            JSONObject inviteData = receivedEventArgs.ReceivedDynamicLink.Url.ToString().Replace("http://www.cardgame.example/?inviteData=", string.Empty).Base64ToJsonObject();
             // Invitations are only added while logged in, and never for a link the player sent
             // themselves, compared by UserId.
-            if (GameManager.isLogin && !receieveData.GetField("UserId").MyStr.Equals(GameManager.UserId))
+            if (GameManager.isLogin && !inviteData.GetField("UserId").MyStr.Equals(GameManager.UserId))
             {
-                InviteFriendManager.intance.AddInvitation(receieveData.GetField("RoomId").MyStr, receieveData.GetField("RoomBootAmount").i, receieveData.GetField("CurrencyType").i, receieveData.GetField("PlayerName").MyStr, receieveData.GetField("PlayerGender").i, receieveData.GetField("PlayerAvatarIndex").i, receieveData.GetField("ProfileType").i, receieveData.GetField("ProfileImage").MyStr,receieveData.GetField("FacebookId").MyStr);
+                InviteFriendManager.intance.AddInvitation(inviteData.GetField("RoomId").MyStr, inviteData.GetField("RoomBootAmount").i, inviteData.GetField("CurrencyType").i, inviteData.GetField("PlayerName").MyStr, inviteData.GetField("PlayerGender").i, inviteData.GetField("PlayerAvatarIndex").i, inviteData.GetField("ProfileType").i, inviteData.GetField("ProfileImage").MyStr,inviteData.GetField("FacebookId").MyStr);
                 if(HomeScene.intance != null)
                 {
                     HomeScene.intance.UpdateGUI();
@@ -203,12 +203,12 @@ public class GeneralFunction : MonoBehaviour
     public IEnumerator LoadSceneByNameAsync(string sceneName, float delay)
     {
         AudioListener.pause = true;
-        bool prevOne = loadingView1.activeInHierarchy;
+        bool wasLoadingViewActive = loadingView1.activeInHierarchy;
         yield return new WaitForSeconds(0.2f);
         intance.loadingView1.SetActive(true);
         yield return new WaitForSeconds(delay);
         yield return UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(sceneName);
-        intance.loadingView1.SetActive(prevOne);
+        intance.loadingView1.SetActive(wasLoadingViewActive);
         AudioListener.pause = false;
     }
     public string LoadedSceneName
@@ -300,12 +300,12 @@ public class GeneralFunction : MonoBehaviour
     /// </summary>
     IEnumerator CheckNetwork()
     {
-        bool temp = false;
+        bool wasErrorShown = false;
         while (true)
         {
             for (int i = 0; i < 10; i++)
             {
-                temp = networkError.activeSelf;
+                wasErrorShown = networkError.activeSelf;
                 if (GameManager.socketError)
                 {
                     networkError.SetActive(true);
@@ -315,7 +315,7 @@ public class GeneralFunction : MonoBehaviour
                     networkError.SetActive(false);
                 }
 
-                if(temp!=networkError.activeSelf)
+                if(wasErrorShown!=networkError.activeSelf)
                 {
                     AudioListener.pause = networkError.activeSelf;
                 }
@@ -392,18 +392,18 @@ public class GeneralFunction : MonoBehaviour
     /// if it has not been shown yet, then the home screen. 405 shows the maintenance message, and
     /// any other status logs the player out to Login.
     /// </summary>
-    private void OnLogin(JSONObject d)
+    private void OnLogin(JSONObject response)
     {
-        d = d.list[0].DecryptJsonObject();
-        ("LOGIN Responce: " + d).Log();
-        if (d.StatusCode == 200)
+        response = response.list[0].DecryptJsonObject();
+        ("LOGIN Responce: " + response).Log();
+        if (response.StatusCode == 200)
         {
-            GameManager.Gold = d.Content.GetField("Gold").i;
-            GameManager.Silver = d.Content.GetField("Silver").i;
-            GameManager.Diamonds = d.Content.GetField("Diamonds").i;
-            if (d.Content.HasField("RoomId"))
+            GameManager.Gold = response.Content.GetField("Gold").i;
+            GameManager.Silver = response.Content.GetField("Silver").i;
+            GameManager.Diamonds = response.Content.GetField("Diamonds").i;
+            if (response.Content.HasField("RoomId"))
             {
-                GameManager.RoomId = d.Content.GetField("RoomId").MyStr;
+                GameManager.RoomId = response.Content.GetField("RoomId").MyStr;
                 LoadSceneWithLoadingScreen("GameScene");
             }
             else if (!GameManager.isShowHowToPlay)
@@ -417,9 +417,9 @@ public class GeneralFunction : MonoBehaviour
                 if (HomeScene.intance != null)
                 {
                     HomeScene.intance.UpdateGUI();
-                    if (d.Content.HasField("DailyBonus"))
+                    if (response.Content.HasField("DailyBonus"))
                     {
-                        GameManager.dailyBonusData = d.Content.GetField("DailyBonus");
+                        GameManager.dailyBonusData = response.Content.GetField("DailyBonus");
                         HomeScene.intance.showDailyRewrad();
                     }
                     else
@@ -437,17 +437,17 @@ public class GeneralFunction : MonoBehaviour
                 }
             }
         }
-        else if (d.StatusCode == 405)
+        else if (response.StatusCode == 405)
         {
             maintenanceView.SetActive(true);
-            maintenanceView.GetComponentInChildren<TextMeshProUGUI>().text = d.Message;
+            maintenanceView.GetComponentInChildren<TextMeshProUGUI>().text = response.Message;
         }
         else
         {
             GameManager.isLogin = false;
             StopSocket();
             LoadSceneByName("Login");
-            showToast(d.Message, 7.0f);
+            showToast(response.Message, 7.0f);
         }
     }
     public void OnDisconnect(SocketIOEvent evnt)
@@ -495,11 +495,11 @@ public class GeneralFunction : MonoBehaviour
             socketIo.socket.Close();
         }
     }
-    public void UpdateSatatus(int i)
+    public void UpdateSatatus(int status)
     {
         JSONObject data = new JSONObject();
         data.AddField("UserId", GameManager.UserId);
-        data.AddField("Status", i);
+        data.AddField("Status", status);
         ("Clint UPDATESTATUS : " + data).Log();
         socketIo.Emit("UPDATESTATUS", data.EncryptJsonObject());
     }
@@ -526,32 +526,32 @@ public class GeneralFunction : MonoBehaviour
         JSONObject data = new JSONObject();
         data.AddField("UserId", GameManager.UserId);
         ("GETUSERDETAIL : " + data).Log();
-        socketIo.Emit("GETUSERDETAIL", data.EncryptJsonObject(), delegate (JSONObject obj)
+        socketIo.Emit("GETUSERDETAIL", data.EncryptJsonObject(), delegate (JSONObject response)
         {
-            obj = obj.list[0].DecryptJsonObject();
-            if (obj.StatusCode == 200)
+            response = response.list[0].DecryptJsonObject();
+            if (response.StatusCode == 200)
             {
-                ("GETUSERDETAIL Responce : " + obj).Log();
-                GameManager.Silver = obj.Content.GetField("Silver").i;
-                GameManager.Gold = obj.Content.GetField("Gold").i;
-                GameManager.Diamonds = obj.Content.GetField("Diamonds").i;
+                ("GETUSERDETAIL Responce : " + response).Log();
+                GameManager.Silver = response.Content.GetField("Silver").i;
+                GameManager.Gold = response.Content.GetField("Gold").i;
+                GameManager.Diamonds = response.Content.GetField("Diamonds").i;
                 if (HomeScene.intance != null)
                 {
                     HomeScene.intance.UpdateGUI();
                 }
                 maintenanceView.SetActive(false);
             }
-            else if (obj.StatusCode == 405)
+            else if (response.StatusCode == 405)
             {
                 maintenanceView.SetActive(true);
-                maintenanceView.GetComponentInChildren<TextMeshProUGUI>().text = obj.Message;
+                maintenanceView.GetComponentInChildren<TextMeshProUGUI>().text = response.Message;
             }
             else
             {
                 GameManager.isLogin = false;
                 StopSocket();
                 LoadSceneByName("Login");
-                showToast(obj.Message, 7.0f);
+                showToast(response.Message, 7.0f);
             }
         });
     }
@@ -576,7 +576,7 @@ public class GeneralFunction : MonoBehaviour
         GameManager.cameraImage = null;
         GameManager.socialImage = null;
         GameManager.Diamonds = 0;
-        GameManager.PlayerGender = 1;
+        GameManager.PlayerGender = (int)Genders.Male;
         GameManager.ProfileImageURL = string.Empty;
         GameManager.LogEvent("LogOut");
         GameManager.SocialId = "-1";

@@ -99,12 +99,12 @@ public class HomeScene : MonoBehaviour
         settingLanguageToggles[LocalizationManager.intance.currentLanguageIndex].isOn = true;
         for (int i = 0; i < settingLanguageToggles.Count; i++)
         {
-            int x = i;
-            settingLanguageToggles[i].onValueChanged.AddListener((b) =>
+            int languageIndex = i;
+            settingLanguageToggles[i].onValueChanged.AddListener((isOn) =>
             {
-                if (b)
+                if (isOn)
                 {
-                    LocalizationManager.intance.setupLanguage(x);
+                    LocalizationManager.intance.setupLanguage(languageIndex);
                     SoundSetting.intance.PlayBtnClick();
                 }
             });
@@ -129,8 +129,8 @@ public class HomeScene : MonoBehaviour
 
         privatePlayBtn.SetActive(true);
 
-        kittySimplePlayBtn.SetActive(GameManager.PlayerGender == 0);
-        kittyVariationPlayBtn.SetActive(GameManager.PlayerGender == 0);
+        kittySimplePlayBtn.SetActive(GameManager.PlayerGender == (int)Genders.Female);
+        kittyVariationPlayBtn.SetActive(GameManager.PlayerGender == (int)Genders.Female);
         bgMusic.mute = GameManager.isDisableAllSound || !GameManager.isBGSound;
 
         if (!bgMusic.isPlaying)
@@ -224,7 +224,7 @@ public class HomeScene : MonoBehaviour
                 return;
             }
             SoundSetting.intance.PlayBtnClick();
-            StartGame(0, GameManager.playbleBootAmount);
+            StartGame((int)RoomTypes.Practice, GameManager.playbleBootAmount);
         });
     }
 
@@ -238,7 +238,7 @@ public class HomeScene : MonoBehaviour
                 return;
             }
             SoundSetting.intance.PlayBtnClick();
-            StartGame(1, GameManager.playbleBootAmount);
+            StartGame((int)RoomTypes.PracticeVariation, GameManager.playbleBootAmount);
         });
     }
     public void OnPrivateGameClick()
@@ -261,7 +261,7 @@ public class HomeScene : MonoBehaviour
             SoundSetting.intance.PlayBtnClick();
             CreateTableDialoag.intance.ShowDialog((isvariation, bootamount) =>
             {
-                StartGame(isvariation ? 1 : 0, bootamount);
+                StartGame(isvariation ? (int)RoomTypes.PracticeVariation : (int)RoomTypes.Practice, bootamount);
                 SoundSetting.intance.PlayBtnClick();
             });
         });

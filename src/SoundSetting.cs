@@ -38,36 +38,36 @@ public class SoundSetting : MonoBehaviour
         if (intance == null)
         {
             intance = this;
-            vibrationToggle.onValueChanged.AddListener((arg0) =>
+            vibrationToggle.onValueChanged.AddListener((isOn) =>
             {
-                GameManager.isVibrationOn = arg0;
-                vibrationToggle.GetComponentInChildren<Image>().sprite = !arg0 ? offSprite : onSprite;
+                GameManager.isVibrationOn = isOn;
+                vibrationToggle.GetComponentInChildren<Image>().sprite = !isOn ? offSprite : onSprite;
 
             });
-            ttsToggle.onValueChanged.AddListener((arg0) =>
+            ttsToggle.onValueChanged.AddListener((isOn) =>
             {
-                GameManager.isTTCEnable = arg0;
-                ttsToggle.GetComponentInChildren<Image>().sprite = !arg0 ? offSprite : onSprite;
+                GameManager.isTTCEnable = isOn;
+                ttsToggle.GetComponentInChildren<Image>().sprite = !isOn ? offSprite : onSprite;
             });
 
-            backgroundMusicToggle.onValueChanged.AddListener((arg0) =>
+            backgroundMusicToggle.onValueChanged.AddListener((isOn) =>
             {
-                GameManager.isBGSound = arg0;
+                GameManager.isBGSound = isOn;
                 if (HomeScene.intance != null)
                 {
                     HomeScene.intance.UpdateGUI();
                 }
-                backgroundMusicToggle.GetComponentInChildren<Image>().sprite = !arg0 ? offSprite : onSprite;
+                backgroundMusicToggle.GetComponentInChildren<Image>().sprite = !isOn ? offSprite : onSprite;
             });
-            effectSoundToggle.onValueChanged.AddListener((arg0) =>
+            effectSoundToggle.onValueChanged.AddListener((isOn) =>
             {
-                GameManager.isEffectSound = arg0;
-                effectSoundToggle.GetComponentInChildren<Image>().sprite = !arg0 ? offSprite : onSprite;
+                GameManager.isEffectSound = isOn;
+                effectSoundToggle.GetComponentInChildren<Image>().sprite = !isOn ? offSprite : onSprite;
             });
-            playerTurnSoundToggle.onValueChanged.AddListener((arg0) =>
+            playerTurnSoundToggle.onValueChanged.AddListener((isOn) =>
             {
-                GameManager.isPlayerTurnSound = arg0;
-                playerTurnSoundToggle.GetComponentInChildren<Image>().sprite = !arg0 ? offSprite : onSprite;
+                GameManager.isPlayerTurnSound = isOn;
+                playerTurnSoundToggle.GetComponentInChildren<Image>().sprite = !isOn ? offSprite : onSprite;
             });
 
             disableAllToggle.onValueChanged.AddListener(onDisableAll);
@@ -95,21 +95,21 @@ public class SoundSetting : MonoBehaviour
             onDisableAll(GameManager.isDisableAllSound);
         }
 	}	
-    private void onDisableAll(bool arg0)
+    private void onDisableAll(bool disableAll)
     {
-        GameManager.isDisableAllSound = arg0;
+        GameManager.isDisableAllSound = disableAll;
 
         // Master switch only locks the individual toggles and keeps their stored values; each play
         // method checks isDisableAllSound itself.
-        ttsToggle.interactable = !arg0;
-        vibrationToggle.interactable = !arg0;
+        ttsToggle.interactable = !disableAll;
+        vibrationToggle.interactable = !disableAll;
       
-        backgroundMusicToggle.interactable = !arg0;
-        effectSoundToggle.interactable = !arg0;
-        playerTurnSoundToggle.interactable = !arg0;
+        backgroundMusicToggle.interactable = !disableAll;
+        effectSoundToggle.interactable = !disableAll;
+        playerTurnSoundToggle.interactable = !disableAll;
         
-         // Sprite is on when arg0 is true, i.e. when all sound is disabled.
-         disableAllToggle.GetComponentInChildren<Image>().sprite = !arg0 ? offSprite : onSprite;
+         // Sprite is on when disableAll is true, i.e. when all sound is disabled.
+         disableAllToggle.GetComponentInChildren<Image>().sprite = !disableAll ? offSprite : onSprite;
 
 
         if (HomeScene.intance != null)
@@ -154,14 +154,14 @@ public class SoundSetting : MonoBehaviour
         }
     }
 
-    public void TTS(string text, float t)
+    public void TTS(string text, float delay)
     {
-        StartCoroutine(TTSDelay(text, t));
+        StartCoroutine(TTSDelay(text, delay));
     }
 
-    IEnumerator TTSDelay(string text, float t)
+    IEnumerator TTSDelay(string text, float delay)
     {
-        yield return new WaitForSeconds(t);
+        yield return new WaitForSeconds(delay);
         // The delayed overload re-runs all checks when the wait ends, so disabling speech during
         // the delay cancels it.
         TTS(text);

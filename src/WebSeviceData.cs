@@ -199,9 +199,7 @@
          if (!url.Equals(string.Empty))
          {
              var request = new WWW(url.Replace(@"\", string.Empty));
-             float dif = Time.time;
              yield return request;
-             dif = Time.time - dif;
              if (request.error == null)
              {
                  // The null check is repeated because the target may be destroyed during the
@@ -232,9 +230,7 @@
          if (!url.Equals(string.Empty))
          {
              var request = new WWW(url.Replace(@"\", string.Empty));
-             float dif = Time.time;
              yield return request;
-             dif = Time.time - dif;
              if (request.error == null)
              {
                  if (image != null && image.gameObject != null)
@@ -261,9 +257,7 @@
          if (!url.Equals(string.Empty))
          {
              var request = new WWW(url.Replace(@"\", string.Empty));
-             float dif = Time.time;
              yield return request;
-             dif = Time.time - dif;
              if (request.error == null)
              {
                  // This temporary texture is filled and then destroyed at once. The sprite is
@@ -295,9 +289,7 @@
          if (!url.Equals(string.Empty))
          {
              var request = new WWW(url.Replace(@"\", string.Empty));
-             float dif = Time.time;
              yield return request;
-             dif = Time.time - dif;
              if (request.error == null)
              {
                  Texture2D texture = new Texture2D(request.texture.width, request.texture.height);
@@ -351,11 +343,11 @@
      /// </summary>
      public void setProfileImage(RawImage image, long profileType, long gender, long avatarIndex, string fbId = "", string imageURL = "")
      {
-         if (profileType == 0)
+         if (profileType == (long)ProfileTypes.FBProfile)
          {
              AddToLoadImageQueue(image, "https://graph.facebook.com/" + fbId + "/picture?type=square");
          }
-         else if (profileType == 1)
+         else if (profileType == (long)ProfileTypes.DefultAvatar)
          {
              // A missing resource leaves the texture null.
              image.texture = Resources.Load<Texture2D>("Gender/" + gender + "/" + avatarIndex);
