@@ -17,6 +17,6 @@ public class InvitationItem : MonoBehaviour
     public void UpdateUI()
     {
         // Currency type 0 shows the blue marker, and any other value shows the red one.
-        playerDetail.text = playerName + "\nBoot Amount : " + (currencyType == 0 ? " 🔵" : " 🔴") + string.Empty + bootAmount + "\n" + recivedTime.TimeAgo();
+        playerDetail.text = playerName + "\nBoot Amount : " + (currencyType == (int)Currency.Silver ? " 🔵" : " 🔴") + string.Empty + bootAmount + "\n" + recivedTime.TimeAgo();
     }
 }

@@ -22,30 +22,29 @@ public class InviteFriendManager : MonoBehaviour
         }
     }
 
-    public void AddInvitation(string roomId, long bootAmount, long cType, string playerName, long playerGender, long playerAvatarIndex, long profileType, string profileImage, string facebookId)
+    public void AddInvitation(string roomId, long bootAmount, long currencyType, string playerName, long playerGender, long playerAvatarIndex, long profileType, string profileImage, string facebookId)
     {
-        InvitationItem obj = Instantiate(_prefab, _content);
+        InvitationItem invitation = Instantiate(_prefab, _content);
 
-        obj.roomId = roomId;
-        obj.bootAmount = bootAmount;
-        obj.currencyType = cType;
-        obj.playerName = playerName;
-        obj.recivedTime = DateTime.Now;
+        invitation.roomId = roomId;
+        invitation.bootAmount = bootAmount;
+        invitation.currencyType = currencyType;
+        invitation.playerName = playerName;
+        invitation.recivedTime = DateTime.Now;
 
-        WebSeviceData.intance.setProfileImage(obj.playerImage, profileType, playerGender, playerAvatarIndex, facebookId, profileImage);
+        WebSeviceData.intance.setProfileImage(invitation.playerImage, profileType, playerGender, playerAvatarIndex, facebookId, profileImage);
 
         // Newest invitations go to the top.
-        obj.transform.SetAsFirstSibling();
-        InvitationItem temp = obj;
-        obj.yesBtn.onClick.AddListener(() =>
+        invitation.transform.SetAsFirstSibling();
+        invitation.yesBtn.onClick.AddListener(() =>
         {
-            OnYes(temp);
+            OnYes(invitation);
         });
-        obj.noBtn.onClick.AddListener(() =>
+        invitation.noBtn.onClick.AddListener(() =>
         {
-            OnNo(temp);
+            OnNo(invitation);
         });
-        invitationList.Add(obj);
+        invitationList.Add(invitation);
         ("Received 36 : " + invitationList.Count).Log();
         ShowPopup();
     }

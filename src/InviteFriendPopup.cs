@@ -21,23 +21,23 @@ public class InviteFriendPopup : MonoBehaviour
 
     public void Start()
     {
-        JSONObject tempData = new JSONObject();
-        tempData.AddField("RoomId", GameManager.RoomId);
-        tempData.AddField("UserId", GameManager.UserId);
-        tempData.AddField("RoomBootAmount", GameManager.RoomBootAmount);
-        tempData.AddField("CurrencyType", GameManager.CurrencyType);
-        tempData.AddField("PlayerName", GameManager.PlayerName);
-        tempData.AddField("PlayerGender", GameManager.PlayerGender);
-        tempData.AddField("PlayerAvatarIndex", GameManager.AvatarIndex);
-        tempData.AddField("ProfileType", GameManager.ProfileType);
-        tempData.AddField("ProfileImage", GameManager.ProfileImageURL);
-        tempData.AddField("FacebookId", GameManager.SocialId);
+        JSONObject inviteData = new JSONObject();
+        inviteData.AddField("RoomId", GameManager.RoomId);
+        inviteData.AddField("UserId", GameManager.UserId);
+        inviteData.AddField("RoomBootAmount", GameManager.RoomBootAmount);
+        inviteData.AddField("CurrencyType", GameManager.CurrencyType);
+        inviteData.AddField("PlayerName", GameManager.PlayerName);
+        inviteData.AddField("PlayerGender", GameManager.PlayerGender);
+        inviteData.AddField("PlayerAvatarIndex", GameManager.AvatarIndex);
+        inviteData.AddField("ProfileType", GameManager.ProfileType);
+        inviteData.AddField("ProfileImage", GameManager.ProfileImageURL);
+        inviteData.AddField("FacebookId", GameManager.SocialId);
 
         // Packs the inviter's room and profile as Base64 JSON into the link's query.
-        var fbl = new System.Uri("http://www.cardgame.example/?inviteData=" + tempData.JsonObjectToBase64());
+        var baseLink = new System.Uri("http://www.cardgame.example/?inviteData=" + inviteData.JsonObjectToBase64());
         var dynamicLink = new Firebase.DynamicLinks.DynamicLinkComponents(
                     // The base Link.
-                    fbl,
+                    baseLink,
                     // The associated Domain.
                     "your-app.page.link")
         {
@@ -79,24 +79,24 @@ public class InviteFriendPopup : MonoBehaviour
             if (!FBManger.intance.getFriendIds().Equals(string.Empty))
             {
                 loadingView.SetActive(true);
-                GeneralFunction.intance.socketIo.Emit("GETONLINEFRIENDS", ExtentionMethods.EncryptJsonObject((jsonObject)), (d) =>
+                GeneralFunction.intance.socketIo.Emit("GETONLINEFRIENDS", ExtentionMethods.EncryptJsonObject((jsonObject)), (response) =>
                 {
-                    d = ExtentionMethods.DecryptJsonObject(d.list[0]); ("GETONLINEFRIENDS Responce : " + d).Log();
+                    response = ExtentionMethods.DecryptJsonObject(response.list[0]); ("GETONLINEFRIENDS Responce : " + response).Log();
                     loadingView.SetActive(false);
 
-                    foreach (var jItem in d.Content.list)
+                    foreach (var jItem in response.Content.list)
                     {
-                        InviteFriendItem obj = Instantiate(prefab, content);
-                        obj.name = jItem.GetField("UserId").MyStr;
-                        obj.playerName.text = jItem.GetField("Name").MyStr;
-                        WebSeviceData.intance.setProfileImage(obj.playerImage, jItem.GetField("ProfileType").i, jItem.GetField("Gender").i, jItem.GetField("AvatarIndex").i, jItem.GetField("FacebookId").MyStr, jItem.GetField("ProfileImage").MyStr);
-                        obj.socketId = jItem.GetField("SocketId").MyStr;
-                        items.Add(obj);
+                        InviteFriendItem item = Instantiate(prefab, content);
+                        item.name = jItem.GetField("UserId").MyStr;
+                        item.playerName.text = jItem.GetField("Name").MyStr;
+                        WebSeviceData.intance.setProfileImage(item.playerImage, jItem.GetField("ProfileType").i, jItem.GetField("Gender").i, jItem.GetField("AvatarIndex").i, jItem.GetField("FacebookId").MyStr, jItem.GetField("ProfileImage").MyStr);
+                        item.socketId = jItem.GetField("SocketId").MyStr;
+                        items.Add(item);
 
                         // Friends already seated at the table cannot be selected.
                         if (GameScene.intance.players.Exists((PlayerController a) => a.playerId.Equals(jItem.GetField("UserId").MyStr)))
                         {
-                            obj.isInvite.interactable = false;
+                            item.isInvite.interactable = false;
                         }
                     }
 
@@ -134,33 +134,33 @@ public class InviteFriendPopup : MonoBehaviour
         if (items.Count == 0)
             return;
 
-        List<string> data = new List<string>();
+        List<string> socketIds = new List<string>();
         foreach (InviteFriendItem item in items)
         {
             if (item.isInvite.isOn)
             {
-                data.Add(item.socketId);
+                socketIds.Add(item.socketId);
             }
         }
 
-        if (data.Count > 0)
+        if (socketIds.Count > 0)
         {
-            JSONObject tempObj = new JSONObject();
-            tempObj.AddField("UserId", GameManager.UserId);
-            tempObj.AddField("PlayerName", GameManager.PlayerName);
-            tempObj.AddField("PlayerGender", GameManager.PlayerGender);
-            tempObj.AddField("PlayerAvatarIndex", GameManager.AvatarIndex);
-            tempObj.AddField("ProfileType", GameManager.ProfileType);
-            tempObj.AddField("FacebookId", GameManager.SocialId);
-            tempObj.AddField("ProfileImage", GameManager.ProfileImageURL);
-            tempObj.AddField("RoomId", GameManager.RoomId);
-            tempObj.AddField("RoomType", GameManager.RoomType);
-            tempObj.AddField("CurrencyType", GameManager.CurrencyType);
-            tempObj.AddField("RoomBootAmount", GameManager.RoomBootAmount);
-            tempObj.AddField("FriendSocketList", string.Join(",", data.ToArray()));
+            JSONObject request = new JSONObject();
+            request.AddField("UserId", GameManager.UserId);
+            request.AddField("PlayerName", GameManager.PlayerName);
+            request.AddField("PlayerGender", GameManager.PlayerGender);
+            request.AddField("PlayerAvatarIndex", GameManager.AvatarIndex);
+            request.AddField("ProfileType", GameManager.ProfileType);
+            request.AddField("FacebookId", GameManager.SocialId);
+            request.AddField("ProfileImage", GameManager.ProfileImageURL);
+            request.AddField("RoomId", GameManager.RoomId);
+            request.AddField("RoomType", GameManager.RoomType);
+            request.AddField("CurrencyType", GameManager.CurrencyType);
+            request.AddField("RoomBootAmount", GameManager.RoomBootAmount);
+            request.AddField("FriendSocketList", string.Join(",", socketIds.ToArray()));
 
-            ("Client INVITEFRIEND : " + tempObj).Log();
-            GeneralFunction.intance.socketIo.Emit("INVITEFRIEND", ExtentionMethods.EncryptJsonObject(tempObj));
+            ("Client INVITEFRIEND : " + request).Log();
+            GeneralFunction.intance.socketIo.Emit("INVITEFRIEND", ExtentionMethods.EncryptJsonObject(request));
         }
     }
     void RemoveAllObject()

@@ -9,9 +9,9 @@ public class LeaderboardItem : MonoBehaviour
     public Image PlayerStatus;
     public Color[] statusColor;
 
-    public void setStatus(int c)
+    public void setStatus(int status)
     {
         // The index must lie inside the statusColor array.
-        PlayerStatus.color = statusColor[c];
+        PlayerStatus.color = statusColor[status];
     }
 }

@@ -57,22 +57,22 @@ public class LeaderboardManger : MonoBehaviour
             // arrive sorted by chips.
             int rank = 0;
             // Starting below any chip count, so the first player always takes rank 1.
-            long recordValue = -1;
+            long previousChips = -1;
             foreach (JSONObject jsonObject in WebSeviceData.leaderBoardData.Content.GetField("Silver").list)
             {
-                var _prefab = Instantiate(prefab, silverContent);
-                _prefab.name = jsonObject.GetField("UserId").i + string.Empty;
-                _prefab.PlayerName.text = jsonObject.GetField("Name").MyStr;
-                _prefab.PlayerChip.text = " 🔵 " + jsonObject.GetField("Silver").i.ToString("N0");
+                var item = Instantiate(prefab, silverContent);
+                item.name = jsonObject.GetField("UserId").i + string.Empty;
+                item.PlayerName.text = jsonObject.GetField("Name").MyStr;
+                item.PlayerChip.text = " 🔵 " + jsonObject.GetField("Silver").i.ToString("N0");
 
-                if (jsonObject.GetField("Silver").i != recordValue)
+                if (jsonObject.GetField("Silver").i != previousChips)
                 {
                     rank++;
-                    recordValue = jsonObject.GetField("Silver").i;
+                    previousChips = jsonObject.GetField("Silver").i;
                 }
-                _prefab.PlayerRank.text = string.Empty + (rank);
-                _prefab.setStatus((int)jsonObject.GetField("Status").i);
-                WebSeviceData.intance.setProfileImage(_prefab.PlayerImage,
+                item.PlayerRank.text = string.Empty + (rank);
+                item.setStatus((int)jsonObject.GetField("Status").i);
+                WebSeviceData.intance.setProfileImage(item.PlayerImage,
                     jsonObject.GetField("ProfileType").i,
                     jsonObject.GetField("Gender").i,
                     jsonObject.GetField("AvatarIndex").i,
@@ -82,22 +82,22 @@ public class LeaderboardManger : MonoBehaviour
 
             // Ranking restarts for the gold list.
             rank = 0;
-            recordValue = -1;
+            previousChips = -1;
             foreach (JSONObject jsonObject in WebSeviceData.leaderBoardData.Content.GetField("Gold").list)
             {
-                var _prefab = Instantiate(prefab, goldContent);
-                _prefab.name = jsonObject.GetField("UserId").i + string.Empty;
-                _prefab.PlayerName.text = jsonObject.GetField("Name").MyStr;
-                _prefab.PlayerChip.text = " 🔴 " + jsonObject.GetField("Gold").i.ToString("N0");
+                var item = Instantiate(prefab, goldContent);
+                item.name = jsonObject.GetField("UserId").i + string.Empty;
+                item.PlayerName.text = jsonObject.GetField("Name").MyStr;
+                item.PlayerChip.text = " 🔴 " + jsonObject.GetField("Gold").i.ToString("N0");
 
-                if (jsonObject.GetField("Gold").i != recordValue)
+                if (jsonObject.GetField("Gold").i != previousChips)
                 {
                     rank++;
-                    recordValue = jsonObject.GetField("Gold").i;
+                    previousChips = jsonObject.GetField("Gold").i;
                 }
-                _prefab.PlayerRank.text = string.Empty + (rank);
-                _prefab.setStatus((int)jsonObject.GetField("Status").i);
-                WebSeviceData.intance.setProfileImage(_prefab.PlayerImage,
+                item.PlayerRank.text = string.Empty + (rank);
+                item.setStatus((int)jsonObject.GetField("Status").i);
+                WebSeviceData.intance.setProfileImage(item.PlayerImage,
                     jsonObject.GetField("ProfileType").i,
                     jsonObject.GetField("Gender").i,
                     jsonObject.GetField("AvatarIndex").i,
@@ -111,13 +111,13 @@ public class LeaderboardManger : MonoBehaviour
             // On a non-200 status the silver list shows only the local player at rank 1, built
             // from cached GameManager values. The gold list stays empty.
             RemoveAllObject();
-            var _prefab = Instantiate(prefab, silverContent);
-            _prefab.name = GameManager.UserId;
-            _prefab.PlayerRank.text = "1";
-            _prefab.PlayerName.text = GameManager.PlayerName;
-            _prefab.PlayerChip.text = GameManager.CurrentCoinSprite + " " + GameManager.CurrentCurrency.ToString("N0");
-            _prefab.PlayerImage.texture = GameManager.PlayerProfileTexture;
-            _prefab.setStatus(1);
+            var item = Instantiate(prefab, silverContent);
+            item.name = GameManager.UserId;
+            item.PlayerRank.text = "1";
+            item.PlayerName.text = GameManager.PlayerName;
+            item.PlayerChip.text = GameManager.CurrentCoinSprite + " " + GameManager.CurrentCurrency.ToString("N0");
+            item.PlayerImage.texture = GameManager.PlayerProfileTexture;
+            item.setStatus(1);
         }
         loadingView.SetActive(false);
     }
